@@ -1,0 +1,41 @@
+namespace SelnoVex.manageNews.Login
+{
+	using System;
+	using System.Web;
+	using System.Data.SqlClient;
+	using System.Web.UI.WebControls;
+	using System.Web.UI.HtmlControls;
+
+	/// <summary>Logout 的摘要说明。</summary>
+	public class JF_Logout : System.Web.UI.Page
+	{
+		
+		#region Web 窗体设计器生成的代码
+		
+		override protected void OnInit(EventArgs e)
+		{
+			//
+			// Web 窗体设计器所必需的
+			//
+			InitializeComponent();
+			base.OnInit(e);
+		}
+		
+		/// <summary>设计器支持所需的方法 - 不要使用代码编辑器修改
+		/// 此方法的内容。
+		/// </summary>
+		private void InitializeComponent()
+		{    
+			this.Load += new System.EventHandler(this.Page_Load);
+		}
+		#endregion
+
+		private void Page_Load(object sender, System.EventArgs e)
+		{
+			Response.Cookies["JF_UserName"].Expires = System.DateTime.Now;
+			Response.Cookies["JF_NickName"].Expires = System.DateTime.Now;   
+			Response.Write("<script>top.window.location.href='../Login/JF_Login.aspx';</script>");			
+		}
+
+	}
+}
