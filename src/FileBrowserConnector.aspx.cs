@@ -19,12 +19,12 @@ namespace SelnoVex
 	/// </summary>
 	public class FileBrowserConnector : System.Web.UI.Page
 	{
-		DatabaseHelper conn;
+		inc conn;
 		private string sUserFilesDirectory;
 		private string sUserFilesPath;
 		public FileBrowserConnector()
 		{
-			conn=new DatabaseHelper();
+			conn=new inc();
 		}
 		private XmlNode CreateBaseXml(XmlDocument xml, string command, string currentFolder, string weburl)
 		{
@@ -208,7 +208,7 @@ namespace SelnoVex
 
 			string weburl=null;
 			string currentFolder=null;
-			string Fid=DatabaseHelper.FilterSql(Request.QueryString["Fid"],false,false);
+			string Fid=inc.FilterSql(Request.QueryString["Fid"],false,false);
 			string sqlStr=null;
 			if(Fid!="0")
 				sqlStr="select FolderPath,WebUrl from JF_FileManage where Fid=@Fid";

@@ -30,6 +30,13 @@ namespace SelnoVex
 		aTimer.Enabled = true;
 		aTimer.Elapsed += new System.Timers.ElapsedEventHandler(Fun);
 		}
+
+		//定时请求任务页，执行到时的任务
+		private void Fun(object sender, System.Timers.ElapsedEventArgs e)
+		{
+			System.Net.WebClient client = new System.Net.WebClient();
+			client.DownloadString(System.Configuration.ConfigurationSettings.AppSettings["site_url"] + "manageNews/Setup/JF_Task.aspx");
+		}
  
 		protected void Session_Start(Object sender, EventArgs e)
 		{

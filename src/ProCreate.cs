@@ -17,12 +17,12 @@ namespace SelnoVex
 {
 	public class ProCreate : System.Web.UI.Page
 	{
-		DataAccess conn;
+		inc conn;
 		DataClass dc;
 	
 		public ProCreate()
 		{
-			conn=new DataAccess();
+			conn=new inc();
 			dc=new DataClass();
 		}
 		
@@ -557,7 +557,7 @@ namespace SelnoVex
 				{System.IO.Directory.CreateDirectory(path);}
 				catch (Exception ex)
 				{
-					DataAccess.Err(ex);
+					inc.Err(ex);
 				}
 			}
 
@@ -601,7 +601,7 @@ namespace SelnoVex
 			}
 			catch (Exception ex)
 			{
-				DataAccess.Err(ex);
+				inc.Err(ex);
 			}
 
 		}
@@ -636,7 +636,7 @@ namespace SelnoVex
 			}
 			catch (Exception ex)
 			{
-				DataAccess.Err(ex);
+				inc.Err(ex);
 			}
 		}
 
@@ -751,7 +751,7 @@ namespace SelnoVex
 				}
 				catch(Exception ex)
 				{
-					DataAccess.Err(ex);
+					inc.Err(ex);
 				}
 
 				if(TempletID!="0")
@@ -1091,10 +1091,10 @@ namespace SelnoVex
 				RdCategory=theCommand.ExecuteReader();
 				if(RdCategory.Read())
 				{
-					if(RdCategory["InputUser"].ToString()!=DataAccess.GetUserCookies("UserName",HttpContext.Current.Request.RawUrl))
-						DataAccess.ChkPermission("news|he|del");
+					if(RdCategory["InputUser"].ToString()!=inc.GetUserCookies("UserName",HttpContext.Current.Request.RawUrl))
+						inc.ChkPermission("news|he|del");
 				    else
-					    DataAccess.ChkPermission("news|del");
+					    inc.ChkPermission("news|del");
 						    
 
 					try
@@ -1138,11 +1138,11 @@ namespace SelnoVex
 			switch (ExeType.ToLower())
 			{
 				case "recrnews" ://重写新闻
-					DataAccess.ChkPermission("news|rewrite");
+					inc.ChkPermission("news|rewrite");
 					Rewrite(delid);
 					break;
 				case "recrreview" ://重写评论
-					DataAccess.ChkPermission("review|rewrite");
+					inc.ChkPermission("review|rewrite");
 					for(int  i=0;i<strDelID.Length;i++) AddReview(strDelID[i]);
 					break;
 				case "del":
@@ -1163,10 +1163,10 @@ namespace SelnoVex
 						theCommand.Parameters.Add("@SqlType","ExecuteSql");
 						InputUser=theCommand.ExecuteScalar().ToString();
 
-						if(InputUser!=DataAccess.GetUserCookies("UserName","/ManageNews/News/JF_TodayNews.aspx"))
-							DataAccess.ChkPermission("news|he|auditing");
+						if(InputUser!=inc.GetUserCookies("UserName","/ManageNews/News/JF_TodayNews.aspx"))
+							inc.ChkPermission("news|he|auditing");
 						else
-							DataAccess.ChkPermission("news|auditing");
+							inc.ChkPermission("news|auditing");
 
 						SqlCommand auditCommand=new SqlCommand("sp_jfnewsdata",conn.dbconn);
 						auditCommand.CommandType=CommandType.StoredProcedure;	
@@ -1191,10 +1191,10 @@ namespace SelnoVex
 						theCommand.Parameters.Add("@ID",strDelID[i]);
 						theCommand.Parameters.Add("@SqlType","ExecuteSql");
 						
-						if(theCommand.ExecuteScalar().ToString()!=DataAccess.GetUserCookies("UserName",HttpContext.Current.Request.RawUrl))
-							DataAccess.ChkPermission("news|he|auditing");
+						if(theCommand.ExecuteScalar().ToString()!=inc.GetUserCookies("UserName",HttpContext.Current.Request.RawUrl))
+							inc.ChkPermission("news|he|auditing");
 						else
-							DataAccess.ChkPermission("news|auditing");
+							inc.ChkPermission("news|auditing");
 
 						SqlCommand auditCommand=new SqlCommand("sp_jfnewsdata",conn.dbconn);
 						auditCommand.CommandType=CommandType.StoredProcedure;	
@@ -1240,10 +1240,10 @@ namespace SelnoVex
 						theCommand.Parameters.Add("@ID",strDelID[i]);
 						theCommand.Parameters.Add("@SqlType","ExecuteSql");
 
-						if(theCommand.ExecuteScalar().ToString()!=DataAccess.GetUserCookies("UserName",HttpContext.Current.Request.RawUrl))
-							DataAccess.ChkPermission("news|he|move");
+						if(theCommand.ExecuteScalar().ToString()!=inc.GetUserCookies("UserName",HttpContext.Current.Request.RawUrl))
+							inc.ChkPermission("news|he|move");
 						else
-							DataAccess.ChkPermission("news|move");
+							inc.ChkPermission("news|move");
 
 						SqlCommand tCommand=new SqlCommand("sp_jfnewsdata",conn.dbconn);
 						tCommand.Parameters.Add("@ID",strDelID[i]);
@@ -1782,9 +1782,9 @@ namespace SelnoVex
 							string jsTitle=CorrData.Tables[0].Rows[i]["sTitle"].ToString();
 						
 							if(TitleNum>0)
-								jTitle=DataAccess.FilterString(jTitle,TitleNum*2,true,AddStr);
+								jTitle=inc.FilterString(jTitle,TitleNum*2,true,AddStr);
 							if(DepictNum>0)
-								PicDepict=DataAccess.FilterString(PicDepict,DepictNum*2,true,AddDepictStr);
+								PicDepict=inc.FilterString(PicDepict,DepictNum*2,true,AddDepictStr);
 							if(CorrData.Tables[0].Rows[i]["TitleColor"].ToString()!="")
 								jTitle="<font color='"+CorrData.Tables[0].Rows[i]["TitleColor"].ToString()+"'>"+jTitle+"</font>";
 							if(CorrData.Tables[0].Rows[i]["sTitleColor"].ToString()!="")
@@ -1884,9 +1884,9 @@ namespace SelnoVex
 							string jsTitle=CorrData.Tables[0].Rows[i]["sTitle"].ToString();
 						
 							if(TitleNum>0)
-								jTitle=DataAccess.FilterString(jTitle,TitleNum*2,true,AddStr);
+								jTitle=inc.FilterString(jTitle,TitleNum*2,true,AddStr);
 							if(DepictNum>0)
-								PicDepict=DataAccess.FilterString(PicDepict,DepictNum*2,true,AddDepictStr);
+								PicDepict=inc.FilterString(PicDepict,DepictNum*2,true,AddDepictStr);
 							if(CorrData.Tables[0].Rows[i]["TitleColor"].ToString()!="")
 								jTitle="<font color='"+CorrData.Tables[0].Rows[i]["TitleColor"].ToString()+"'>"+jTitle+"</font>";
 							if(CorrData.Tables[0].Rows[i]["sTitleColor"].ToString()!="")

@@ -13,11 +13,11 @@ namespace SelnoVex
 	/// </summary>
 	public class WindowUpload : System.Web.UI.Page
 	{
-		private DataAccess conn;
+		private inc conn;
 
 		public WindowUpload()
 		{
-			conn = new DataAccess();
+			conn = new inc();
 		}
 
 		protected override void OnLoad(EventArgs e)

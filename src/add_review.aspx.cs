@@ -13,7 +13,7 @@ namespace SelnoVex
 	/// </summary>
 	public class add_review : System.Web.UI.Page
 	{
-		DatabaseHelper conn ;
+		inc conn ;
 		public string FormUrl ;
 		
 		public string FromIP ;
@@ -22,16 +22,16 @@ namespace SelnoVex
 		public string ReviewName;
 		public add_review ()
 		{
-			conn = new DatabaseHelper () ;
+			conn = new inc () ;
 		}
 		
 		private void Page_Load(object sender, System.EventArgs e)
 		{
 			ProCreate pc = new ProCreate () ;
 			
-			NewsID=DatabaseHelper.FilterSql(Request.Form["NewsID"],true,true);		
-			ReviewName=pc.FilterReview(DatabaseHelper.FilterSql(Request.Form["ReviewName"],false,true));
-			ReviewContent=pc.FilterReview(DatabaseHelper.FilterSql(Request.Form["ReviewContent"],false,true));
+			NewsID=inc.FilterSql(Request.Form["NewsID"],true,true);		
+			ReviewName=pc.FilterReview(inc.FilterSql(Request.Form["ReviewName"],false,true));
+			ReviewContent=pc.FilterReview(inc.FilterSql(Request.Form["ReviewContent"],false,true));
 			if (ReviewContent.Length == 0||ReviewName.Length==0)
 			{
 				Response.Write ("<script>alert('请填写评论内容及姓名!');history.back()</script>") ;

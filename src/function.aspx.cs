@@ -13,16 +13,16 @@ namespace SelnoVex
 	/// </summary>
 	public class function : System.Web.UI.Page
 	{
-		DatabaseHelper conn ;
+		inc conn ;
 		
 		public function ()
 		{
-			conn =new DatabaseHelper () ;
+			conn =new inc () ;
 		}
 
 		private void Page_Load(object sender, System.EventArgs e)
 		{
-			string NewsID=DatabaseHelper.FilterSql(Request.QueryString["NewsID"],true,true);
+			string NewsID=inc.FilterSql(Request.QueryString["NewsID"],true,true);
 			string otype= Request.QueryString["Otype"];
 			string action=Request.QueryString["action"];
 			conn.open () ;

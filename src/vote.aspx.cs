@@ -7,14 +7,14 @@ namespace SelnoVex {
 	using System.Data.SqlClient;
 
 	public class vote : System.Web.UI.Page {
-		private DataAccess conn;
+		private inc conn;
 		public string Script;
 		public string Title;
 		public string Type;
 		public string VoteClassID;
 
 		public vote() {
-			conn = new DataAccess();
+			conn = new inc();
 		}
 
 		private void InitializeComponent() {
@@ -30,7 +30,7 @@ namespace SelnoVex {
 		}
 
 		private void Page_Load(object sender, System.EventArgs e) {
-			VoteClassID = DataAccess.FilterSql(Request["VoteClassID"], true, false);
+			VoteClassID = inc.FilterSql(Request["VoteClassID"], true, false);
 			conn.open();
 			string SqlCommand = "select top 1 title,type,VoteClassID from JF_VoteClass order by VoteClassID desc";
 			if (VoteClassID != "0") {

@@ -12,13 +12,13 @@ namespace SelnoVex.manageNews {
 	/// manage_category 的摘要说明。
 	/// </summary>
 	public class JF_Category : System.Web.UI.Page {
-		protected DataAccess conn;
+		protected inc conn;
 		protected System.Web.UI.HtmlControls.HtmlForm Form1;
 		protected System.Web.UI.WebControls.Repeater list_category;
 		protected Wuqi.Webdiyer.AspNetPager pager;
 
 		public JF_Category() {
-			conn = new DataAccess();
+			conn = new inc();
 		}
 
 		//数据绑定 
@@ -75,10 +75,10 @@ namespace SelnoVex.manageNews {
 			if (!this.Page.IsPostBack) {
 				try {
 					conn.open();
-					string CategoryID = DataAccess.FilterSql(Request.QueryString["CategoryID"], false, false);
-					string CategoryParent = DataAccess.FilterSql(Request.QueryString["CategoryParent"], false, false);
+					string CategoryID = inc.FilterSql(Request.QueryString["CategoryID"], false, false);
+					string CategoryParent = inc.FilterSql(Request.QueryString["CategoryParent"], false, false);
 					if (CategoryID != "0") {
-						DataAccess.ChkPermission("category|del");
+						inc.ChkPermission("category|del");
 						string[] Categoryparent = Regex.Split(CategoryParent, ",");
 						for (int i = 0; i < Categoryparent.Length; i++) {
 							string subCategory = "update JF_Category set SubCategoryCount=SubCategoryCount-1 where CategoryID=@x";
@@ -108,7 +108,7 @@ namespace SelnoVex.manageNews {
 					conn.close();
 					BindData();
 				} catch (Exception err) {
-					DataAccess.Err(err);
+					inc.Err(err);
 				}
 			}
 		}

@@ -21,7 +21,7 @@ namespace SelnoVex.manageNews {
 		}
 
 		private void Page_Load(object sender, System.EventArgs e) {
-			NickName.Text = DataAccess.GetUserCookies("NickName", Request.RawUrl);
+			NickName.Text = inc.GetUserCookies("NickName", Request.RawUrl);
 		}
 	}
 }

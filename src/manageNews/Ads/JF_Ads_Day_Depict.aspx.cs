@@ -15,7 +15,7 @@ namespace SelnoVex.manageNews.Ads {
 		public string AdsID;
 		protected System.Web.UI.WebControls.Label AdsName;
 		protected System.Web.UI.WebControls.RadioButton All;
-		private DataAccess conn;
+		private inc conn;
 		protected System.Web.UI.WebControls.RadioButton CurrentMonth;
 		protected System.Web.UI.WebControls.TextBox etime;
 		protected System.Web.UI.WebControls.Repeater list_day_average;
@@ -29,7 +29,7 @@ namespace SelnoVex.manageNews.Ads {
 		protected System.Web.UI.WebControls.Button submit;
 
 		public JF_Ads_Day_Depict() {
-			conn = new DataAccess();
+			conn = new inc();
 			maxaverage = 0;
 			maxshowcount = 0;
 			maxclickcount = 0;
@@ -49,7 +49,7 @@ namespace SelnoVex.manageNews.Ads {
 		}
 
 		private void Page_Load(object sender, System.EventArgs e) {
-			DataAccess.ChkPermission("ads|show");
+			inc.ChkPermission("ads|show");
 			if (!this.Page.IsPostBack) {
 				ShowData("", "");
 			}
@@ -62,8 +62,8 @@ namespace SelnoVex.manageNews.Ads {
 				AccessTimeCommand = " and AccessTime>='" + SDate + "' and AccessTime<='" + EDate + "'";
 				ClickTimeCommand = " and ClickTime>='" + SDate + "' and ClickTime<='" + EDate + "'";
 			}
-			AdsID = DataAccess.FilterSql(Request["AdsID"], true, true);
-			AdsCategoryID = DataAccess.FilterSql(Request["AdsCategoryID"], true, true);
+			AdsID = inc.FilterSql(Request["AdsID"], true, true);
+			AdsCategoryID = inc.FilterSql(Request["AdsCategoryID"], true, true);
 			int adsNumber;
 			int.TryParse(AdsID, out adsNumber);
 			AdsID = adsNumber.ToString();

@@ -122,7 +122,7 @@ namespace SelnoVex.manageNews.Setup
                         for (int i = 0; i < arr.Length; i++)
                         {
                             sqlquery1 = "update JF_FileManage set SubCount=SubCount+1 where Fid=@cid";
-                            SqlCommand myCommand1 = new SqlCommand(sqlquery1, conn.dbconn);
+                            myCommand1 = new SqlCommand(sqlquery1, conn.dbconn);
                             myCommand1.Parameters.Add("@cid", arr[i]);
                             myCommand1.ExecuteNonQuery();
                         }

@@ -1,0 +1,1 @@
+<%@ Application Inherits="SelnoVex.Global" Language="C#" %>
