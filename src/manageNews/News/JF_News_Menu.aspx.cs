@@ -145,7 +145,7 @@ namespace SelnoVex.manageNews.News
                 treetxt += "folderTree.add(2, 1, '修改模板', '../Other/JF_ModifyTemplet.aspx','','main','../images/Tree/images/default.url.gif');\r\n";
                 treetxt += "folderTree.add(3, 1, '自定义JS', '../Other/JF_PrivateJS.aspx','','main','../images/Tree/images/default.url.gif');\r\n";
                 treetxt += "folderTree.add(4, 1, '新闻统计', '../Other/JF_Stat.aspx','','main','../images/Tree/images/default.url.gif');\r\n";
-                treetxt += "folderTree.add(8, 1, '刷新新闻', '../setup/JF_RefurNews.aspx','','main','../images/Tree/images/default.url.gif');\r\n";
+                treetxt += "folderTree.add(8, 1, '刷新新闻', '../Setup/JF_RefurNews.aspx','','main','../images/Tree/images/default.url.gif');\r\n";
                 treetxt += "folderTree.add(5, 1, '今日更新的新闻', 'JF_TodayNews.aspx','','main','../images/Tree/images/default.url.gif');\r\n";
                 treetxt += "folderTree.add(6, 1, '今日未审核新闻', 'JF_TodayNotAuditNews.aspx','','main','../images/Tree/images/default.url.gif');\r\n";
                 treetxt += "folderTree.add(7, 1, '所有未审核新闻', 'JF_AllNotAuditNews.aspx','','main','../images/Tree/images/default.url.gif');\r\n";
@@ -163,7 +163,7 @@ namespace SelnoVex.manageNews.News
                     if (ChkPermission("system|stat"))
                         treetxt += "folderTree.add(4, 1, '新闻统计', '../Other/JF_Stat.aspx','','main','../images/Tree/images/default.url.gif');\r\n";
                     if (ChkPermission("system|refurbish"))
-                        treetxt += "folderTree.add(8, 1, '刷新新闻', '../setup/JF_RefurNews.aspx','','main','../images/Tree/images/default.url.gif');\r\n";
+                        treetxt += "folderTree.add(8, 1, '刷新新闻', '../Setup/JF_RefurNews.aspx','','main','../images/Tree/images/default.url.gif');\r\n";
 
                     if (ChkPermission("news|today"))
                         treetxt += "folderTree.add(5, 1, '今日更新的新闻', 'JF_TodayNews.aspx','','main','../images/Tree/images/default.url.gif');\r\n";
