@@ -86,36 +86,36 @@ namespace SelnoVex.manageNews.Category
 				{
 				case "CatIndex":
 					Response.Write("<script>");
-					Response.Write("opener.frames.top.document.Form1.CategoryIndexTemplet.value='';");
+					Response.Write("opener.document.Form1.CategoryIndexTemplet.value='';");
 					for(int j=0;j<n.Length;j++)
 					{
 						s= n[j].Replace("\n","").Replace("\r","").Replace("\\","\\\\").Replace("/","\\/").Replace("'","\\'").Replace("\"","\\\"")+"";
-						Response.Write("opener.frames.top.document.Form1.CategoryIndexTemplet.value+='"+s+"';");
-						Response.Write("opener.frames.top.document.Form1.CategoryIndexTemplet.value+='\\n';");
+						Response.Write("opener.document.Form1.CategoryIndexTemplet.value+='"+s+"';");
+						Response.Write("opener.document.Form1.CategoryIndexTemplet.value+='\\n';");
 					}
 					Response.Write("window.close();");
 					Response.Write("</script>");
 					break;
 				case "CatSub":
 					Response.Write("<script>");
-					Response.Write("opener.frames.top.document.Form1.CategorySubPageTemplet.value='';");
+					Response.Write("opener.document.Form1.CategorySubPageTemplet.value='';");
 					for(int j=0;j<n.Length;j++)
 					{
 						s= n[j].Replace("\n","").Replace("\r","").Replace("\\","\\\\").Replace("/","\\/").Replace("'","\\'").Replace("\"","\\\"")+"";
-						Response.Write("opener.frames.top.document.Form1.CategorySubPageTemplet.value+='"+s+"';");
-						Response.Write("opener.frames.top.document.Form1.CategorySubPageTemplet.value+='\\n';");
+						Response.Write("opener.document.Form1.CategorySubPageTemplet.value+='"+s+"';");
+						Response.Write("opener.document.Form1.CategorySubPageTemplet.value+='\\n';");
 					}
 					Response.Write("window.close();");
 					Response.Write("</script>");
 					break;
 				case "News":
 					Response.Write("<script>");
-					Response.Write("opener.frames.top.document.Form1.NewsTemplet.value='';");
+					Response.Write("opener.document.Form1.NewsTemplet.value='';");
 					for(int j=0;j<n.Length;j++)
 					{
 						s= n[j].Replace("\n","").Replace("\r","").Replace("\\","\\\\").Replace("/","\\/").Replace("'","\\'").Replace("\"","\\\"")+"";
-						Response.Write("opener.frames.top.document.Form1.NewsTemplet.value+='"+s+"';");
-						Response.Write("opener.frames.top.document.Form1.NewsTemplet.value+='\\n';");
+						Response.Write("opener.document.Form1.NewsTemplet.value+='"+s+"';");
+						Response.Write("opener.document.Form1.NewsTemplet.value+='\\n';");
 					}
 					Response.Write("window.close();");
 					Response.Write("</script>");
