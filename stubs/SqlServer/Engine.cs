@@ -199,12 +199,9 @@ namespace SqlServer
 				pr = new Parser(this, (string)r[0][0], null).ProcDef();
 				procs[name] = pr;
 			}
-			var f = new Frame { Sink = sink };
+			var f = new Frame { Sink = sink, Types = new Dictionary<string, string>(pr.Vars) };
 			foreach (var d in pr.Params)
-			{
-				f.Types[d.Name] = d.Type;
 				f.Values[d.Name] = Convert(d.Default, d.Type);
-			}
 			for (int i = 0; i < values.Count; i++)
 			{
 				string n = names[i] ?? (i < pr.Params.Count ? pr.Params[i].Name : "");

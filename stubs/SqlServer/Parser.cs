@@ -83,6 +83,7 @@ namespace SqlServer
 		public string Name;
 		public List<PDef> Params = new List<PDef>();
 		public List<Stmt> Body;
+		public Dictionary<string, string> Vars;
 	}
 
 	// Reads the T-SQL that the site sends and writes the same statements for SQLite, with the
@@ -506,6 +507,7 @@ namespace SqlServer
 				ExpectP(")");
 			Expect("as");
 			pr.Body = Batch();
+			pr.Vars = Vars;
 			return pr;
 		}
 
