@@ -1,3 +1,4 @@
+// Part of the SQL Server stand-in (see Program.cs): the SQLite side.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -41,6 +42,9 @@ namespace SqlServer
 		public Engine(string file, string schema)
 		{
 			bool fresh = !File.Exists(file);
+			if (fresh)
+				foreach (string side in new[] { "-wal", "-shm", "-journal" })
+					File.Delete(file + side);
 			conn = new SqliteConnection("Data Source=" + file + ";Pooling=False");
 			conn.Open();
 			Functions();

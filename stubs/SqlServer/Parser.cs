@@ -1,3 +1,4 @@
+// Part of the SQL Server stand-in (see Program.cs): T-SQL read and rewritten for SQLite.
 using System;
 using System.Collections.Generic;
 using System.Text;

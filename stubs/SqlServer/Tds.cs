@@ -1,3 +1,4 @@
+// Part of the SQL Server stand-in (see Program.cs): the TDS protocol.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
