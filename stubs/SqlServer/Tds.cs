@@ -60,7 +60,7 @@ namespace SqlServer
 					Send();
 				}
 			}
-			catch (Exception e) when (e is IOException || e is SocketException || e is ObjectDisposedException)
+			catch (Exception)
 			{
 			}
 			finally
