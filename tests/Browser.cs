@@ -25,6 +25,7 @@ namespace SelnoVex.Tests
 			HttpClientHandler handler = new HttpClientHandler();
 			handler.CookieContainer = Cookies;
 			Client = new HttpClient(handler);
+			Client.DefaultRequestHeaders.Add("User-Agent", "Mozilla/5.0 (X11; Linux x86_64)");
 		}
 
 		public string Get(string path)

@@ -1,3 +1,4 @@
+using System;
 using System.Text;
 using Xunit;
 
@@ -20,6 +21,58 @@ namespace SelnoVex.Tests
 			byte[] image = browser.GetBytes("manageNews/include/CheckCode.aspx");
 			Assert.Equal("GIF8", Encoding.ASCII.GetString(image, 0, 4));
 			Assert.Matches("^[0-9A-Z]{5}$", browser.Cookie("CheckCode"));
+		}
+
+		[Fact]
+		public void SignInWithRightPasswordLogsAndGoesToFrames()
+		{
+			int count = (int)site.Scalar("select LogCount from JF_User where UserName='admin'");
+			Browser browser = new Browser(site);
+			string html = browser.SignIn("admin", "admin");
+			Assert.Contains("window.location.href='../News/JF_News.aspx'", html);
+			Assert.Equal("admin", browser.Cookie("JF_UserName"));
+			Assert.Equal("admin", browser.Cookie("JF_NickName"));
+			Assert.Equal("True", browser.Cookie("JF_NewsState"));
+			Assert.Equal(count + 1, (int)site.Scalar("select LogCount from JF_User where UserName='admin'"));
+			Assert.Equal(1, (int)site.Scalar("select count(*) from JF_Log where UserName='admin' and IsError=0 and LoginIP='127.0.0.1'"));
+		}
+
+		[Fact]
+		public void WrongPasswordOrCodeSignsNobodyIn()
+		{
+			int errors = (int)site.Scalar("select ErrLogCount from JF_User where UserName='admin'");
+			int rows = (int)site.Scalar("select count(*) from JF_Log where UserName='admin' and IsError=1 and ErrorPwd='*****'");
+			Browser browser = new Browser(site);
+			Assert.Contains("用户名和密码不匹配", browser.SignIn("admin", "wrong"));
+			Assert.Null(browser.Cookie("JF_UserName"));
+			Assert.Equal(errors + 1, (int)site.Scalar("select ErrLogCount from JF_User where UserName='admin'"));
+			Assert.Equal(rows + 1, (int)site.Scalar("select count(*) from JF_Log where UserName='admin' and IsError=1 and ErrorPwd='*****'"));
+
+			browser.GetBytes("manageNews/include/CheckCode.aspx");
+			browser.Get("manageNews/Login/JF_Login.aspx");
+			Assert.Contains("验证码错误", browser.Submit("login", "UserName", "admin", "UserPwd", "admin", "inputcode", "wrong"));
+			Assert.Null(browser.Cookie("JF_UserName"));
+		}
+
+		[Fact]
+		public void SignOutExpiresTheUserCookies()
+		{
+			Browser browser = new Browser(site);
+			browser.SignIn("admin", "admin");
+			Assert.Contains("top.window.location.href='../Login/JF_Login.aspx'", browser.Get("manageNews/Login/JF_Logout.aspx"));
+			Assert.Null(browser.Cookie("JF_UserName"));
+			Assert.Null(browser.Cookie("JF_NickName"));
+		}
+
+		[Fact]
+		public void ErrorPagesShowWhatTheyAreGiven()
+		{
+			Browser browser = new Browser(site);
+			string html = browser.Get("manageNews/include/error.aspx?err_depict=" + Uri.EscapeDataString("栏目不存在") + "&err_code=42&err_url=/x.aspx");
+			Assert.Contains("<span id=\"err_depict\">栏目不存在</span>", html);
+			Assert.Contains("<span id=\"err_code\">42</span>", html);
+			Assert.Contains("<span id=\"err_url\">/x.aspx</span>", html);
+			Assert.Contains("<span id=\"err_depict\">无</span>", browser.Get("manageNews/include/Result.aspx"));
 		}
 	}
 }

@@ -111,6 +111,7 @@ namespace SelnoVex.manageNews.Login
 				
 				String url = Server.UrlEncode(Request.QueryString["ReturnUrl"]);
 				Response.Cookies["JF_UserName"].Value = string_UserName;
+				Request.Cookies.Set(Response.Cookies["JF_UserName"]);//Mono 不把响应 Cookie 同步到请求
 
 				if (Request.Cookies["JF_UserName"] == null)
 				{
