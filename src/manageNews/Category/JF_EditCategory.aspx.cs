@@ -528,7 +528,7 @@ ProCreate chkDir = new ProCreate();
 
 				if(UpdateSubCategory.Checked)
 				{
-					string updatestr = "update JF_Category set CategoryIndexTemplet=@CategoryIndexTemplet,CategorySubPageTemplet=@CategorySubPageTemplet,NewsTemplet=@NewsTemplet where (CategoryParent=@cid or CategoryParent like @cid+',%' or CategoryParent like '%,'+@cid+',%')";
+					string updatestr = "update JF_Category set CategoryIndexTemplet=@CategoryIndexTemplet,CategorySubPageTemplet=@CategorySubPageTemplet,NewsTemplet=@NewsTemplet where (CategoryParent=@cid or CategoryParent like @cid+',%' or CategoryParent like '%,'+@cid+',%' or CategoryParent like '%,'+@cid)";
 					SqlCommand updatecmd=new SqlCommand(updatestr,conn.dbconn);
 					updatecmd.Parameters.Add("@CategoryIndexTemplet",g_CategoryIndexTemplet);
 					updatecmd.Parameters.Add("@CategorySubPageTemplet",g_CategorySubPageTemplet);
