@@ -90,7 +90,10 @@ namespace SelnoVex.manageNews.Category
 				g_TempletType = TempletType.SelectedValue;
 				
 				if((g_title.Length == 0) || (g_text.Length == 0))
+				{
 					Response.Write("<script>alert('模板的标题、模板内容不能为空');history.back()</script>");
+					Response.End();
+				}
 			}	
 		}
 
