@@ -75,8 +75,8 @@ namespace SelnoVex.Tests
 			Assert.Contains("../News/JF_News.aspx", browser.Html);
 
 			browser.Get("manageNews/News/JF_News.aspx");
-			Assert.Matches("<frame name=\"menu\" src=\"JF_News_Menu.aspx\">", browser.Html);
-			Assert.Matches("<frame name=\"main\" src=\"JF_Main.aspx\">", browser.Html);
+			Assert.Contains("<frame name=\"menu\" src=\"JF_News_Menu.aspx\">", browser.Html);
+			Assert.Contains("<frame name=\"main\" src=\"JF_Main.aspx\">", browser.Html);
 
 			string html = browser.Get("manageNews/News/JF_Main.aspx");
 			Assert.Contains("新闻总数</td><td><span id=\"NewsCount\">" + site.Scalar("select count(newsid) from JF_News") + "<", html);
@@ -298,6 +298,8 @@ namespace SelnoVex.Tests
 			Browser browser = Admin();
 			string form = browser.Get("manageNews/Category/JF_EditCategory.aspx");
 			Assert.Matches("<form[^>]*id=\"Form1\"[\\s\\S]*<textarea[^>]*id=\"NewsTemplet\"", form);
+			// Mono renders the form without name="Form1": the page gives document.Form1 to the picker's script.
+			Assert.Contains("document.Form1 = document.getElementById('Form1');", form);
 			Assert.Contains("JF_SelectTemplet.aspx?TempletType=", form);
 
 			string html = browser.Get("manageNews/Category/JF_SelectTemplet.aspx?TempletType=News");
