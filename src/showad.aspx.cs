@@ -169,8 +169,7 @@ namespace SelnoVex
                     {
                         System.Data.SqlClient.SqlCommand cmd5 = new SqlCommand("sp_jfnewsdata", conn.dbconn);
                         cmd5.CommandType = CommandType.StoredProcedure;
-                        cmd5.Parameters.Add("@SqlCommand", "select ShowTime from JF_AdsLog where AdsID='"+AdsID+"' and AccessIP='"+UserHostAddress+"'");
-                        cmd5.Parameters.Add("@ID", AdsID);
+                        cmd5.Parameters.Add("@SqlCommand", "select top 1 AccessTime from JF_AdsLog where AdsID='"+AdsID+"' and AccessIP='"+UserHostAddress+"' order by AccessTime desc");
                         cmd5.Parameters.Add("@SqlType", "ExecuteSql");
 
                         System.TimeSpan diffTime = DateTime.Now - Convert.ToDateTime(cmd5.ExecuteScalar());

@@ -113,8 +113,7 @@ namespace SelnoVex
                     {
                         System.Data.SqlClient.SqlCommand cmd4 = new SqlCommand("sp_jfnewsdata", conn.dbconn);
                         cmd4.CommandType = CommandType.StoredProcedure;
-                        cmd4.Parameters.Add("@SqlCommand", "select CLickTime from JF_AdsLog where AdsID=" + AdsID + " and ClickIP='" + UserHostAddress + "'");
-                        cmd4.Parameters.Add("@ID", AdsID);
+                        cmd4.Parameters.Add("@SqlCommand", "select top 1 CLickTime from JF_AdsLog where AdsID=" + AdsID + " and ClickIP='" + UserHostAddress + "' order by ClickTime desc");
                         cmd4.Parameters.Add("@SqlType", "ExecuteSql");
 
                         System.TimeSpan diffTime = DateTime.Now - Convert.ToDateTime (cmd4.ExecuteScalar());
