@@ -47,12 +47,14 @@ namespace SelnoVex.manageNews.Ads
 			if(AllShow.Text!="0")
 				AllAverage.Text=String.Format("{0:F2}",Convert.ToDouble(AllClick.Text)/Convert.ToDouble(AllShow.Text)*100)+"%";
 
-			// Only the month number of the current date is compared.
-			SqlCommand comm3=new SqlCommand("select count(aid) from JF_AdsLog where optype='access' and Month(AccessTime)=@Month",conn.dbconn);
+			// The month and year of the current date are compared.
+			SqlCommand comm3=new SqlCommand("select count(aid) from JF_AdsLog where optype='access' and Month(AccessTime)=@Month and Year(AccessTime)=@Year",conn.dbconn);
 			comm3.Parameters.Add("@Month", DateTime.Now.Month);
+			comm3.Parameters.Add("@Year", DateTime.Now.Year);
 			MonthShow.Text=comm3.ExecuteScalar().ToString();
-			SqlCommand comm4=new SqlCommand("select count(aid) from JF_AdsLog where optype='click' and Month(ClickTime)=@Month",conn.dbconn);
+			SqlCommand comm4=new SqlCommand("select count(aid) from JF_AdsLog where optype='click' and Month(ClickTime)=@Month and Year(ClickTime)=@Year",conn.dbconn);
 			comm4.Parameters.Add("@Month", DateTime.Now.Month);
+			comm4.Parameters.Add("@Year", DateTime.Now.Year);
 			MonthClick.Text=comm4.ExecuteScalar().ToString();
 			if(MonthShow.Text!="0")
 				MonthAverage.Text=String.Format("{0:F2}",Convert.ToDouble(MonthClick.Text)/Convert.ToDouble(MonthShow.Text)*100)+"%";
