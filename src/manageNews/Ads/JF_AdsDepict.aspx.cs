@@ -56,10 +56,9 @@ namespace SelnoVex.manageNews.Ads
 				// gives 1.50%.
 				if(TodayShowCount.Text!="0")TodayAverageClick.Text=String.Format("{0:F2}", Convert.ToDouble(TodayClickCount.Text)/Convert.ToDouble(TodayShowCount.Text)*100)+"%";
 				// The month starts on day 1 and ends on the last day, from DaysInMonth (e.g. 2
-				// gives 28 or 29). Both bounds are written as dates with no time part and are
-				// inclusive.
+				// gives 28 or 29). Both bounds are inclusive; the last one ends at 23:59:59.
 				string sqlMonth1="'"+DateTime.Now.Year+"-"+DateTime.Now.Month.ToString()+"-1'";
-				string sqlMonth2="'"+DateTime.Now.Year+"-"+DateTime.Now.Month.ToString()+"-"+DateTime.DaysInMonth(DateTime.Now.Year,DateTime.Now.Month)+"'";
+				string sqlMonth2="'"+DateTime.Now.Year+"-"+DateTime.Now.Month.ToString()+"-"+DateTime.DaysInMonth(DateTime.Now.Year,DateTime.Now.Month)+" 23:59:59'";
 				SqlCommand cmdMonthShow = new SqlCommand("select count(AdsID) from JF_AdsLog where AdsID=@AdsID and OpType='access' and AccessTime>="+sqlMonth1+" and AccessTime<="+sqlMonth2+"",conn.dbconn);
 				cmdMonthShow.Parameters.Add("@AdsID", AdsID);
 				MonthShowCount.Text=cmdMonthShow.ExecuteScalar().ToString();

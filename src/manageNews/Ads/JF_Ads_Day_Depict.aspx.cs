@@ -217,13 +217,13 @@ namespace SelnoVex.manageNews.Ads {
 				try {
 					DateTime STime = Convert.ToDateTime(stime.Text);
 					DateTime ETime = Convert.ToDateTime(etime.Text);
-					ShowData(STime.Year.ToString() + "-" + STime.Month.ToString(), ETime.Year.ToString() + "-" + ETime.Month);
+					ShowData(STime.Year.ToString() + "-" + STime.Month.ToString() + "-1", ETime.Year.ToString() + "-" + ETime.Month + "-" + DateTime.DaysInMonth(ETime.Year, ETime.Month) + " 23:59:59");
 				} catch {
 					ShowData("", "");
 				}
 			}
 			if (this.CurrentMonth.Checked) {
-				ShowData(DateTime.Now.Year + "-" + DateTime.Now.Month.ToString() + "-1", DateTime.Now.Year + "-" + DateTime.Now.Month.ToString() + "-" + DateTime.DaysInMonth(DateTime.Now.Year, DateTime.Now.Month));
+				ShowData(DateTime.Now.Year + "-" + DateTime.Now.Month.ToString() + "-1", DateTime.Now.Year + "-" + DateTime.Now.Month.ToString() + "-" + DateTime.DaysInMonth(DateTime.Now.Year, DateTime.Now.Month) + " 23:59:59");
 			}
 		}
 	}

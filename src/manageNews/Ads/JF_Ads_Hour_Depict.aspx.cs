@@ -258,7 +258,7 @@ namespace SelnoVex.manageNews.Ads
 			//查询指定时间范围数据
 			if (Spec.Checked)
 			{
-				ShowData(stime.Text ,etime.Text);
+				ShowData(stime.Text ,Convert.ToDateTime(etime.Text).Date.AddDays(1).ToString());
 			}
 			//查询当天数据
 			if (Today.Checked)
