@@ -27,6 +27,7 @@ namespace SelnoVex.Tests
 		public void SignInWithRightPasswordLogsAndGoesToFrames()
 		{
 			int count = (int)site.Scalar("select LogCount from JF_User where UserName='admin'");
+			int rows = (int)site.Scalar("select count(*) from JF_Log where UserName='admin' and IsError=0 and LoginIP='127.0.0.1'");
 			Browser browser = new Browser(site);
 			string html = browser.SignIn("admin", "admin");
 			Assert.Contains("window.location.href='../News/JF_News.aspx'", html);
@@ -34,7 +35,7 @@ namespace SelnoVex.Tests
 			Assert.Equal("admin", browser.Cookie("JF_NickName"));
 			Assert.Equal("True", browser.Cookie("JF_NewsState"));
 			Assert.Equal(count + 1, (int)site.Scalar("select LogCount from JF_User where UserName='admin'"));
-			Assert.Equal(1, (int)site.Scalar("select count(*) from JF_Log where UserName='admin' and IsError=0 and LoginIP='127.0.0.1'"));
+			Assert.Equal(rows + 1, (int)site.Scalar("select count(*) from JF_Log where UserName='admin' and IsError=0 and LoginIP='127.0.0.1'"));
 		}
 
 		[Fact]
