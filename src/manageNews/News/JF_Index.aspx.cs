@@ -30,7 +30,7 @@ namespace SelnoVex.manageNews.News
         {
             try
             {
-                if (System.IO.Directory.Exists(IndexPath.Text.Substring(0, IndexPath.Text.LastIndexOf("\\"))))
+                if (System.IO.Directory.Exists(IndexPath.Text.Substring(0, IndexPath.Text.LastIndexOfAny("\\/".ToCharArray()))))
                 {
                     conn.open();
                     SqlCommand cmd_count = new SqlCommand("select count(id) from JF_Index", conn.dbconn);

@@ -116,6 +116,7 @@ namespace SelnoVex.manageNews.Setup
         /// </summary>
         private void InitializeComponent()
         {    
+            this.btn_taskadd.Click += new System.EventHandler(this.btn_taskadd_Click);
             this.btn_TaskDel.Click += new System.EventHandler(this.btn_TaskDel_Click);
             this.pager.PageChanged += new Wuqi.Webdiyer.PageChangedEventHandler(this.pager_PageChanged);
             this.Load += new System.EventHandler(this.Page_Load);
