@@ -40,7 +40,7 @@ public class JF_RefurNews : System.Web.UI.Page
     {
          
             string ssql="";
-            string retype=Request.Form["retype"];  //刷新类型
+            string retype=Request.Form["retype"]+"";  //刷新类型
  			string s_v=Request.Form["categoryid"];
             String sTime=Request.Form["stime"];
 		    String eTime=Request.Form["etime"];

@@ -35,6 +35,7 @@ namespace SelnoVex.manageNews.Setup
         private void BindData()
         {
             conn.open();
+            pager.RecordCount = (int)new SqlCommand("select count(Tid) from JF_Task", conn.dbconn).ExecuteScalar();
             SqlCommand sqlc = new SqlCommand("select * from JF_Task order by Tid desc", conn.dbconn);
             SqlDataAdapter adapter = new SqlDataAdapter(sqlc);
             DataSet MyDataSet = new DataSet();
