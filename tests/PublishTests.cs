@@ -266,7 +266,7 @@ namespace SelnoVex.Tests
 				Assert.Contains("<script src='" + site.BaseUrl + "js" + u + "/" + name + ".js'></script>", System.Net.WebUtility.HtmlDecode(browser.Html));
 				browser.Get("manageNews/Other/JF_PrivateJS.aspx?action=modify&pid=" + pid);
 				Assert.Contains("value=\"" + name + "\"", browser.Html);
-				browser.Submit("p_modify", "JSTitle", "改" + u, "JSContent", "<p>[JF:loop NewsCount=1,CategoryID=" + cat + "][JF:Year][/JF:loop]</p>");
+				browser.Submit("p_modify", "JSFileName", null, "JSTitle", "改" + u, "JSContent", "<p>[JF:loop NewsCount=1,CategoryID=" + cat + "][JF:Year][/JF:loop]</p>");
 				Assert.Contains("自定义JS修改成功", browser.Html);
 				Assert.Equal("改" + u, site.Scalar("select JSTitle from JF_PrivateJS where pid=" + pid));
 				Assert.Contains("document.writeln(\"<p>2021<\\/p>\");", File.ReadAllText(Path.Combine(dir, name + ".js")));
