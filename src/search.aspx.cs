@@ -26,7 +26,7 @@ namespace SelnoVex
         protected System.Web.UI.WebControls.Label UseTime;
         protected System.Web.UI.WebControls.Label CurrentCount;
         private string keyword;
-        private string ssql;
+        private string ssql { get { return (string)ViewState["ssql"]; } set { ViewState["ssql"] = value; } }
         public int SearchTime;
 	
         public search()
@@ -91,7 +91,7 @@ namespace SelnoVex
             Regex regex = new Regex(patrnScipt);
             txt=regex.Replace(txt, "");
 
-            txt= System.Text.RegularExpressions.Regex.Replace(txt, keyword, "<font color='red'>"+keyword+"</font>");
+            txt= System.Text.RegularExpressions.Regex.Replace(txt, Regex.Escape(keyword), "<font color='red'>"+keyword+"</font>");
             return txt;
             
         }
@@ -224,7 +224,7 @@ namespace SelnoVex
                     if (Request.Cookies["SearchState"].Value == "true")
                     {
                         Response.Write("<script>alert('每次搜索时间间隔 " + SearchTime + " 秒 ');history.back();</script>");
-                        return;
+                        Response.End();
                     }
                 Response.Cookies["SearchState"].Value = "true";
                 Response.Cookies["SearchState"].Expires = DateTime.Now.AddSeconds(SearchTime);
