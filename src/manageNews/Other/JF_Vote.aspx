@@ -58,7 +58,7 @@ function drop2text(t,v){t.value=v;}
 <asp:Button id="v_modify" runat="server" Text="修改投票" />
 </asp:Panel>
 <div>调用代码：<asp:DropDownList id="remotecode" runat="server" /></div>
-<textarea id="code" rows="3" cols="80"></textarea>
+<textarea id="code" name="code" rows="3" cols="80"></textarea>
 </form>
 </body>
 </html>
