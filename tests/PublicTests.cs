@@ -75,7 +75,10 @@ namespace SelnoVex.Tests
 			Assert.Equal(site.BaseUrl + path + "/20240101/" + NewsRow(second)["FileName"] + ".htm", ScriptTarget(browser.Get(link + first + "&OType=next")));
 			Assert.Equal(site.BaseUrl + path + "/20240101/" + NewsRow(second)["FileName"] + ".htm", ScriptTarget(browser.Get(link + third + "&OType=prev")));
 			Assert.Equal("document.write('第三条');", browser.Get(link + second + "&OType=next&ShowTitle=true").Trim());
-			Assert.Contains("history.back()", browser.Get(link + third + "&OType=next"));
+			int linked = News(cat, "链接新闻", "");
+			site.Query("update JF_News set TitleNews=1,ObjUrl='http://example.com/x.htm' where NewsID=@id", "@id", linked);
+			Assert.Equal("http://example.com/x.htm", ScriptTarget(browser.Get(link + third + "&OType=next")));
+			Assert.Contains("history.back()", browser.Get(link + linked + "&OType=next"));
 			Assert.Equal("document.write('');", browser.Get(link + first + "&OType=prev&ShowTitle=true").Trim());
 		}
 
@@ -149,6 +152,9 @@ namespace SelnoVex.Tests
 				browser.Get("search.aspx");
 				string html = browser.Submit("top_btn", "top_txt", "新闻", "top_content", "on");
 				Assert.Equal("?keyword=新闻&content=True", ScriptTarget(html));
+				browser.Get("search.aspx" + ScriptTarget(html));
+				Assert.Equal("新闻", browser.Fields()["top_txt"]);
+				Assert.Equal("on", browser.Fields()["top_content"]);
 				html = browser.Submit("bot_btn", "bot_txt", "其他");
 				Assert.Contains("alert('每次搜索时间间隔 60 秒 ')", html);
 				Assert.Equal("", ScriptTarget(html));
