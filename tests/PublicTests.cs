@@ -95,7 +95,8 @@ namespace SelnoVex.Tests
 			Assert.Equal("document.write(1)", browser.Get("function.aspx?action=recount&NewsID=" + id).Trim());
 			Assert.Equal(2, Convert.ToInt32(NewsRow(id)["Click"]));
 		}
-			static int Rows(string html)
+
+		static int Rows(string html)
 		{
 			return Regex.Matches(html, "target=\"_blank\"").Count;
 		}
