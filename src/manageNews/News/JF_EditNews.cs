@@ -270,7 +270,7 @@ namespace SelnoVex.manageNews.News
 				G_TempletUrl=g_templeturl[0];
 				News_NewsFile=g_templeturl[1];
 				News_IndexFile=g_templeturl[2];
-				News_File=g_templeturl[3];
+				News_File=g_templeturl[5];
 				News_datapath=g_templeturl[4];
 				Rs[1].ToString();
 				string News_pagesize=g_templeturl[5];
