@@ -50,14 +50,14 @@ namespace SelnoVex.manageNews.News
                 // rather than null.
                 cmd.Parameters.Add("@Key", skey == null ? "" : skey);
                 SqlDataAdapter dr = new SqlDataAdapter(cmd);
+                pager.RecordCount = dr.Fill(new DataSet());
                 DataSet ds = new DataSet();
                 // The adapter skips rows on the client before keeping one page. For example, with
                 // PageSize 20 on page 3 it skips 40 rows and keeps the next 20, as table "news".
                 dr.Fill(ds, pager.PageSize * (pager.CurrentPageIndex - 1), pager.PageSize, "news");
                 list_news.DataSource = ds.Tables[0];
                 list_news.DataBind();
-                // The info line shows whatever RecordCount and PageCount the pager already holds.
-                // This method does not set them.
+                // The info line shows the RecordCount counted above and the PageCount it gives.
                 pager.CustomInfoText = "总数：<font color=\"blue\"><b>" + pager.RecordCount + "</b></font>";
                 pager.CustomInfoText += " 总页数：<font color=\"blue\"><b>" + pager.PageCount.ToString() + "</b></font>";
                 pager.CustomInfoText += " 当前页：<font color=\"red\"><b>" + pager.CurrentPageIndex.ToString() + "</b></font>";
@@ -162,14 +162,11 @@ namespace SelnoVex.manageNews.News
             // else.
             inc.ChkPermission("news|allauditing");
             n_exe.Attributes["onclick"] = "javascript:return Operation();";
-            // The search fragment and the category list are built only on the first GET.
-            if (Page.IsPostBack) return;
-            string Key = Request["Key"];
+            // The search fragment is built on every request, so paging keeps it; the search
+            // boxes and the category list are filled only on the first GET.
+            string Key = Request.QueryString["Key"];
             // An unknown or empty Field matches no case below, so the list is left unfiltered.
-            string gField = inc.FilterSql(Request["Field"], false, false);
-            key.Text = Key;
-            // If the value is not in the list, IndexOf returns -1 and the selection is cleared.
-            Field.SelectedIndex = Field.Items.IndexOf(Field.Items.FindByValue(gField));
+            string gField = inc.FilterSql(Request.QueryString["Field"], false, false);
             skey = Key;
             switch (gField)
             {
@@ -191,6 +188,10 @@ namespace SelnoVex.manageNews.News
                     ssql += " and InputDate=@Key";
                     break;
             }
+            if (Page.IsPostBack) return;
+            key.Text = Key;
+            // If the value is not in the list, IndexOf returns -1 and the selection is cleared.
+            Field.SelectedIndex = Field.Items.IndexOf(Field.Items.FindByValue(gField));
             #region 栏目列表
             conn.open();
             DataSet xdr = dc.GetDataSet("select CategoryID,CompriseCategoryCount,CategoryName,CategoryParent from JF_Category order by CategoryRoot desc,orders", conn.dbconn);

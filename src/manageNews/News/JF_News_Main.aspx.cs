@@ -323,22 +323,22 @@ namespace SelnoVex.manageNews.News
 				Response.Write("<script>alert('新闻删除成功! 点击确定返回');window.location.href='JF_News_Main.aspx?CategoryID="+CategoryID+"&CategoryName="+CategoryName+"';</script>");
 				return;
 			}
+			string key0 = Request.QueryString["Key"];
+			string field = inc.FilterSql(Request.QueryString["Field"],false,false);
+			if(key0 != null) key0 = key0.Replace("'","''");
+			switch(field)
+			{
+				case "Title":ssql=ssql+" and Title like '%"+key0+"%'";break;
+				case "Content":ssql=ssql+" and Content like '%"+key0+"%'";break;
+				case "InputUser":ssql=ssql+" and InputUser like '%"+key0+"%'";break;
+				case "Author":ssql=ssql+" and Author like '%"+key0+"%'";break;
+				case "All":ssql=ssql+" and (Author like '%"+key0+"%' or InputUser like '%"+key0+"%' or PicDepict like '%"+key0+"%' or Title like '%"+key0+"%' or Content like '%"+key0+"%')";break;
+				case "InputDate":ssql=ssql+" and InputDate='"+key0+"'";break;
+			}	
 			if(!this.IsPostBack)
 			{
-				string key0 = Request["Key"];
-				string field = inc.FilterSql(Request["Field"],false,false);
-				key.Text = key0;
-				if(key0 != null) key0 = key0.Replace("'","''");
+				key.Text = Request.QueryString["Key"];
 				Field.SelectedIndex = Field.Items.IndexOf(Field.Items.FindByValue(field));
-				switch(field)
-				{
-					case "Title":ssql=ssql+" and Title like '%"+key0+"%'";break;
-					case "Content":ssql=ssql+" and Content like '%"+key0+"%'";break;
-					case "InputUser":ssql=ssql+" and InputUser like '%"+key0+"%'";break;
-					case "Author":ssql=ssql+" and Author like '%"+key0+"%'";break;
-					case "All":ssql=ssql+" and (Author like '%"+key0+"%' or InputUser like '%"+key0+"%' or PicDepict like '%"+key0+"%' or Title like '%"+key0+"%' or Content like '%"+key0+"%')";break;
-					case "InputDate":ssql=ssql+" and InputDate='"+key0+"'";break;
-				}	
 				try
 				{
 					conn.open();

@@ -45,6 +45,7 @@ namespace SelnoVex.manageNews.News
                 SqlCommand myComm = new SqlCommand(mysql, conn.dbconn);
                 myComm.Parameters.Add("@Key", searchKey == null ? "" : searchKey);
                 SqlDataAdapter da0 = new SqlDataAdapter(myComm);
+                pager.RecordCount = da0.Fill(new DataSet());
                 DataSet da1 = new DataSet();
                 da0.Fill(da1, pager.PageSize * (pager.CurrentPageIndex - 1), pager.PageSize, "news");
                 list_news.DataSource = da1.Tables[0];
@@ -130,32 +131,32 @@ namespace SelnoVex.manageNews.News
 		{
 			inc.ChkPermission("news|today");
 			n_exe.Attributes["onclick"]="javascript:return Operation();";
+			string key=Request.QueryString["Key"];
+			string field=inc.FilterSql(Request.QueryString["Field"],false,false);
+			searchKey=key;
+			
+			switch (field)
+			{
+				case "Title":
+					ssql=ssql + " and Title like '%'+@Key+'%'";
+					break;
+				case "Content":
+					ssql=ssql + " and Content like '%'+@Key+'%'";
+					break;
+				case "InputUser":
+					ssql=ssql + " and InputUser=@Key";
+					break;
+				case "All":
+					ssql=ssql + " and (InputUser=@Key or PicDepict like '%'+@Key+'%' or Title like '%'+@Key+'%' or Content like '%'+@Key+'%')";
+					break;
+				case "InputDate":
+					ssql=ssql + " and InputDate=@Key";
+					break;
+			}
 			if(!Page.IsPostBack)
 			{
-				string key=Request["Key"];
-				string field=inc.FilterSql(Request["Field"],false,false);
 				this.key.Text=key;
-				searchKey=key;
 				Field.SelectedIndex= Field.Items.IndexOf(Field.Items.FindByValue(field));
-				
-				switch (field)
-				{
-					case "Title":
-						ssql=ssql + " and Title like '%'+@Key+'%'";
-						break;
-					case "Content":
-						ssql=ssql + " and Content like '%'+@Key+'%'";
-						break;
-					case "InputUser":
-						ssql=ssql + " and InputUser=@Key";
-						break;
-					case "All":
-						ssql=ssql + " and (InputUser=@Key or PicDepict like '%'+@Key+'%' or Title like '%'+@Key+'%' or Content like '%'+@Key+'%')";
-						break;
-					case "InputDate":
-						ssql=ssql + " and InputDate=@Key";
-						break;
-				}
 				conn.open();
 				string sql="select CategoryID,CompriseCategoryCount,CategoryName,CategoryParent from JF_Category order by CategoryRoot desc,orders";
 				SqlDataAdapter da=new SqlDataAdapter(sql,conn.dbconn);

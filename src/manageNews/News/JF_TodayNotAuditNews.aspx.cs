@@ -40,6 +40,7 @@ namespace SelnoVex.manageNews.News
 				SqlCommand cmd = new SqlCommand(strsql,conn.dbconn);
 				cmd.Parameters.Add("@Key",searchKey);
 				SqlDataAdapter adapter = new SqlDataAdapter(cmd);
+				pager.RecordCount = adapter.Fill(new DataSet());
 				DataSet ds = new DataSet();
 				adapter.Fill(ds,pager.PageSize*(pager.CurrentPageIndex-1),pager.PageSize,"news");
 				list_news.DataSource = ds.Tables[0];
@@ -134,32 +135,32 @@ namespace SelnoVex.manageNews.News
 			inc.ChkPermission("news|todaynotauditing");
 			
 			this.n_exe.Attributes["onclick"]="javascript:return Operation();";
+			string tempKey=Request.QueryString["Key"];
+			string tempField=inc.FilterSql(Request.QueryString["Field"],false,false);
+			searchKey = tempKey==null ? "" : tempKey;
+
+			switch (tempField)
+			{
+				case "Title":
+					ssql+=" and Title like '%'+@Key+'%'";
+					break;
+				case "Content":
+					ssql+=" and Content like '%'+@Key+'%'";
+					break;
+				case "InputUser":
+					ssql+=" and InputUser=@Key";
+					break;
+				case "All":
+					ssql+=" and (InputUser=@Key or PicDepict like '%'+@Key+'%' or Title like '%'+@Key+'%' or Content like '%'+@Key+'%')";
+					break;
+				case "InputDate":
+					ssql+=" and InputDate=@Key";
+					break;
+			}
 			if (!Page.IsPostBack)
 			{
-				string tempKey=Request["Key"];
-				string tempField=inc.FilterSql(Request["Field"],false,false);
 				this.key.Text=tempKey;
 				this.Field.SelectedIndex=this.Field.Items.IndexOf(this.Field.Items.FindByValue(tempField));
-				searchKey = tempKey==null ? "" : tempKey;
-
-				switch (tempField)
-				{
-					case "Title":
-						ssql+=" and Title like '%'+@Key+'%'";
-						break;
-					case "Content":
-						ssql+=" and Content like '%'+@Key+'%'";
-						break;
-					case "InputUser":
-						ssql+=" and InputUser=@Key";
-						break;
-					case "All":
-						ssql+=" and (InputUser=@Key or PicDepict like '%'+@Key+'%' or Title like '%'+@Key+'%' or Content like '%'+@Key+'%')";
-						break;
-					case "InputDate":
-						ssql+=" and InputDate=@Key";
-						break;
-				}
 
 				conn.open();
 
