@@ -466,7 +466,7 @@ namespace SelnoVex
 								break;
 							case "2":
 								string im = System.IO.Path.GetDirectoryName(HttpContext.Current.Request.PhysicalPath);
-								im = im.Substring(0,im.LastIndexOf("\\")) + "\\images\\watermark\\watermark.gif";
+								im = System.IO.Path.GetDirectoryName(im) + "/images/watermark/watermark.gif";
 								try
 								{
 									System.Drawing.Image image1 =   System.Drawing.Image.FromFile(savepath+i);
