@@ -1,0 +1,386 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Net;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace SelnoVex.Tests
+{
+	// News admin (issue 5): add, edit, remote pictures, the news lists and their bulk actions, the
+	// recycle bin, and the static pages ProCreate writes from the category's news template.
+	[Collection("site")]
+	public class NewsTests
+	{
+		SiteFixture site;
+		const string Template = "<html><head><title>[JF:Title]</title></head><body><h1>[JF:Title]</h1><p>by [JF:Author] from [JF:Source]</p>[JF:Content]</body></html>";
+		const string Loop = "<html><body>[JF:loop NewsCount=10]<a href=\"[JF:NewsPath]\">[JF:Title]</a>[/JF:loop]</body></html>";
+
+		public NewsTests(SiteFixture site)
+		{
+			this.site = site;
+		}
+
+		static string Unique()
+		{
+			return Guid.NewGuid().ToString("N").Substring(0, 8);
+		}
+
+		Browser Admin()
+		{
+			Browser b = new Browser(site);
+			b.SignIn("admin", "admin");
+			return b;
+		}
+
+		// A working category as SCHEMA.md §3 describes it; its pages go to site.Site/<path>/.
+		string Category(string path)
+		{
+			site.Query("insert into JF_Category (CategoryName, CategoryRoot, CategoryParent, Orders, CompriseCategoryCount, SubCategoryCount, CategoryPath, FileExt, CategorySet, CategoryIndexTemplet, CategorySubPageTemplet, NewsTemplet, CategoryDir, CategoryDomain, PageSize, CategoryNavigation, NewsNavigation, AutoUpdate) values (@n, 1, '0', 0, 0, 0, @p, 'htm', '120|90|0|0|d|nf|1|1|', @l, @l, @t, @dir, @dom, 20, '', '', 0)",
+				"@n", "cat" + path, "@p", path, "@l", Loop, "@t", Template, "@dir", site.Site + "/", "@dom", site.BaseUrl + path + "/");
+			return site.Scalar("select max(CategoryID) from JF_Category where CategoryPath=@p", "@p", path).ToString();
+		}
+
+		string Row(string cid, string title, bool audited, string user = "admin", int daysAgo = 0)
+		{
+			string file = "f" + Unique();
+			site.Query("insert into JF_News (Title, Content, FileName, DatePath, CategoryID, Author, Source, Auditing, InputUser, InputDate) values (@t, '<p>text</p>', @f, 'd1', @c, 'au', 'src', @a, @u, @d)",
+				"@t", title, "@f", file, "@c", cid, "@a", audited, "@u", user, "@d", DateTime.Now.AddDays(-daysAgo));
+			return site.Scalar("select NewsID from JF_News where FileName=@f", "@f", file).ToString();
+		}
+
+		DataRow News(string id)
+		{
+			DataTable t = site.Query("select * from JF_News where NewsID=" + int.Parse(id));
+			return t.Rows.Count == 0 ? null : t.Rows[0];
+		}
+
+		string PagePath(string path, DataRow row)
+		{
+			return Path.Combine(site.Site, path, (string)row["DatePath"], row["FileName"] + ".htm");
+		}
+
+		string List(string path)
+		{
+			return "manageNews/News/JF_News_Main.aspx?CategoryID=" + Category(path) + "&CategoryName=cat" + path;
+		}
+
+		[Fact]
+		public void AddNewsWritesThePageOfAnAuditedItemOnly()
+		{
+			string path = "na" + Unique(), cid = Category(path), title = "Added " + path;
+			Browser b = Admin();
+			b.Get("manageNews/News/JF_EditNews.aspx?CategoryID=" + cid + "&CategoryName=cat" + path);
+			Assert.Contains("name=\"list_NewsRateNot\"", b.Html);
+			b.Submit("n_add", "title", title, "Content", "<p>Body " + path + "</p>", "author", "Writer", "source", "Agency", "keyword", "k1", "audit", "on");
+			Assert.Contains("新闻添加成功", b.Html);
+			DataRow row = site.Query("select * from JF_News where Title=@t", "@t", title).Rows[0];
+			Assert.Equal(false, row["isdel"]);
+			Assert.Equal(true, row["Auditing"]);
+			Assert.Equal("admin", row["InputUser"]);
+			Assert.Matches("^nf\\d{6}$", (string)row["FileName"]);
+			Assert.Matches("^d\\d{8}$", (string)row["DatePath"]);
+			string page = b.Get(site.BaseUrl + path + "/" + row["DatePath"] + "/" + row["FileName"] + ".htm");
+			Assert.Equal(HttpStatusCode.OK, b.Status);
+			Assert.Contains("<h1>" + title + "</h1><p>by Writer from Agency</p>", page);
+			Assert.Contains("Body " + path, page);
+
+			string other = "Hidden " + path;
+			b.Get("manageNews/News/JF_EditNews.aspx?CategoryID=" + cid + "&CategoryName=cat" + path);
+			b.Submit("n_add", "title", other, "Content", "<p>x</p>", "audit", null);
+			row = site.Query("select * from JF_News where Title=@t", "@t", other).Rows[0];
+			Assert.Equal(false, row["Auditing"]);
+			Assert.False(File.Exists(PagePath(path, row)));
+		}
+
+		[Fact]
+		public void EditNewsUpdatesTheRowAndWritesThePageAgain()
+		{
+			string path = "ne" + Unique(), cid = Category(path);
+			string id = Row(cid, "Before " + path, true);
+			Browser b = Admin();
+			b.Get("manageNews/News/JF_EditNews.aspx?CategoryID=" + cid + "&CategoryName=cat" + path + "&NewsID=" + id);
+			Assert.Equal("Before " + path, b.Fields()["title"]);
+			Assert.DoesNotContain("name=\"n_add\"", b.Html);
+			b.Submit("n_modify", "title", "After " + path, "Content", "<p>Changed text</p>", "author", "Editor2");
+			Assert.Contains("新闻修改成功", b.Html);
+			DataRow row = News(id);
+			Assert.Equal("After " + path, row["Title"]);
+			Assert.Equal("Editor2", row["Author"]);
+			string page = File.ReadAllText(PagePath(path, row));
+			Assert.Contains("<h1>After " + path + "</h1>", page);
+			Assert.Contains("Changed text", page);
+		}
+
+		// A 64x48 solid blue 24-bit BMP, and whether a BMP holds any pixel that is not that blue.
+		static byte[] BlueBmp()
+		{
+			byte[] b = new byte[54 + 64 * 48 * 3];
+			b[0] = (byte)'B'; b[1] = (byte)'M';
+			BitConverter.GetBytes(b.Length).CopyTo(b, 2);
+			BitConverter.GetBytes(54).CopyTo(b, 10);
+			BitConverter.GetBytes(40).CopyTo(b, 14);
+			BitConverter.GetBytes(64).CopyTo(b, 18);
+			BitConverter.GetBytes(48).CopyTo(b, 22);
+			BitConverter.GetBytes((short)1).CopyTo(b, 26);
+			BitConverter.GetBytes((short)24).CopyTo(b, 28);
+			for (int i = 54; i < b.Length; i += 3)
+				b[i] = 255;
+			return b;
+		}
+
+		static bool Marked(byte[] b)
+		{
+			int step = BitConverter.ToInt16(b, 28) / 8;
+			for (int i = BitConverter.ToInt32(b, 10); i + 2 < b.Length; i += step)
+				if (b[i + 1] != 0 || b[i + 2] != 0)
+					return true;
+			return false;
+		}
+
+		[Fact]
+		public void RemotePicturesAreSavedWithEachWatermarkType()
+		{
+			int port = 8000 + new Random().Next(20000);
+			HttpListener server = new HttpListener();
+			server.Prefixes.Add("http://localhost:" + port + "/");
+			server.Start();
+			byte[] picture = BlueBmp();
+			Task.Run(() =>
+			{
+				while (server.IsListening)
+				{
+					try
+					{
+						HttpListenerContext c = server.GetContext();
+						c.Response.OutputStream.Write(picture, 0, picture.Length);
+						c.Response.Close();
+					}
+					catch (Exception)
+					{
+					}
+				}
+			});
+			string path = "nr" + Unique(), cid = Category(path);
+			Browser b = Admin();
+			try
+			{
+				foreach (string type in new string[] { "0", "1", "2" })
+				{
+					string folder = "img" + Unique();
+					site.Query("insert into JF_FileManage (FolderTitle, FolderName, FolderPath, WebUrl, Root, ParentID, SubCount, CompriseCount, Orders) values (@n, @n, @p, @u, 1, '0', 0, 0, 0)",
+						"@n", folder, "@p", site.Site + "/" + folder + "/", "@u", site.BaseUrl + folder + "/");
+					site.Query("update JF_Setup set WatermarkType=@t, RemoteImageSavePath=(select max(Fid) from JF_FileManage where FolderName=@n)", "@t", type, "@n", folder);
+					string title = "Picture " + type + " " + path;
+					b.Get("manageNews/News/JF_EditNews.aspx?CategoryID=" + cid + "&CategoryName=cat" + path);
+					b.Submit("n_add", "title", title, "Content", "<p><img src=\"http://localhost:" + port + "/pic.bmp\" border=0></p>", "audit", null);
+					string content = (string)site.Scalar("select Content from JF_News where Title=@t", "@t", title);
+					Match m = Regex.Match(content, Regex.Escape(site.BaseUrl + folder + "/") + "(\\d{12}1\\.bmp)");
+					Assert.True(m.Success, content);
+					byte[] saved = File.ReadAllBytes(Path.Combine(site.Site, folder, m.Groups[1].Value));
+					Assert.False(File.Exists(Path.Combine(site.Site, folder, "1")));
+					if (type == "0")
+						Assert.Equal(picture, saved);
+					else
+						Assert.True(Marked(saved), "no watermark with type " + type);
+				}
+			}
+			finally
+			{
+				site.Query("update JF_Setup set WatermarkType='0', RemoteImageSavePath=0");
+				server.Stop();
+			}
+		}
+
+		[Fact]
+		public void NewsListPagesAndKeepsTheSearchWhenPaging()
+		{
+			string path = "nl" + Unique();
+			string url = List(path), cid = Regex.Match(url, "CategoryID=(\\d+)").Groups[1].Value;
+			for (int i = 0; i < 21; i++)
+				Row(cid, "match " + path + " " + i, false);
+			for (int i = 0; i < 3; i++)
+				Row(cid, "other " + path + " " + i, false);
+			Browser b = Admin();
+			b.Get(url);
+			Assert.Contains("总数：<font color=\"blue\"><b>24</b>", b.Html);
+			Assert.Equal(20, Regex.Matches(b.Html, "name=\"delid\"").Count);
+			b.PostBack("pager", "2");
+			Assert.Equal(4, Regex.Matches(b.Html, "name=\"delid\"").Count);
+
+			b.Get(url);
+			b.Submit("p_search", "Field", "Title", "key", "match");
+			Assert.Contains("Key=match&Field=Title", b.Html);
+			b.Get(url + "&Key=match&Field=Title");
+			Assert.Contains("总数：<font color=\"blue\"><b>21</b>", b.Html);
+			Assert.DoesNotContain("other " + path, b.Html);
+			b.PostBack("pager", "2");
+			Assert.Equal(1, Regex.Matches(b.Html, "name=\"delid\"").Count);
+			Assert.Contains("match " + path + " 0<", b.Html);
+			Assert.DoesNotContain("other " + path, b.Html);
+		}
+
+		[Fact]
+		public void NewsListBulkActionsAndSingleDelete()
+		{
+			string path = "nb" + Unique(), target = "nt" + Unique();
+			string url = List(path), cid = Regex.Match(url, "CategoryID=(\\d+)").Groups[1].Value, tid = Category(target);
+			string id = Row(cid, "Bulk " + path, false);
+			string page = PagePath(path, News(id));
+			Browser b = Admin();
+			Action<string> exe = delegate (string action)
+			{
+				b.Get(url);
+				b.Submit("n_exe", "exe", action, "delid", id, "category", tid);
+			};
+			exe("audit");
+			Assert.Contains("新闻审核成功", b.Html);
+			Assert.Equal(true, News(id)["Auditing"]);
+			Assert.Contains("<h1>Bulk " + path + "</h1>", File.ReadAllText(page));
+			exe("deaudit");
+			Assert.Equal(false, News(id)["Auditing"]);
+			Assert.False(File.Exists(page));
+			exe("recrnews");
+			Assert.True(File.Exists(page));
+			exe("recommend");
+			Assert.Equal(true, News(id)["Recommend"]);
+			exe("unrecommend");
+			Assert.Equal(false, News(id)["Recommend"]);
+			exe("move");
+			Assert.Contains("新闻转移成功", b.Html);
+			Assert.Equal(tid, News(id)["CategoryID"]);
+			Assert.False(File.Exists(page));
+			Assert.True(File.Exists(PagePath(target, News(id))));
+
+			string other = Row(cid, "Other " + path, true);
+			b.Get(url);
+			b.Submit("n_exe", "exe", "recrnews", "delid", other);
+			Assert.True(File.Exists(PagePath(path, News(other))));
+			b.Get(url);
+			b.Submit("n_exe", "exe", "del", "delid", other);
+			Assert.Contains("新闻删除成功", b.Html);
+			Assert.Equal(true, News(other)["isdel"]);
+			Assert.False(File.Exists(PagePath(path, News(other))));
+
+			string single = Row(cid, "Single " + path, false);
+			b.Get(url);
+			Assert.Contains("Action=DelNews&amp;NewsID=" + single, b.Html);
+			b.Get(url + "&Action=DelNews&NewsID=" + single);
+			Assert.Contains("新闻删除成功", b.Html);
+			Assert.Equal(true, News(single)["isdel"]);
+		}
+
+		[Fact]
+		public void TodaysAndUnauditedListsSearchPageAndAct()
+		{
+			string tag = "td" + Unique(), path = "nd" + Unique(), cid = Category(path);
+			string today = Row(cid, tag + " today audited", true);
+			string open = Row(cid, tag + " today open", false);
+			string old = Row(cid, tag + " old open", false, "admin", 3);
+			Browser b = Admin();
+			string search = "?Key=" + tag + "&Field=Title";
+			b.Get("manageNews/News/JF_TodayNews.aspx" + search);
+			Assert.Contains("总数：<font color=\"blue\"><b>2</b>", b.Html);
+			Assert.Contains(tag + " today audited", b.Html);
+			Assert.Contains(tag + " today open", b.Html);
+			b.Get("manageNews/News/JF_TodayNotAuditNews.aspx" + search);
+			Assert.Contains("总数：<font color=\"blue\"><b>1</b>", b.Html);
+			Assert.Contains(tag + " today open", b.Html);
+			b.Get("manageNews/News/JF_AllNotAuditNews.aspx" + search);
+			Assert.Contains("总数：<font color=\"blue\"><b>2</b>", b.Html);
+			Assert.Contains(tag + " old open", b.Html);
+			Assert.DoesNotContain(tag + " today audited", b.Html);
+
+			b.Submit("n_exe", "exe", "audit", "delid", old);
+			Assert.Contains("执行成功", b.Html);
+			Assert.Equal(true, News(old)["Auditing"]);
+			Assert.True(File.Exists(PagePath(path, News(old))));
+			b.Get("manageNews/News/JF_TodayNotAuditNews.aspx" + search);
+			b.Submit("n_exe", "exe", "del", "delid", open);
+			Assert.Equal(true, News(open)["isdel"]);
+			b.Get("manageNews/News/JF_TodayNews.aspx" + search);
+			b.Submit("n_exe", "exe", "recommend", "delid", today);
+			Assert.Equal(true, News(today)["Recommend"]);
+
+			for (int i = 0; i < 20; i++)
+				Row(cid, tag + " more " + i, false);
+			b.Get("manageNews/News/JF_AllNotAuditNews.aspx" + search);
+			Assert.Contains("总数：<font color=\"blue\"><b>20</b>", b.Html);
+			b.Get("manageNews/News/JF_TodayNews.aspx" + search);
+			Assert.Contains("总数：<font color=\"blue\"><b>21</b>", b.Html);
+			b.PostBack("pager", "2");
+			Assert.Equal(1, Regex.Matches(b.Html, "name=\"delid\"").Count);
+			Assert.Contains(tag + " today audited", b.Html);
+		}
+
+		[Fact]
+		public void RecycleBinRestoresAndDeletesForGood()
+		{
+			string path = "nc" + Unique(), cid = Category(path);
+			string back = Row(cid, "Back " + path, true), gone = Row(cid, "Gone " + path, true);
+			site.Query("update JF_News set isdel=1 where NewsID in (" + back + "," + gone + ")");
+			string file = PagePath(path, News(gone)), comment = Path.Combine(Path.GetDirectoryName(file), "comment_" + News(gone)["FileName"] + "_1.htm");
+			Directory.CreateDirectory(Path.GetDirectoryName(file));
+			File.WriteAllText(file, "old");
+			File.WriteAllText(comment, "old");
+			Browser b = Admin();
+			b.Get("manageNews/News/JF_Recycle.aspx");
+			Assert.Contains("Back " + path, b.Html);
+			b.Submit("n_exe", "exe", "resume", "delid", back);
+			Assert.Contains("还原新闻成功", b.Html);
+			Assert.Equal(false, News(back)["isdel"]);
+			Assert.Contains("<h1>Back " + path + "</h1>", File.ReadAllText(PagePath(path, News(back))));
+			b.Get("manageNews/News/JF_Recycle.aspx");
+			b.Submit("n_exe", "exe", "del", "delid", gone);
+			Assert.Contains("新闻删除成功", b.Html);
+			Assert.Null(News(gone));
+			Assert.False(File.Exists(file));
+			Assert.False(File.Exists(comment));
+			Assert.True(File.Exists(PagePath(path, News(back))));
+		}
+
+		// A signed-in user who is not an administrator, with the categories and permissions given.
+		Browser User(string categories, string permissions, out string name)
+		{
+			name = "u" + Unique();
+			site.Query("insert into JF_User (UserName, UserPwd, NickName, NewsState, IsAdmin, CategoryID, SystemSet, LogCount, ErrLogCount) values (@n, 'QFHps79XGLP5R2enPydqmQ==', @n, 0, 0, @c, @s, 0, 0)",
+				"@n", name, "@c", categories, "@s", permissions);
+			Browser b = new Browser(site);
+			b.SignIn(name, "admin888");
+			return b;
+		}
+
+		[Fact]
+		public void ActingOnAnotherUsersNewsNeedsTheHePermission()
+		{
+			string path = "nh" + Unique(), cid = Category(path), name;
+			Browser b = User(cid, "news|del", out name);
+			string mine = Row(cid, "Mine " + path, false, name), theirs = Row(cid, "Theirs " + path, false);
+			string del = "manageNews/News/JF_News_Main.aspx?CategoryID=" + cid + "&Action=DelNews&NewsID=";
+			b.Get(del + theirs);
+			Assert.Contains("权限不足", b.Html);
+			Assert.Equal(false, News(theirs)["isdel"]);
+			b.Get(del + mine);
+			Assert.Equal(true, News(mine)["isdel"]);
+			site.Query("update JF_User set SystemSet='news|del,news|he|del' where UserName=@n", "@n", name);
+			b.Get(del + theirs);
+			Assert.Contains("新闻删除成功", b.Html);
+			Assert.Equal(true, News(theirs)["isdel"]);
+		}
+
+		[Fact]
+		public void CategoryOutsideTheUsersListIsRefused()
+		{
+			string path = "nu" + Unique(), cid = Category(path), outside = Category("nv" + Unique()), name;
+			Row(outside, "Outside " + path, false);
+			Row(cid, "Inside " + path, false);
+			Browser b = User(cid, "", out name);
+			b.Get("manageNews/News/JF_News_Main.aspx?CategoryID=" + outside);
+			Assert.Contains("权限不足", b.Html);
+			Assert.DoesNotContain("Outside " + path, b.Html);
+			b.Get("manageNews/News/JF_News_Main.aspx?CategoryID=" + cid);
+			Assert.Contains("Inside " + path, b.Html);
+		}
+	}
+}
