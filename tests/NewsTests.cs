@@ -70,9 +70,13 @@ namespace SelnoVex.Tests
 		public void AddNewsWritesThePageOfAnAuditedItemOnly()
 		{
 			string path = "na" + Unique(), cid = Category(path), title = "Added " + path;
+			site.Query("insert into JF_SCategory (SpecialtyName, DirName, DirPath, WebPath, Remark, FileExt) values (@n, @n, @d, '', '', 'htm')", "@n", "zt" + path, "@d", site.Site + "/");
+			site.Query("insert into JF_SNews (Title, Editer, Content, FileName, SpecialtyID) select @n, '', @c, 'subject', max(SpecialtyID) from JF_SCategory where DirName=@n", "@n", "zt" + path, "@c", Loop);
+			string subject = site.Scalar("select SpecialtyNewsID from JF_SNews where Title=@n", "@n", "zt" + path).ToString();
 			Browser b = Admin();
 			b.Get("manageNews/News/JF_EditNews.aspx?CategoryID=" + cid + "&CategoryName=cat" + path);
-			Assert.Contains("name=\"list_NewsRateNot\"", b.Html);
+			b.Submit("btn_RateAdd", "list_NewsRateNot", ",3");
+			b.Submit("a1", "List_NotSubject", "," + subject);
 			b.Submit("n_add", "title", title, "Content", "<p>Body " + path + "</p>", "author", "Writer", "source", "Agency", "keyword", "k1", "audit", "on");
 			Assert.Contains("新闻添加成功", b.Html);
 			DataRow row = site.Query("select * from JF_News where Title=@t", "@t", title).Rows[0];
@@ -81,17 +85,22 @@ namespace SelnoVex.Tests
 			Assert.Equal("admin", row["InputUser"]);
 			Assert.Matches("^nf\\d{6}$", (string)row["FileName"]);
 			Assert.Matches("^d\\d{8}$", (string)row["DatePath"]);
+			Assert.Equal(",3", row["NewsRate"]);
+			Assert.Equal("," + subject, row["SpecialtyNewsID"]);
+			Assert.Contains(title, File.ReadAllText(Path.Combine(site.Site, "zt" + path, "subject.htm")));
 			string page = b.Get(site.BaseUrl + path + "/" + row["DatePath"] + "/" + row["FileName"] + ".htm");
 			Assert.Equal(HttpStatusCode.OK, b.Status);
 			Assert.Contains("<h1>" + title + "</h1><p>by Writer from Agency</p>", page);
 			Assert.Contains("Body " + path, page);
 
-			string other = "Hidden " + path;
-			b.Get("manageNews/News/JF_EditNews.aspx?CategoryID=" + cid + "&CategoryName=cat" + path);
+			// another category: items added in the same second get the same file name (hhmmss)
+			string other = "Hidden " + path, path2 = "nn" + Unique(), cid2 = Category(path2);
+			b.Get("manageNews/News/JF_EditNews.aspx?CategoryID=" + cid2 + "&CategoryName=cat" + path2);
 			b.Submit("n_add", "title", other, "Content", "<p>x</p>", "audit", null);
 			row = site.Query("select * from JF_News where Title=@t", "@t", other).Rows[0];
 			Assert.Equal(false, row["Auditing"]);
-			Assert.False(File.Exists(PagePath(path, row)));
+			Assert.Equal(cid2, row["CategoryID"]);
+			Assert.False(File.Exists(PagePath(path2, row)));
 		}
 
 		[Fact]
@@ -163,6 +172,8 @@ namespace SelnoVex.Tests
 				}
 			});
 			string path = "nr" + Unique(), cid = Category(path);
+			object word = site.Scalar("select WordWatermark from JF_Setup");
+			site.Query("update JF_Setup set WordWatermark='SelnoVex'");
 			Browser b = Admin();
 			try
 			{
@@ -188,7 +199,7 @@ namespace SelnoVex.Tests
 			}
 			finally
 			{
-				site.Query("update JF_Setup set WatermarkType='0', RemoteImageSavePath=0");
+				site.Query("update JF_Setup set WatermarkType='0', RemoteImageSavePath=0, WordWatermark=@w", "@w", word);
 				server.Stop();
 			}
 		}
@@ -265,7 +276,7 @@ namespace SelnoVex.Tests
 
 			string single = Row(cid, "Single " + path, false);
 			b.Get(url);
-			Assert.Contains("Action=DelNews&amp;NewsID=" + single, b.Html);
+			Assert.Contains("Action=DelNews&NewsID=" + single + "&", b.Html);
 			b.Get(url + "&Action=DelNews&NewsID=" + single);
 			Assert.Contains("新闻删除成功", b.Html);
 			Assert.Equal(true, News(single)["isdel"]);
@@ -325,8 +336,15 @@ namespace SelnoVex.Tests
 			File.WriteAllText(file, "old");
 			File.WriteAllText(comment, "old");
 			Browser b = Admin();
+			string edited = Row(cid, "Edited " + path, false);
+			site.Query("update JF_News set isdel=1 where NewsID=" + edited);
 			b.Get("manageNews/News/JF_Recycle.aspx");
 			Assert.Contains("Back " + path, b.Html);
+			b.Get("manageNews/News/" + Regex.Match(b.Html, "JF_EditNews[^\"]*NewsID=" + edited + "&FromUrl=JF_Recycle.aspx").Value);
+			b.Submit("n_modify");
+			Assert.Contains("还原新闻成功", b.Html);
+			Assert.Equal(false, News(edited)["isdel"]);
+			b.Get("manageNews/News/JF_Recycle.aspx");
 			b.Submit("n_exe", "exe", "resume", "delid", back);
 			Assert.Contains("还原新闻成功", b.Html);
 			Assert.Equal(false, News(back)["isdel"]);
