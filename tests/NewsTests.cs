@@ -27,11 +27,11 @@ namespace SelnoVex.Tests
 			return Guid.NewGuid().ToString("N").Substring(0, 8);
 		}
 
+		// An administrator of its own (the seeded admin's sign-in log is left to the login tests).
 		Browser Admin()
 		{
-			Browser b = new Browser(site);
-			b.SignIn("admin", "admin");
-			return b;
+			string name;
+			return User("", "", out name, 1);
 		}
 
 		// A working category as SCHEMA.md §3 describes it; its pages go to site.Site/<path>/.
@@ -82,7 +82,7 @@ namespace SelnoVex.Tests
 			DataRow row = site.Query("select * from JF_News where Title=@t", "@t", title).Rows[0];
 			Assert.Equal(false, row["isdel"]);
 			Assert.Equal(true, row["Auditing"]);
-			Assert.Equal("admin", row["InputUser"]);
+			Assert.Equal(b.Cookie("JF_UserName"), row["InputUser"]);
 			Assert.Matches("^nf\\d{6}$", (string)row["FileName"]);
 			Assert.Matches("^d\\d{8}$", (string)row["DatePath"]);
 			Assert.Equal(",3", row["NewsRate"]);
@@ -358,12 +358,12 @@ namespace SelnoVex.Tests
 			Assert.True(File.Exists(PagePath(path, News(back))));
 		}
 
-		// A signed-in user who is not an administrator, with the categories and permissions given.
-		Browser User(string categories, string permissions, out string name)
+		// A signed-in user with the categories and permissions given, an administrator or not.
+		Browser User(string categories, string permissions, out string name, int admin = 0)
 		{
 			name = "u" + Unique();
-			site.Query("insert into JF_User (UserName, UserPwd, NickName, NewsState, IsAdmin, CategoryID, SystemSet, LogCount, ErrLogCount) values (@n, 'QFHps79XGLP5R2enPydqmQ==', @n, 0, 0, @c, @s, 0, 0)",
-				"@n", name, "@c", categories, "@s", permissions);
+			site.Query("insert into JF_User (UserName, UserPwd, NickName, NewsState, IsAdmin, CategoryID, SystemSet, LogCount, ErrLogCount) values (@n, 'QFHps79XGLP5R2enPydqmQ==', @n, @a, @a, @c, @s, 0, 0)",
+				"@n", name, "@a", admin, "@c", categories, "@s", permissions);
 			Browser b = new Browser(site);
 			b.SignIn(name, "admin888");
 			return b;
