@@ -35,6 +35,7 @@ namespace SelnoVex.manageNews.Setup
         private void BindData()
         {
             conn.open();
+            pager.RecordCount = (int)new SqlCommand("select count(Tid) from JF_Task", conn.dbconn).ExecuteScalar();
             SqlCommand sqlc = new SqlCommand("select * from JF_Task order by Tid desc", conn.dbconn);
             SqlDataAdapter adapter = new SqlDataAdapter(sqlc);
             DataSet MyDataSet = new DataSet();
@@ -116,6 +117,7 @@ namespace SelnoVex.manageNews.Setup
         /// </summary>
         private void InitializeComponent()
         {    
+            this.btn_taskadd.Click += new System.EventHandler(this.btn_taskadd_Click);
             this.btn_TaskDel.Click += new System.EventHandler(this.btn_TaskDel_Click);
             this.pager.PageChanged += new Wuqi.Webdiyer.PageChangedEventHandler(this.pager_PageChanged);
             this.Load += new System.EventHandler(this.Page_Load);
