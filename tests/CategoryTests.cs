@@ -297,9 +297,7 @@ namespace SelnoVex.Tests
 			Templet("other" + u, "栏目首页模板", "x");
 			Browser browser = Admin();
 			string form = browser.Get("manageNews/Category/JF_EditCategory.aspx");
-			Assert.Matches("<form[^>]*id=\"Form1\"[\\s\\S]*<textarea[^>]*id=\"NewsTemplet\"", form);
-			// Mono renders the form without name="Form1": the page gives document.Form1 to the picker's script.
-			Assert.Contains("document.Form1 = document.getElementById('Form1');", form);
+			Assert.Matches("<form name=\"Form1\"[\\s\\S]*<textarea[^>]*id=\"NewsTemplet\"", form);
 			Assert.Contains("JF_SelectTemplet.aspx?TempletType=", form);
 
 			string html = browser.Get("manageNews/Category/JF_SelectTemplet.aspx?TempletType=News");

@@ -35,6 +35,5 @@ function SelectTemplet(t) { window.open('JF_SelectTemplet.aspx?TempletType=' + t
 </table>
 <asp:TextBox id="Textbox2" runat="server" Visible="false" /><asp:TextBox id="TextBox4" runat="server" Visible="false" /><asp:TextBox id="TextBox5" runat="server" Visible="false" />
 </form>
-<script>document.Form1 = document.getElementById('Form1');</script>
 </body>
 </html>
