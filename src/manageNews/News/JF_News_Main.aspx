@@ -25,7 +25,11 @@ function Operation() {
 <p>栏目：<%= Server.HtmlEncode(CategoryName) %>
 | <a href="JF_EditNews.aspx?CategoryID=<%= CategoryID %>&CategoryName=<%= Server.UrlEncode(CategoryName) %>">添加新闻</a>
 | <a href="JF_News_Main.aspx?CategoryID=<%= CategoryID %>&CategoryName=<%= Server.UrlEncode(CategoryName) %>">全部新闻</a>
-| <a href="JF_News_Main.aspx?otype=unauditing&CategoryID=<%= CategoryID %>&CategoryName=<%= Server.UrlEncode(CategoryName) %>">未审核新闻</a></p>
+| <a href="JF_News_Main.aspx?otype=unauditing&CategoryID=<%= CategoryID %>&CategoryName=<%= Server.UrlEncode(CategoryName) %>">未审核新闻</a>
+| 更新：<a href="JF_UpdatePage.aspx?Action=UpCatIndex&CategoryID=<%= CategoryID %>&CategoryName=<%= Server.UrlEncode(CategoryName) %>">栏目首页</a>
+<a href="JF_UpdatePage.aspx?Action=UpCatSub&CategoryID=<%= CategoryID %>&CategoryName=<%= Server.UrlEncode(CategoryName) %>">栏目分页</a>
+<a href="JF_UpdatePage.aspx?Action=UpCatAll&CategoryID=<%= CategoryID %>&CategoryName=<%= Server.UrlEncode(CategoryName) %>">栏目全部</a>
+<a href="JF_UpdatePage.aspx?Action=UpIndex&CategoryID=<%= CategoryID %>&CategoryName=<%= Server.UrlEncode(CategoryName) %>">网站首页</a></p>
 <p>
 	<asp:DropDownList id="Field" runat="server">
 		<asp:ListItem Value="Title">标题</asp:ListItem>
