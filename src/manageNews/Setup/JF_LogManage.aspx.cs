@@ -105,6 +105,9 @@ public class JF_LogManage : System.Web.UI.Page
                 {  
                    list_user.Items.Add(new ListItem(ds_UserAccounts.Tables[0].Rows[i]["UserName"].ToString(), ds_UserAccounts.Tables[0].Rows[i]["UserName"].ToString()));
                 }                       
+                SqlCommand countcmd=new SqlCommand("select count(*) from JF_log"+(ssql==""?"":" where UserName=@UserName"),conn.dbconn);
+                countcmd.Parameters.Add("@UserName",UserName);
+                pager.RecordCount=(int)countcmd.ExecuteScalar();
                 conn.close();
 
 

@@ -57,7 +57,7 @@ namespace SelnoVex.manageNews.Setup
                 if (otype == "watermark") //水印文件
                 {
                     truefilepath = Path.GetDirectoryName(Request.PhysicalPath);
-                    str6 = truefilepath.Substring(0, truefilepath.LastIndexOf("\\"));
+                    str6 = truefilepath.Substring(0, truefilepath.LastIndexOf(Path.DirectorySeparatorChar));
                     truefilepath = str6 + "\\images\\watermark\\";
                 }
                 else
@@ -154,7 +154,7 @@ namespace SelnoVex.manageNews.Setup
                                             break;
                                         case "2": //创建水印
                                             string watermarkfullpath = Path.GetDirectoryName(Request.PhysicalPath);
-                                            watermarkfullpath = watermarkfullpath.Substring(0, watermarkfullpath.LastIndexOf("\\"));
+                                            watermarkfullpath = watermarkfullpath.Substring(0, watermarkfullpath.LastIndexOf(Path.DirectorySeparatorChar));
                                             watermarkfullpath += "\\images\\watermark\\watermark.gif";
                                             try
                                             {
@@ -219,12 +219,12 @@ namespace SelnoVex.manageNews.Setup
         #region 生成缩略图.返回汇编种ImageFormat变量
         private ImageFormat GetImageType(object strContentType)
         {
-            if (strContentType.ToString().ToLower() == "image/pjpeg") return ImageFormat.Jpeg;
+            if (strContentType.ToString().ToLower() == "image/pjpeg" || strContentType.ToString().ToLower() == "image/jpeg") return ImageFormat.Jpeg;
             else if (strContentType.ToString().ToLower() == "image/gif") return ImageFormat.Gif;
             else if (strContentType.ToString().ToLower() == "image/bmp") return ImageFormat.Bmp;
             else if (strContentType.ToString().ToLower() == "image/tiff") return ImageFormat.Tiff;
             else if (strContentType.ToString().ToLower() == "image/x-icon") return ImageFormat.Icon;
-            else if (strContentType.ToString().ToLower() == "image/x-png") return ImageFormat.Png;
+            else if (strContentType.ToString().ToLower() == "image/x-png" || strContentType.ToString().ToLower() == "image/png") return ImageFormat.Png;
             else if (strContentType.ToString().ToLower() == "image/x-emf") return ImageFormat.Emf;
             else if (strContentType.ToString().ToLower() == "image/x-exif") return ImageFormat.Exif;
             else if (strContentType.ToString().ToLower() == "image/x-wmf") return ImageFormat.Wmf;

@@ -60,7 +60,7 @@ namespace SelnoVex.manageNews.User
                     NickName.Text=myread["NickName"].ToString();
                 }
                 else
-                    Response.Write("<script>alert(\"抱歉！未找到该用户! ^_^ \");window.location.href='JF_User';</script>");
+                    Response.Write("<script>alert(\"抱歉！未找到该用户! ^_^ \");window.location.href='JF_User.aspx';</script>");
                 myread.Close();
                 conn.close();
             }
