@@ -16,12 +16,12 @@ function ReName(name){
 <uc1:Top_Menu id="Top_Menu1" runat="server" />
 <form id="Form1" method="post" runat="server">
 <div>
-	<asp:ImageButton id="UpBtn" runat="server" AlternateText="上一级" OnClientClick="location.href='JF_FileManage.aspx?fid=' + upid;return false;" />
-	<asp:ImageButton id="RefreshBtn" runat="server" AlternateText="刷新" OnClientClick="location.reload();return false;" />
-	<asp:ImageButton id="copy" runat="server" AlternateText="复制" />
-	<asp:ImageButton id="cut" runat="server" AlternateText="剪切" />
-	<asp:ImageButton id="pas" runat="server" AlternateText="粘贴" />
-	<asp:ImageButton id="del" runat="server" AlternateText="删除" />
+	<asp:ImageButton id="UpBtn" runat="server" ImageUrl="../images/file/icons/default.icon.gif" AlternateText="上一级" OnClientClick="location.href='JF_FileManage.aspx?fid=' + upid;return false;" />上一级
+	<asp:ImageButton id="RefreshBtn" runat="server" ImageUrl="../images/file/icons/default.icon.gif" AlternateText="刷新" OnClientClick="location.reload();return false;" />刷新
+	<asp:ImageButton id="copy" runat="server" ImageUrl="../images/file/icons/default.icon.gif" AlternateText="复制" />复制
+	<asp:ImageButton id="cut" runat="server" ImageUrl="../images/file/icons/default.icon.gif" AlternateText="剪切" />剪切
+	<asp:ImageButton id="pas" runat="server" ImageUrl="../images/file/icons/default.icon.gif" AlternateText="粘贴" />粘贴
+	<asp:ImageButton id="del" runat="server" ImageUrl="../images/file/icons/default.icon.gif" AlternateText="删除" />删除
 	当前位置 <asp:TextBox id="CurrentPath" runat="server" Columns="40" ReadOnly="true" />
 	<a href="JF_EditFolder.aspx?ParentID=<%= fid %>&path=<%= Server.UrlEncode(path) %>">新建文件夹</a>
 	<% if (fid != "0") { %><a href="#" onclick="window.open('JF_UploadFile.aspx?Fid=<%= fid %>','upload','width=450,height=400');return false;">上传文件</a><% } %>

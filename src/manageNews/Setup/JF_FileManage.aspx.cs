@@ -87,7 +87,7 @@ namespace SelnoVex.manageNews.Setup
 					{
 						System.IO.Directory.Delete(FolderPath, true);
 					}
-					SqlCommand cmd=new SqlCommand("delete from JF_FileManage where Root=@Root and (Fid>@Fid or Fid=@Fid)",conn.dbconn);
+					SqlCommand cmd=new SqlCommand("delete from JF_FileManage where Root=@Root and (','+ParentID+',' like '%,'+@Fid+',%' or Fid=@Fid)",conn.dbconn);
 					cmd.Parameters.Add("@Root",Root);
 					cmd.Parameters.Add("@Fid",delArrary[i]);
 					cmd.ExecuteNonQuery();
@@ -126,7 +126,7 @@ namespace SelnoVex.manageNews.Setup
 				{
 					System.IO.Directory.Delete(FolderPath, true);
 				}
-				SqlCommand cmd=new SqlCommand("delete from JF_FileManage where Root=@Root and (Fid>@Fid or Fid=@Fid)",conn.dbconn);
+				SqlCommand cmd=new SqlCommand("delete from JF_FileManage where Root=@Root and (','+ParentID+',' like '%,'+@Fid+',%' or Fid=@Fid)",conn.dbconn);
 				cmd.Parameters.Add("@Root",Root);
 				cmd.Parameters.Add("@Fid",FolderID);
 				cmd.ExecuteNonQuery();
@@ -155,7 +155,7 @@ namespace SelnoVex.manageNews.Setup
 		{
 			Extension = Extension.Replace(".","");
 			string IconPath = "../images/file/icons/default.icon.gif";
-			System.IO.DirectoryInfo folder = new System.IO.DirectoryInfo(Server.MapPath("..\\images\\File\\icons"));
+			System.IO.DirectoryInfo folder = new System.IO.DirectoryInfo(Server.MapPath("..\\images\\file\\icons"));
 			System.IO.FileInfo[] files;
 			files = folder.GetFiles(Extension + ".gif");
 			if (files.Length>0)
