@@ -260,7 +260,7 @@ namespace SelnoVex.manageNews.Setup
             {
                 g_foldertitle = FolderTitle.Text;
                 g_foldername = FolderName.Text;
-                g_folderpath = FolderPath.Text + g_foldername + "\\";
+                g_folderpath = FolderPath.Text + g_foldername + Path.DirectorySeparatorChar;
                 g_weburl = WebUrl.Text + g_foldername + "/";
             }
         }

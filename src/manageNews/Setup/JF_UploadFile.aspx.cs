@@ -155,7 +155,7 @@ namespace SelnoVex.manageNews.Setup
                                         case "2": //创建水印
                                             string watermarkfullpath = Path.GetDirectoryName(Request.PhysicalPath);
                                             watermarkfullpath = watermarkfullpath.Substring(0, watermarkfullpath.LastIndexOf(Path.DirectorySeparatorChar));
-                                            watermarkfullpath += "\\images\\watermark\\watermark.gif";
+                                            watermarkfullpath += "/images/watermark/watermark.gif";
                                             try
                                             {
                                                 System.Drawing.Image imgSource = System.Drawing.Image.FromStream(myfile.InputStream);
