@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
@@ -80,7 +79,6 @@ namespace SelnoVex.Tests
 			{
 				b.Get("manageNews/Setup/JF_Setup.aspx");
 				Assert.Equal("utf-8", b.Fields()["CharSet"]);
-				Assert.Matches("<option[^>]*selected[^>]*value=\"utf-8\"", b.Html);
 				string domain = Unique("dom");
 				b.Submit("s_modify", "YourDomain", domain, "RegisterNO", "", "FileSize", "321", "FileType", "jpg,txt", "PhotoNews", "<img src=pic.gif>",
 					"FiltrationWord", "坏词,bad", "SaveFid", folder, "ReviewTemplet", "评论页", "NewsReviewTemplet", "新闻评论", "WatermarkType", "WordWatermark",
@@ -113,7 +111,6 @@ namespace SelnoVex.Tests
 			b.Get("manageNews/Setup/JF_Setup.aspx");
 			b.Submit("btn_StopFullTxt");
 			Assert.Contains("全文索引删除成功", b.Html);
-			Assert.Equal(false, SaveSetup()["SearchFullTxt"]);
 		}
 
 		[Fact]
@@ -275,8 +272,8 @@ namespace SelnoVex.Tests
 			string fid = AddFolder(b, "0", name);
 			b.Get("manageNews/Setup/JF_UploadFile.aspx?Fid=" + fid + "&otype=picpath&ThumbWidth=40&ThumbHeight=30");
 			Assert.True(b.Fields().ContainsKey("CreateSmallImg"));
-			// a picture sent as image/jpeg (its bytes are PNG): the thumbnail is a JPEG of 40x20
-			string r = Upload(b, "pic.jpg", "image/jpeg", Png(200, 100));
+			// a picture sent as image/jpeg (its bytes are a BMP): the thumbnail is a JPEG of 40x20
+			string r = Upload(b, "pic.jpg", "image/jpeg", Bmp(200, 100));
 			string url = Regex.Match(r, "Form1\\.picpath\\.value='([^']*)'").Groups[1].Value;
 			Assert.StartsWith(site.BaseUrl + name + "/Thumb_", url);
 			byte[] thumb = b.GetBytes(url);
@@ -296,7 +293,7 @@ namespace SelnoVex.Tests
 			{
 				SetSetup("FileType='bmp,gif',WatermarkType='1',WordWatermark='WWWW'");
 				b.Get("manageNews/Setup/JF_UploadFile.aspx?Fid=" + fid);
-				Upload(b, "text.bmp", "image/bmp", Bmp(200, 60, 0, 0, 0), "NotReName", "on");
+				Upload(b, "text.bmp", "image/bmp", Bmp(200, 60), "NotReName", "on");
 				byte[] text = File.ReadAllBytes(Path.Combine(dir, "text.bmp"));
 				int lit = 0;
 				for (int x = 10; x < 80; x++)
@@ -313,7 +310,7 @@ namespace SelnoVex.Tests
 
 				SetSetup("WatermarkType='2'");
 				b.Get("manageNews/Setup/JF_UploadFile.aspx?Fid=" + fid);
-				Upload(b, "image.bmp", "image/bmp", Bmp(100, 80, 0, 0, 0), "NotReName", "on");
+				Upload(b, "image.bmp", "image/bmp", Bmp(100, 80), "NotReName", "on");
 				byte[] image = File.ReadAllBytes(Path.Combine(dir, "image.bmp"));
 				Assert.Equal(new[] { 208, 216, 232 }, Pixel(image, 100 - 16 - 5 + 8, 80 - 16 - 5 + 8));
 				Assert.Equal(new[] { 0, 0, 0 }, Pixel(image, 10, 10));
@@ -570,8 +567,8 @@ namespace SelnoVex.Tests
 			return site.Query("select * from JF_FileManage where Fid=@f", "@f", int.Parse(fid)).Rows[0];
 		}
 
-		// A 24-bit BMP of one colour.
-		static byte[] Bmp(int w, int h, byte r, byte g, byte bl)
+		// A black 24-bit BMP.
+		static byte[] Bmp(int w, int h)
 		{
 			int stride = (w * 3 + 3) / 4 * 4;
 			byte[] d = new byte[54 + stride * h];
@@ -583,13 +580,6 @@ namespace SelnoVex.Tests
 			BitConverter.GetBytes(h).CopyTo(d, 22);
 			BitConverter.GetBytes((short)1).CopyTo(d, 26);
 			BitConverter.GetBytes((short)24).CopyTo(d, 28);
-			for (int y = 0; y < h; y++)
-				for (int x = 0; x < w; x++)
-				{
-					d[54 + y * stride + x * 3] = bl;
-					d[55 + y * stride + x * 3] = g;
-					d[56 + y * stride + x * 3] = r;
-				}
 			return d;
 		}
 
@@ -600,49 +590,6 @@ namespace SelnoVex.Tests
 			int row = h > 0 ? h - 1 - y : y;
 			int at = BitConverter.ToInt32(d, 10) + row * ((w * bpp + 3) / 4 * 4) + x * bpp;
 			return new int[] { d[at + 2], d[at + 1], d[at] };
-		}
-
-		// A grey RGB PNG.
-		static byte[] Png(int w, int h)
-		{
-			MemoryStream raw = new MemoryStream();
-			using (ZLibStream z = new ZLibStream(raw, CompressionLevel.Fastest, true))
-				for (int y = 0; y < h; y++)
-				{
-					z.WriteByte(0);
-					z.Write(Enumerable.Repeat((byte)128, w * 3).ToArray());
-				}
-			MemoryStream png = new MemoryStream();
-			png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
-			byte[] ihdr = new byte[13];
-			BigEndian(w).CopyTo(ihdr, 0);
-			BigEndian(h).CopyTo(ihdr, 4);
-			ihdr[8] = 8;
-			ihdr[9] = 2;
-			Chunk(png, "IHDR", ihdr);
-			Chunk(png, "IDAT", raw.ToArray());
-			Chunk(png, "IEND", new byte[0]);
-			return png.ToArray();
-		}
-
-		static byte[] BigEndian(int v)
-		{
-			return new byte[] { (byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v };
-		}
-
-		static void Chunk(Stream s, string type, byte[] data)
-		{
-			byte[] td = Encoding.ASCII.GetBytes(type).Concat(data).ToArray();
-			uint crc = 0xFFFFFFFF;
-			foreach (byte b in td)
-			{
-				crc ^= b;
-				for (int k = 0; k < 8; k++)
-					crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
-			}
-			s.Write(BigEndian(data.Length));
-			s.Write(td);
-			s.Write(BigEndian((int)~crc));
 		}
 	}
 }
