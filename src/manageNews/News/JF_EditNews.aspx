@@ -55,7 +55,7 @@ function chkNews(type) {
 	<tr><td>录入时间</td><td><asp:TextBox id="inputdate" runat="server" /></td></tr>
 	<tr><td>点击数</td><td><asp:TextBox id="click" runat="server" Text="0" Columns="6" /></td></tr>
 	<tr id="tr_templet"><td>模板</td><td><asp:DropDownList id="Templet" runat="server" /></td></tr>
-	<tr><td>图片</td><td><asp:TextBox id="picpath" runat="server" Columns="50" /> <asp:DropDownList id="p_unit_list" runat="server" /> （缩略图 <%= ThumbWidth %>×<%= ThumbHeight %>）</td></tr>
+	<tr><td>图片</td><td><asp:TextBox id="picpath" runat="server" Columns="50" /> <a href="#" onclick="window.open('../Setup/JF_UploadFile.aspx?otype=picpath&ThumbWidth=<%= ThumbWidth %>&ThumbHeight=<%= ThumbHeight %>','upload','width=450,height=300');return false;">上传图片</a> <asp:DropDownList id="p_unit_list" runat="server" /> （缩略图 <%= ThumbWidth %>×<%= ThumbHeight %>）</td></tr>
 	<tr><td>图片说明</td><td><asp:TextBox id="depict" runat="server" Columns="50" /></td></tr>
 	<tr><td>属性</td><td>
 		<asp:CheckBox id="audit" runat="server" Text="已审核" />
