@@ -47,6 +47,7 @@ namespace SelnoVex.manageNews.News
 			da0.Fill(da1,pager.PageSize*(pager.CurrentPageIndex-1),pager.PageSize,"url");
 			list_specialty.DataSource=da1.Tables["url"] ;
 			list_specialty.DataBind();
+			pager.RecordCount=Convert.ToInt32(new SqlCommand("select count(SpecialtyID) from JF_SCategory",conn.dbconn).ExecuteScalar());
 			
 			pager.CustomInfoText="记录总数：<font color=\"blue\"><b>" + pager.RecordCount.ToString() + "</b></font>";
 			pager.CustomInfoText+=" 总页数：<font color=\"blue\"><b>" + pager.PageCount.ToString() + "</b></font>";
@@ -158,6 +159,7 @@ namespace SelnoVex.manageNews.News
 			myComm.Parameters.Add("@FileExt",g_FileExt);
 			myComm.ExecuteNonQuery();
 			conn.close();
+			dif.Create();
 			Response.Write("<script>top.menu.window.location.reload();window.location.href='JF_SCategory.aspx'</script>");
 		}
 
