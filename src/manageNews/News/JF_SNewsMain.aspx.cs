@@ -36,6 +36,8 @@ namespace SelnoVex.manageNews.News
 			da0.Fill(da1,pager.PageSize*(pager.CurrentPageIndex-1),pager.PageSize,"url");
 			list_snews.DataSource=da1.Tables["url"] ;
 			list_snews.DataBind();
+			myComm.CommandText="select count(SpecialtyNewsID) from JF_SNews where SpecialtyID=@SpecialtyID";
+			pager.RecordCount=Convert.ToInt32(myComm.ExecuteScalar());
 			
 			pager.CustomInfoText="记录总数：<font color=\"blue\"><b>" + pager.RecordCount.ToString() + "</b></font>";
 			pager.CustomInfoText+=" 总页数：<font color=\"blue\"><b>" + pager.PageCount.ToString() + "</b></font>";
@@ -83,6 +85,7 @@ namespace SelnoVex.manageNews.News
 		private void InitializeComponent()
 		{    
 			this.s_exe.Click += new System.EventHandler(this.s_exe_Click);
+			this.pager.PageChanged += new Wuqi.Webdiyer.PageChangedEventHandler(this.pager_PageChanged);
 			this.Load += new System.EventHandler(this.Page_Load);
 		}
 

@@ -35,6 +35,8 @@ namespace SelnoVex.manageNews.News
 			da0.Fill(da1,pager.PageSize*(pager.CurrentPageIndex-1),pager.PageSize,"tab");
 			list_news.DataSource=da1.Tables["tab"] ;
 			list_news.DataBind();
+			myComm.CommandText="select count(NewsID) from JF_News a where SpecialtyNewsID like '%,'+@SpecialtyNewsID+'%'";
+			pager.RecordCount=Convert.ToInt32(myComm.ExecuteScalar());
 			
 			pager.CustomInfoText="记录总数：<font color=\"blue\"><b>" + pager.RecordCount.ToString() + "</b></font>";
 			pager.CustomInfoText+=" 总页数：<font color=\"blue\"><b>" + pager.PageCount.ToString() + "</b></font>";
@@ -46,6 +48,7 @@ namespace SelnoVex.manageNews.News
 		private void InitializeComponent()
 		{    
 			this.n_exe.Click += new System.EventHandler(this.n_exe_Click);
+			this.pager.PageChanged += new Wuqi.Webdiyer.PageChangedEventHandler(this.pager_PageChanged);
 			this.Load += new System.EventHandler(this.Page_Load);
 		}
 		private void n_exe_Click(object sender, System.EventArgs e)
