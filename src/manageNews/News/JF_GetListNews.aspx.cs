@@ -95,6 +95,7 @@ namespace SelnoVex.manageNews.News
 			string WebUrl="";
 			bool isAuditing=false;
 			bool IsOver=false;
+			bool SkipSame=false;
 			if(conString==null)
 			{
 				inc.PlasesWait(false,"");
@@ -133,6 +134,7 @@ namespace SelnoVex.manageNews.News
 				CategoryID=dr["CategoryID"].ToString();
 				FolderID=dr["FolderID"].ToString();
 				IsOver=Boolean.Parse(dr["IsOver"].ToString());
+				SkipSame=!IsOver;
 				isAuditing=Boolean.Parse(dr["Auditing"].ToString());
 			}
 			else
@@ -237,7 +239,7 @@ namespace SelnoVex.manageNews.News
 				r = new Regex(patternSource+"(?<Source>.+?)"+patternSourcea,RegexOptions.IgnoreCase|RegexOptions.Compiled);
 				for (Match m= r.Match(srcCode); m.Success; m = m.NextMatch())
 					newssource=m.Groups["Source"].ToString();
-				if(IsOver!=true)
+				if(SkipSame)
 				{
 					//略过重复
 					System.Data.SqlClient.SqlCommand cmdsame;
@@ -295,7 +297,7 @@ namespace SelnoVex.manageNews.News
 										for (Match ms = rs.Match(content); ms.Success; ms = ms.NextMatch())
 											if(ms.Groups[0].ToString().Length>0)content=content.Replace(ms.Groups[0].ToString(),patternAdas[k]);
 									}
-									NewsContent=NewsContent+"[VALSALOR:Page]"+content;
+									NewsContent=NewsContent+"[JF:Page]"+content;
 								}
 							}
 						}
