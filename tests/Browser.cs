@@ -60,7 +60,8 @@ namespace SelnoVex.Tests
 					continue;
 				fields[name] = Attribute(input.Value, "value") ?? (type == "checkbox" || type == "radio" ? "on" : "");
 			}
-			foreach (Match area in Regex.Matches(Html, "<textarea([^>]*)>(.*?)</textarea>", RegexOptions.IgnoreCase | RegexOptions.Singleline))
+			// as in a browser, one newline right after <textarea> is not part of the value
+			foreach (Match area in Regex.Matches(Html, "<textarea([^>]*)>(?:\r?\n)?(.*?)</textarea>", RegexOptions.IgnoreCase | RegexOptions.Singleline))
 				fields[Attribute(area.Groups[1].Value, "name")] = WebUtility.HtmlDecode(area.Groups[2].Value);
 			foreach (Match select in Regex.Matches(Html, "<select([^>]*)>(.*?)</select>", RegexOptions.IgnoreCase | RegexOptions.Singleline))
 			{
