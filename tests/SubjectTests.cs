@@ -79,6 +79,7 @@ namespace SelnoVex.Tests
 			Assert.Equal(site.Site + "/", row["DirPath"]);
 			Assert.Equal("htm", row["FileExt"]);
 			Assert.Contains("JF_SNewsMain.aspx?SpecialtyID=" + row["SpecialtyID"] + "\">专题" + name + "</a>", browser.Get("manageNews/News/JF_SCategory.aspx"));
+			Assert.Contains("'JF_SNewsMain.aspx?SpecialtyID=" + row["SpecialtyID"] + "&SpecialtyName=专题" + name + "'", browser.Get("manageNews/News/JF_News_Menu.aspx"));
 		}
 
 		[Fact]
@@ -155,23 +156,28 @@ namespace SelnoVex.Tests
 		}
 
 		[Fact]
-		public void SubjectPageListsItsNewsAndDetachRemovesThem()
+		public void NewsFormAttachesNewsThatTheSubjectPageListsAndDetachRemovesThem()
 		{
 			string t = Unique();
 			string cat = Category("c" + t);
-			string page = SubjectPage(SubjectCategory("s" + t), "p" + t, "[JF:loop NewsType=ztnews,NewsCount=20]<li>[JF:Title]</li>[/JF:loop]");
+			string id = SubjectCategory("s" + t);
+			string page = SubjectPage(id, "p" + t, "[JF:loop NewsType=ztnews,NewsCount=20]<li>[JF:Title]</li>[/JF:loop]");
+			string second = SubjectPage(id, "q" + t, "");
 			string kept = News(cat, "留下" + t, "," + page);
-			string news = News(cat, "移出" + t, ",0," + page);
+			browser.Get("manageNews/News/JF_EditNews.aspx?CategoryID=" + cat + "&CategoryName=c" + t);
+			browser.Submit("a1", "List_NotSubject", "," + page);
+			browser.Submit("a1", "List_NotSubject", "," + second);
+			browser.Submit("n_add", "title", "移出" + t, "Content", "正文");
+			string news = site.Scalar("select NewsID from JF_News where Title=@t", "@t", "移出" + t).ToString();
+			Assert.Equal("," + page + "," + second, site.Scalar("select SpecialtyNewsID from JF_News where NewsID=@id", "@id", news));
 			string file = Path.Combine(site.Site, "s" + t, "p" + t + ".htm");
-			browser.Get("manageNews/News/JF_SNewsMain.aspx?SpecialtyID=" + site.Scalar("select SpecialtyID from JF_SNews where SpecialtyNewsID=@id", "@id", page));
-			browser.Submit("s_exe", "exe", "rewrite", "delid", page);
-			Assert.Contains("<li>移出" + t + "</li>", File.ReadAllText(file));
+			Assert.Contains("<li>移出" + t + "</li><li>留下" + t + "</li>", File.ReadAllText(file));
 
 			string html = browser.Get("manageNews/News/JF_SubjectNews.aspx?SpecialtyNewsID=" + page);
 			Assert.Contains("移出" + t, html);
 			Assert.Contains("留下" + t, html);
 			browser.Submit("n_exe", "delid", news);
-			Assert.Equal(",0", site.Scalar("select SpecialtyNewsID from JF_News where NewsID=@id", "@id", news));
+			Assert.Equal("," + second, site.Scalar("select SpecialtyNewsID from JF_News where NewsID=@id", "@id", news));
 			Assert.Equal("," + page, site.Scalar("select SpecialtyNewsID from JF_News where NewsID=@id", "@id", kept));
 			Assert.DoesNotContain("移出" + t, File.ReadAllText(file));
 			Assert.Contains("<li>留下" + t + "</li>", File.ReadAllText(file));
@@ -303,6 +309,26 @@ namespace SelnoVex.Tests
 			Assert.Equal(1, (int)site.Scalar("select count(*) from JF_News where Title=@t", "@t", "文章一 " + t));
 			Assert.Equal(1, (int)site.Scalar("select count(*) from JF_News where Title=@t", "@t", "文章三 " + t));
 
+		}
+
+		[Fact]
+		public void NewsFormCollectsOneArticleWithItsNextPage()
+		{
+			string t = Unique();
+			string cat = Category("c" + t);
+			string gid = Rule(t, cat, "0", false, false);
+			browser.Get("manageNews/News/JF_EditNews.aspx?NewsUrl=" + Uri.EscapeDataString(other.Url + t + "/a1.htm") + "&gid=" + gid);
+			var fields = browser.Fields();
+			Assert.Equal("文章一 " + t, fields["title"]);
+			Assert.Equal("作者一", fields["author"]);
+			Assert.Equal("来源一", fields["source"]);
+			Assert.Equal(cat, fields["rCategory"]);
+			Assert.Equal("<p>第一页</p><img src=\"" + other.Url + t + "/pic.gif\">[JF:Page]<p>第二页</p>", fields["Content"]);
+			Assert.Contains("录入成功", browser.Submit("n_add"));
+			DataRow news = site.Query("select * from JF_News where Title=@t", "@t", "文章一 " + t).Rows[0];
+			Assert.Equal(cat, news["CategoryID"]);
+			Assert.Equal("作者一", news["Author"]);
+			Assert.EndsWith("[JF:Page]<p>第二页</p>", (string)news["Content"]);
 		}
 
 		[Fact]
