@@ -19,18 +19,6 @@ namespace SelnoVex.Tests
 			this.site = site;
 		}
 
-		static string Unique(string prefix)
-		{
-			return prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
-		}
-
-		Browser Admin()
-		{
-			Browser browser = new Browser(site);
-			browser.SignIn("admin", "admin");
-			return browser;
-		}
-
 		int NewSlot(Browser browser, string name)
 		{
 			browser.Get("manageNews/Ads/JF_Category.aspx");
@@ -66,19 +54,19 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void AdsAreaFramesetMenuAndTotals()
 		{
-			Browser browser = Admin();
+			Browser browser = site.Admin();
 			string frames = browser.Get("manageNews/Ads/JF_Ads.aspx");
 			Assert.Contains("name=\"menu\" src=\"JF_Ads_Menu.aspx\"", frames);
 			Assert.Contains("name=\"main\" src=\"main.aspx\"", frames);
 
-			string name = Unique("slot");
+			string name = site.Unique("slot");
 			int slot = NewSlot(browser, name);
 			string menu = browser.Get("manageNews/Ads/JF_Ads_Menu.aspx");
 			Assert.Contains("folderTree.add(3,1,", menu);
 			Assert.Contains("folderTree.add(" + slot + "6, 3, '" + name + "','JF_AdsManage.aspx?AdsCategoryID=" + slot + "','','main'", menu);
 			Assert.Contains("admin", menu);
 
-			int ad = NewAd(browser, slot, Unique("ad"), "pic", true);
+			int ad = NewAd(browser, slot, site.Unique("ad"), "pic", true);
 			string[] before = Totals(browser);
 			browser.Get("showad.aspx?AdsCategoryID=" + slot);
 			browser.Get("showad.aspx?AdsCategoryID=" + slot);
@@ -102,11 +90,11 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void SlotsAddModifyListAndDeleteWithAdsAndLogs()
 		{
-			Browser browser = Admin();
-			string name = Unique("slot");
+			Browser browser = site.Admin();
+			string name = site.Unique("slot");
 			int slot = NewSlot(browser, name);
 			Assert.Contains("top.menu.location.href='JF_Ads_Menu.aspx'", browser.Html);
-			int ad = NewAd(browser, slot, Unique("ad"), "pic", true);
+			int ad = NewAd(browser, slot, site.Unique("ad"), "pic", true);
 			browser.Get("showad.aspx?AdsCategoryID=" + slot);
 
 			string list = browser.Get("manageNews/Ads/JF_Category.aspx");
@@ -129,9 +117,9 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void AdsAddStartStopSettingsAndDelete()
 		{
-			Browser browser = Admin();
-			int slot = NewSlot(browser, Unique("slot"));
-			int ad = NewAd(browser, slot, Unique("ad"), "flash", false);
+			Browser browser = site.Admin();
+			int slot = NewSlot(browser, site.Unique("slot"));
+			int ad = NewAd(browser, slot, site.Unique("ad"), "flash", false);
 			Assert.Equal("flash", Ad(ad, "AdsType"));
 			Assert.Equal(false, Ad(ad, "AdsState"));
 
@@ -165,9 +153,9 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void EditAdScheduleItAndGetSlotCode()
 		{
-			Browser browser = Admin();
-			int slot = NewSlot(browser, Unique("slot"));
-			string name = Unique("ad");
+			Browser browser = site.Admin();
+			int slot = NewSlot(browser, site.Unique("slot"));
+			string name = site.Unique("ad");
 			int ad = NewAd(browser, slot, name, "pic", true);
 			string code = WebUtility.HtmlDecode(browser.Get("manageNews/Ads/GetAdsCode.aspx"));
 			Match src = Regex.Match(code, "<IFRAME [^>]*src='http://[^']*/(showad\\.aspx\\?AdsCategoryID=" + slot + ")' width=468 height=60></IFRAME>");
@@ -193,10 +181,10 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void ShowadPicksByWeightRefillsAndWritesPictureOrFlash()
 		{
-			Browser browser = Admin();
-			int slot = NewSlot(browser, Unique("slot"));
-			int a = NewAd(browser, slot, Unique("ad"), "pic", true);
-			int b = NewAd(browser, slot, Unique("ad"), "flash", true);
+			Browser browser = site.Admin();
+			int slot = NewSlot(browser, site.Unique("slot"));
+			int a = NewAd(browser, slot, site.Unique("ad"), "pic", true);
+			int b = NewAd(browser, slot, site.Unique("ad"), "flash", true);
 			browser.Get("manageNews/Ads/JF_AdsManage.aspx?AdsCategoryID=" + slot);
 			browser.Submit("setok", "SProportion", "2,1", "SP_AdsID", a + "," + b);
 
@@ -223,9 +211,9 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void UrlLogsClickAndGoesToTheAdsAddress()
 		{
-			Browser browser = Admin();
-			int slot = NewSlot(browser, Unique("slot"));
-			string name = Unique("ad");
+			Browser browser = site.Admin();
+			int slot = NewSlot(browser, site.Unique("slot"));
+			string name = site.Unique("ad");
 			int ad = NewAd(browser, slot, name, "pic", true);
 			Browser visitor = new Browser(site);
 			Assert.Equal("<script>window.location.href='http://target.example/" + name + "'</script>", visitor.Get("url.aspx?AdsID=" + ad));
@@ -238,9 +226,9 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void ViewAndClickLimitsStopTheAd()
 		{
-			Browser browser = Admin();
-			int slot = NewSlot(browser, Unique("slot"));
-			int ad = NewAd(browser, slot, Unique("ad"), "pic", true);
+			Browser browser = site.Admin();
+			int slot = NewSlot(browser, site.Unique("slot"));
+			int ad = NewAd(browser, slot, site.Unique("ad"), "pic", true);
 			browser.Get("manageNews/Ads/JF_AdsManage.aspx?AdsCategoryID=" + slot);
 			browser.Submit("Condition_OK", "ShowState-" + ad, "true", "ShowCount-" + ad, "2");
 			Browser visitor = new Browser(site);
@@ -262,10 +250,10 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void RepeatVisitorFilterHoldsBackViewsAndClicksOfTheSameAddress()
 		{
-			Browser browser = Admin();
-			int slot = NewSlot(browser, Unique("slot"));
-			int ad = NewAd(browser, slot, Unique("ad"), "pic", true);
-			int free = NewAd(browser, NewSlot(browser, Unique("slot")), Unique("ad"), "pic", true);
+			Browser browser = site.Admin();
+			int slot = NewSlot(browser, site.Unique("slot"));
+			int ad = NewAd(browser, slot, site.Unique("ad"), "pic", true);
+			int free = NewAd(browser, NewSlot(browser, site.Unique("slot")), site.Unique("ad"), "pic", true);
 			browser.Get("manageNews/Ads/JF_AdsManage.aspx?AdsCategoryID=" + slot);
 			browser.Submit("Count_OK", "ShowFiltrationIP-" + ad, "true", "ShowTime-" + ad, "60", "ClickFiltrationIP-" + ad, "true", "ClickTime-" + ad, "60");
 			Browser visitor = new Browser(site);
@@ -316,9 +304,9 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void StatisticsCountTheLoggedViewsAndClicks()
 		{
-			Browser browser = Admin();
-			int slot = NewSlot(browser, Unique("slot"));
-			int ad = NewAd(browser, slot, Unique("ad"), "pic", true);
+			Browser browser = site.Admin();
+			int slot = NewSlot(browser, site.Unique("slot"));
+			int ad = NewAd(browser, slot, site.Unique("ad"), "pic", true);
 			Browser visitor = new Browser(site);
 			visitor.Get("showad.aspx?AdsCategoryID=" + slot);
 			visitor.Get("showad.aspx?AdsCategoryID=" + slot);

@@ -17,18 +17,6 @@ namespace SelnoVex.Tests
 			this.site = site;
 		}
 
-		static string Unique()
-		{
-			return Guid.NewGuid().ToString("N").Substring(0, 8);
-		}
-
-		Browser Admin()
-		{
-			Browser browser = new Browser(site);
-			browser.SignIn("admin", "admin");
-			return browser;
-		}
-
 		// A user signed in with password admin888 (stored as inc.Encrypt gives it).
 		Browser User(string name, bool isAdmin, string categoryId, string systemSet)
 		{
@@ -67,7 +55,7 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void FramesetAndDashboard()
 		{
-			string name = "dash" + Unique();
+			string name = site.Unique("dash");
 			site.Query("insert into JF_User(UserName,UserPwd,NickName,NewsState,IsAdmin,CategoryID,SystemSet,LogCount,ErrLogCount) values(@n,'QFHps79XGLP5R2enPydqmQ==',@n,1,0,'','',0,0)", "@n", name);
 			Browser browser = new Browser(site);
 			browser.SignIn(name, "wrong");
@@ -90,13 +78,13 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void NewsMenuListsTheCategoriesTheUserManages()
 		{
-			string u = Unique();
+			string u = site.Unique("");
 			int root = MaxRoot() + 1;
 			int a = Category("menua" + u, root, "0", 0, 1);
 			int a1 = Category("menua1" + u, root, a.ToString(), 1, 0);
 			int b = Category("menub" + u, root + 1, "0", 0, 0);
 
-			Browser admin = Admin();
+			Browser admin = site.Admin();
 			string html = admin.Get("manageNews/News/JF_News_Menu.aspx");
 			Assert.Contains("<script src=\"../images/Tree/tree.js\"></script>", html);
 			Assert.Contains("folderTree.add(" + (a + 100) + ", -1, 'menua" + u + "', 'JF_News_Main.aspx?CategoryID=" + a + "&CategoryName=menua" + u + "','','main');", html);
@@ -129,8 +117,8 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void AddTopChildAndGrandchildCategories()
 		{
-			string u = Unique();
-			Browser browser = Admin();
+			string u = site.Unique("");
+			Browser browser = site.Admin();
 			int root = MaxRoot() + 1;
 			browser.Get("manageNews/Category/JF_EditCategory.aspx");
 			Assert.Equal(site.Site + "/", browser.Fields()["CategoryDir"]);
@@ -187,13 +175,13 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void EditCategoryAndItsSubcategoriesTemplates()
 		{
-			string u = Unique();
+			string u = site.Unique("");
 			int root = MaxRoot() + 1;
 			int top = Category("etop" + u, root, "0", 0, 2);
 			int child = Category("echild" + u, root, top.ToString(), 1, 1);
 			Category("egrand" + u, root, top + "," + child, 2, 0);
 
-			Browser browser = Admin();
+			Browser browser = site.Admin();
 			browser.Get("manageNews/Category/JF_EditCategory.aspx?CategoryID=" + child);
 			Assert.Equal("echild" + u, browser.Fields()["CategoryName"]);
 			Assert.Matches("<input[^>]*name=\"CategoryPath\"[^>]*disabled", browser.Html);
@@ -213,11 +201,11 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void CategoryListPagesAndDeletesACategoryWithoutChildren()
 		{
-			string u = Unique();
+			string u = site.Unique("");
 			int root = MaxRoot() + 1;
 			for (int i = 0; i <= 20; i++)
 				Category("list" + i + "x" + u, root + i, "0", 0, 0);
-			Browser browser = Admin();
+			Browser browser = site.Admin();
 			string html = browser.Get("manageNews/Category/JF_Category.aspx");
 			Assert.Contains("list20x" + u, html);
 			Assert.Contains("list1x" + u, html);
@@ -248,8 +236,8 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void TemplatesAddEditListAndDelete()
 		{
-			string u = Unique();
-			Browser browser = Admin();
+			string u = site.Unique("");
+			Browser browser = site.Admin();
 			browser.Get("manageNews/Category/JF_EditTemplet.aspx");
 			Assert.DoesNotContain("name=\"t_modify\"", browser.Html);
 			browser.Submit("t_add", "Title", "tpl" + u, "TempletType", "新闻模板", "Templet", "<html>" + u + "</html>", "Remark", "r" + u);
@@ -281,8 +269,8 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void TemplateWithoutTitleIsNotAdded()
 		{
-			Browser browser = Admin();
-			string text = "notitle" + Unique();
+			Browser browser = site.Admin();
+			string text = site.Unique("notitle");
 			browser.Get("manageNews/Category/JF_EditTemplet.aspx");
 			browser.Submit("t_add", "Title", "", "Templet", text);
 			Assert.Contains("模板的标题、模板内容不能为空", browser.Html);
@@ -292,10 +280,10 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void PickTemplateIntoCategoryForm()
 		{
-			string u = Unique();
+			string u = site.Unique("");
 			int tid = Templet("pick" + u, "新闻模板", "<p class=\"a\">it's</p>\r\n<a href='/x'>" + u + "</a>");
 			Templet("other" + u, "栏目首页模板", "x");
-			Browser browser = Admin();
+			Browser browser = site.Admin();
 			string form = browser.Get("manageNews/Category/JF_EditCategory.aspx");
 			Assert.Matches("<form name=\"Form1\"[\\s\\S]*<textarea[^>]*id=\"NewsTemplet\"", form);
 			Assert.Contains("JF_SelectTemplet.aspx?TempletType=", form);
@@ -313,7 +301,7 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void ModifyTempletReplacesInTemplatesAndChosenCategories()
 		{
-			string u = Unique();
+			string u = site.Unique("");
 			int one = Templet("mod1" + u, "新闻模板", "a [old" + u + "] b");
 			int two = Templet("mod2" + u, "栏目首页模板", "[old" + u + "][old" + u + "]");
 			int root = MaxRoot() + 1;
@@ -321,7 +309,7 @@ namespace SelnoVex.Tests
 			int other = Category("modo" + u, root + 1, "0", 0, 0);
 			site.Query("update JF_Category set NewsTemplet=@t where CategoryID=@a or CategoryID=@b", "@t", "x old" + u + " y", "@a", cat, "@b", other);
 
-			Browser browser = Admin();
+			Browser browser = site.Admin();
 			browser.Get("manageNews/Other/JF_ModifyTemplet.aspx");
 			Assert.Contains("<input type=\"checkbox\" name=\"categoryid\" value=\"" + cat + "\">", browser.Html);
 			browser.Submit("t_submit", "TempletType", "OhterTemplet", "souText", "[old" + u + "]", "objText", "new");
@@ -338,7 +326,7 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void UserWithoutTheTokenIsRefused()
 		{
-			string u = Unique();
+			string u = site.Unique("");
 			int cat = Category("perm" + u, MaxRoot() + 1, "0", 0, 0);
 			Browser browser = User("perm" + u, false, "", "category|modify,templet|add");
 			string html = browser.Get("manageNews/Category/JF_EditCategory.aspx");

@@ -22,11 +22,6 @@ namespace SelnoVex.Tests
 			this.site = site;
 		}
 
-		static string Unique()
-		{
-			return Guid.NewGuid().ToString("N").Substring(0, 8);
-		}
-
 		// An administrator of its own (the seeded admin's sign-in log is left to the login tests).
 		Browser Admin()
 		{
@@ -44,7 +39,7 @@ namespace SelnoVex.Tests
 
 		string Row(string cid, string title, bool audited, string user = "admin", int daysAgo = 0)
 		{
-			string file = "f" + Unique();
+			string file = site.Unique("f");
 			site.Query("insert into JF_News (Title, Content, FileName, DatePath, CategoryID, Author, Source, Auditing, InputUser, InputDate) values (@t, '<p>text</p>', @f, 'd1', @c, 'au', 'src', @a, @u, @d)",
 				"@t", title, "@f", file, "@c", cid, "@a", audited, "@u", user, "@d", DateTime.Now.AddDays(-daysAgo));
 			return site.Scalar("select NewsID from JF_News where FileName=@f", "@f", file).ToString();
@@ -69,7 +64,7 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void AddNewsWritesThePageOfAnAuditedItemOnly()
 		{
-			string path = "na" + Unique(), cid = Category(path), title = "Added " + path;
+			string path = site.Unique("na"), cid = Category(path), title = "Added " + path;
 			site.Query("insert into JF_SCategory (SpecialtyName, DirName, DirPath, WebPath, Remark, FileExt) values (@n, @n, @d, '', '', 'htm')", "@n", "zt" + path, "@d", site.Site + "/");
 			site.Query("insert into JF_SNews (Title, Editer, Content, FileName, SpecialtyID) select @n, '', @c, 'subject', max(SpecialtyID) from JF_SCategory where DirName=@n", "@n", "zt" + path, "@c", Loop);
 			string subject = site.Scalar("select SpecialtyNewsID from JF_SNews where Title=@n", "@n", "zt" + path).ToString();
@@ -94,7 +89,7 @@ namespace SelnoVex.Tests
 			Assert.Contains("Body " + path, page);
 
 			// another category: items added in the same second get the same file name (hhmmss)
-			string other = "Hidden " + path, path2 = "nn" + Unique(), cid2 = Category(path2);
+			string other = "Hidden " + path, path2 = site.Unique("nn"), cid2 = Category(path2);
 			b.Get("manageNews/News/JF_EditNews.aspx?CategoryID=" + cid2 + "&CategoryName=cat" + path2);
 			b.Submit("n_add", "title", other, "Content", "<p>x</p>", "audit", null);
 			row = site.Query("select * from JF_News where Title=@t", "@t", other).Rows[0];
@@ -106,7 +101,7 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void EditNewsUpdatesTheRowAndWritesThePageAgain()
 		{
-			string path = "ne" + Unique(), cid = Category(path);
+			string path = site.Unique("ne"), cid = Category(path);
 			string id = Row(cid, "Before " + path, true);
 			Browser b = Admin();
 			b.Get("manageNews/News/JF_EditNews.aspx?CategoryID=" + cid + "&CategoryName=cat" + path + "&NewsID=" + id);
@@ -171,7 +166,7 @@ namespace SelnoVex.Tests
 					}
 				}
 			});
-			string path = "nr" + Unique(), cid = Category(path);
+			string path = site.Unique("nr"), cid = Category(path);
 			object word = site.Scalar("select WordWatermark from JF_Setup");
 			site.Query("update JF_Setup set WordWatermark='SelnoVex'");
 			Browser b = Admin();
@@ -179,7 +174,7 @@ namespace SelnoVex.Tests
 			{
 				foreach (string type in new string[] { "0", "1", "2" })
 				{
-					string folder = "img" + Unique();
+					string folder = site.Unique("img");
 					site.Query("insert into JF_FileManage (FolderTitle, FolderName, FolderPath, WebUrl, Root, ParentID, SubCount, CompriseCount, Orders) values (@n, @n, @p, @u, 1, '0', 0, 0, 0)",
 						"@n", folder, "@p", site.Site + "/" + folder + "/", "@u", site.BaseUrl + folder + "/");
 					site.Query("update JF_Setup set WatermarkType=@t, RemoteImageSavePath=(select max(Fid) from JF_FileManage where FolderName=@n)", "@t", type, "@n", folder);
@@ -207,7 +202,7 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void NewsListPagesAndKeepsTheSearchWhenPaging()
 		{
-			string path = "nl" + Unique();
+			string path = site.Unique("nl");
 			string url = List(path), cid = Regex.Match(url, "CategoryID=(\\d+)").Groups[1].Value;
 			for (int i = 0; i < 21; i++)
 				Row(cid, "match " + path + " " + i, false);
@@ -235,7 +230,7 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void NewsListBulkActionsAndSingleDelete()
 		{
-			string path = "nb" + Unique(), target = "nt" + Unique();
+			string path = site.Unique("nb"), target = site.Unique("nt");
 			string url = List(path), cid = Regex.Match(url, "CategoryID=(\\d+)").Groups[1].Value, tid = Category(target);
 			string id = Row(cid, "Bulk " + path, false);
 			string page = PagePath(path, News(id));
@@ -285,7 +280,7 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void TodaysAndUnauditedListsSearchPageAndAct()
 		{
-			string tag = "td" + Unique(), path = "nd" + Unique(), cid = Category(path);
+			string tag = site.Unique("td"), path = site.Unique("nd"), cid = Category(path);
 			string today = Row(cid, tag + " today audited", true);
 			string open = Row(cid, tag + " today open", false);
 			string old = Row(cid, tag + " old open", false, "admin", 3);
@@ -328,7 +323,7 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void RecycleBinRestoresAndDeletesForGood()
 		{
-			string path = "nc" + Unique(), cid = Category(path);
+			string path = site.Unique("nc"), cid = Category(path);
 			string back = Row(cid, "Back " + path, true), gone = Row(cid, "Gone " + path, true);
 			site.Query("update JF_News set isdel=1 where NewsID in (" + back + "," + gone + ")");
 			string file = PagePath(path, News(gone)), comment = Path.Combine(Path.GetDirectoryName(file), "comment_" + News(gone)["FileName"] + "_1.htm");
@@ -361,7 +356,7 @@ namespace SelnoVex.Tests
 		// A signed-in user with the categories and permissions given, an administrator or not.
 		Browser User(string categories, string permissions, out string name, int admin = 0)
 		{
-			name = "u" + Unique();
+			name = site.Unique("u");
 			site.Query("insert into JF_User (UserName, UserPwd, NickName, NewsState, IsAdmin, CategoryID, SystemSet, LogCount, ErrLogCount) values (@n, 'QFHps79XGLP5R2enPydqmQ==', @n, @a, @a, @c, @s, 0, 0)",
 				"@n", name, "@a", admin, "@c", categories, "@s", permissions);
 			Browser b = new Browser(site);
@@ -372,7 +367,7 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void ActingOnAnotherUsersNewsNeedsTheHePermission()
 		{
-			string path = "nh" + Unique(), cid = Category(path), name;
+			string path = site.Unique("nh"), cid = Category(path), name;
 			Browser b = User(cid, "news|del", out name);
 			string mine = Row(cid, "Mine " + path, false, name), theirs = Row(cid, "Theirs " + path, false);
 			string del = "manageNews/News/JF_News_Main.aspx?CategoryID=" + cid + "&Action=DelNews&NewsID=";
@@ -390,7 +385,7 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void CategoryOutsideTheUsersListIsRefused()
 		{
-			string path = "nu" + Unique(), cid = Category(path), outside = Category("nv" + Unique()), name;
+			string path = site.Unique("nu"), cid = Category(path), outside = Category(site.Unique("nv")), name;
 			Row(outside, "Outside " + path, false);
 			Row(cid, "Inside " + path, false);
 			Browser b = User(cid, "", out name);

@@ -17,15 +17,10 @@ namespace SelnoVex.Tests
 			this.site = site;
 		}
 
-		static string Unique(string prefix)
-		{
-			return prefix + Guid.NewGuid().ToString("N").Substring(0, 10);
-		}
-
 		// A working category whose pages are written under the site and served from it.
 		string Category(out string path)
 		{
-			path = Unique("pub");
+			path = site.Unique("pub");
 			site.Query("insert into JF_Category (CategoryName,CategoryRoot,CategoryParent,Orders,CompriseCategoryCount,SubCategoryCount,CategoryPath,FileExt,CategorySet,CategoryDir,CategoryDomain,PageSize,AutoUpdate) values (@n,1,'0',0,0,0,@p,'htm','120|90|0|0|||1|1|',@d,@u,20,0)",
 				"@n", path, "@p", path, "@d", site.Site + "/", "@u", site.BaseUrl + path + "/");
 			return site.Scalar("select CategoryID from JF_Category where CategoryPath=@p", "@p", path).ToString();
@@ -33,7 +28,7 @@ namespace SelnoVex.Tests
 
 		int News(string categoryId, string title, string content, int audited = 1, int deleted = 0)
 		{
-			string file = Unique("n");
+			string file = site.Unique("n");
 			site.Query("insert into JF_News (Title,Content,FileName,DatePath,CategoryID,Auditing,isdel) values (@t,@c,@f,'20240101',@cat,@a,@d)",
 				"@t", title, "@c", content, "@f", file, "@cat", categoryId, "@a", audited, "@d", deleted);
 			return Convert.ToInt32(site.Scalar("select NewsID from JF_News where FileName=@f", "@f", file));
@@ -106,7 +101,7 @@ namespace SelnoVex.Tests
 		{
 			string path;
 			string cat = Category(out path);
-			string kw = Unique("kw") + "++";
+			string kw = site.Unique("kw") + "++";
 			int inTitle = News(cat, "标题" + kw, "");
 			int inContent = News(cat, "其他", "<p>内容" + kw + "</p>");
 			News(cat, kw + "未审核", "", 0);
@@ -121,7 +116,7 @@ namespace SelnoVex.Tests
 			Assert.Contains("<span id=\"Total\">2</span>", html);
 			Assert.Contains((string)NewsRow(inContent)["FileName"], html);
 			Assert.Equal(2, Rows(html));
-			html = browser.Get("search.aspx?keyword=" + Unique("none"));
+			html = browser.Get("search.aspx?keyword=" + site.Unique("none"));
 			Assert.Contains("<span id=\"Total\">0</span>", html);
 			Assert.Equal(0, Rows(html));
 		}
@@ -131,7 +126,7 @@ namespace SelnoVex.Tests
 		{
 			string path;
 			string cat = Category(out path);
-			string kw = Unique("pg");
+			string kw = site.Unique("pg");
 			int oldest = News(cat, kw + " 0", "");
 			for (int i = 1; i <= 20; i++)
 				News(cat, kw + " " + i, "");
@@ -171,7 +166,7 @@ namespace SelnoVex.Tests
 		{
 			string path;
 			string cat = Category(out path);
-			string kw = Unique("ft");
+			string kw = site.Unique("ft");
 			int word = News(cat, "全文 " + kw + " 检索", "");
 			int content = News(cat, "正文", "alpha " + kw + " beta");
 			object old = Setting("SearchFullTxt", 1);
@@ -260,7 +255,7 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void AddReviewRefusesAFilteredWord()
 		{
-			string word = Unique("坏");
+			string word = site.Unique("坏");
 			object old = Setting("FiltrationWord", "甲," + word + ",乙");
 			try
 			{
@@ -288,7 +283,7 @@ namespace SelnoVex.Tests
 			WithReviewTemplets(delegate
 			{
 				string path;
-				int id = News(Category(out path), Unique("评论管理"), "");
+				int id = News(Category(out path), site.Unique("评论管理"), "");
 				string comments = Path.Combine(site.Site, path, "20240101", "comment_" + NewsRow(id)["FileName"] + "_1.htm");
 				int gone = Review(id, "甲评");
 				Review(id, "乙评");
@@ -323,7 +318,7 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void VoteAdminAddsModifiesAndDeletesPolls()
 		{
-			string title = Unique("投票");
+			string title = site.Unique("投票");
 			Browser browser = new Browser(site);
 			browser.SignIn("admin", "admin");
 			browser.Get("manageNews/Other/JF_Vote.aspx");
@@ -365,7 +360,7 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void VoteWritesTheFormAndShowVoteCountsTicks()
 		{
-			string title = Unique("民调");
+			string title = site.Unique("民调");
 			site.Query("insert into JF_VoteClass (Title,Type,DateAndTime) values (@t,'radio',getdate())", "@t", title);
 			string vid = site.Scalar("select VoteClassID from JF_VoteClass where Title=@t", "@t", title).ToString();
 			foreach (string oper in new string[] { "好", "中", "差" })

@@ -18,18 +18,6 @@ namespace SelnoVex.Tests
 			this.site = site;
 		}
 
-		Browser Admin()
-		{
-			Browser browser = new Browser(site);
-			browser.SignIn("admin", "admin");
-			return browser;
-		}
-
-		static string Unique()
-		{
-			return Guid.NewGuid().ToString("N").Substring(0, 8);
-		}
-
 		// A working top-level category (SCHEMA.md §3) whose pages go to site.Site/<path>/; returns its id.
 		string Category(string path, int pageSize)
 		{
@@ -46,7 +34,7 @@ namespace SelnoVex.Tests
 		void News(string categoryId, string title, string author, DateTime date)
 		{
 			site.Query("insert into JF_News (Title, Content, FileName, DatePath, CategoryID, InputDate, Author, Auditing, isdel) values (@title, @content, @file, '2021-03', @cat, @date, @author, 1, 0)",
-				"@title", title, "@content", "text of " + title, "@file", "f" + Unique(), "@cat", categoryId, "@date", date, "@author", author);
+				"@title", title, "@content", "text of " + title, "@file", site.Unique("f"), "@cat", categoryId, "@date", date, "@author", author);
 		}
 
 		string NewsFile(string path, string title)
@@ -78,10 +66,10 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void SiteIndexSavesTemplateAndWritesFrontPage()
 		{
-			string u = Unique(), cat = Category("si" + u, 20);
+			string u = site.Unique(""), cat = Category("si" + u, 20);
 			News(cat, "首页新闻" + u, "a", new DateTime(2021, 3, 5, 10, 0, 0));
 			string file = "index_" + u + ".html";
-			Browser browser = Admin();
+			Browser browser = site.Admin();
 			browser.Get("manageNews/News/JF_Index.aspx");
 			Assert.Contains(site.Site, browser.Html);
 			browser.Submit("i_modify", "IndexPath", site.Site + "/" + file, "IndexTemplet", IndexTemplet(cat));
@@ -104,10 +92,10 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void UpdatePageWritesCategoryPagesAndSiteIndex()
 		{
-			string u = Unique(), path = "up" + u, cat = Category(path, 2);
+			string u = site.Unique(""), path = "up" + u, cat = Category(path, 2);
 			for (int i = 1; i <= 3; i++)
 				News(cat, "栏目新闻" + i + u, "a", new DateTime(2021, 3, i, 8, 0, 0));
-			Browser browser = Admin();
+			Browser browser = site.Admin();
 			browser.Get("manageNews/News/JF_UpdatePage.aspx?Action=UpCatIndex&CategoryID=" + cat + "&CategoryName=x");
 			Assert.Contains("栏目更新成功", browser.Html);
 			string index = Fetch(site.BaseUrl + path + "/index.htm");
@@ -138,11 +126,11 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void RefreshRewritesTickedCategoriesWithinDates()
 		{
-			string u = Unique(), path = "rf" + u, cat = Category(path, 20), other = Category("rx" + u, 20);
+			string u = site.Unique(""), path = "rf" + u, cat = Category(path, 20), other = Category("rx" + u, 20);
 			News(cat, "旧新闻" + u, "a", new DateTime(2020, 1, 5, 9, 0, 0));
 			News(cat, "新新闻" + u, "a", new DateTime(2021, 3, 5, 9, 0, 0));
 			News(other, "未选" + u, "a", new DateTime(2021, 3, 5, 9, 0, 0));
-			Browser browser = Admin();
+			Browser browser = site.Admin();
 			browser.Get("manageNews/Setup/JF_RefurNews.aspx");
 			Assert.Contains("value=\"" + cat + "\"", browser.Html);
 			browser.Submit("s_refurnews", "retype", "1", "categoryid", cat, "stime", "2020-01-01", "etime", "2020-01-31");
@@ -172,8 +160,8 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void EditTaskAddsAndModifiesATask()
 		{
-			string u = Unique(), cat = Category("ta" + u, 20), hour = DateTime.Now.AddHours(12).ToString("HH"), later = DateTime.Now.AddHours(13).ToString("HH");
-			Browser browser = Admin();
+			string u = site.Unique(""), cat = Category("ta" + u, 20), hour = DateTime.Now.AddHours(12).ToString("HH"), later = DateTime.Now.AddHours(13).ToString("HH");
+			Browser browser = site.Admin();
 			browser.Get("manageNews/Setup/JF_EditTask.aspx");
 			Assert.Contains("value=\"" + cat + "\"", browser.Html);
 			browser.Submit("btn_TaskAdd", "TaskType", "IndexCategory,SiteIndex", "CategoryID", cat, "TaskTime", hour);
@@ -199,9 +187,9 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void TaskManageListsAddsAndDeletesTasks()
 		{
-			string u = Unique(), cat = Category("tm" + u, 20), hour = DateTime.Now.AddHours(12).ToString("HH");
+			string u = site.Unique(""), cat = Category("tm" + u, 20), hour = DateTime.Now.AddHours(12).ToString("HH");
 			site.Query("insert into JF_Task (TaskType, TaskTime, TaskCategoryID) values ('IndexCategory,SubCategory', @h, @c)", "@h", hour, "@c", cat);
-			Browser browser = Admin();
+			Browser browser = site.Admin();
 			browser.Get("manageNews/Setup/JF_TaskManage.aspx");
 			Assert.Contains("栏目首页,栏目分页", browser.Html);
 			Assert.Contains("栏目tm" + u, browser.Html);
@@ -221,7 +209,7 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void TimerRequestRunsTasksDueThisHour()
 		{
-			string u = Unique(), due = Category("td" + u, 20), notDue = Category("tn" + u, 20);
+			string u = site.Unique(""), due = Category("td" + u, 20), notDue = Category("tn" + u, 20);
 			News(due, "定时" + u, "a", new DateTime(2021, 3, 5, 9, 0, 0));
 			News(notDue, "不定时" + u, "a", new DateTime(2021, 3, 5, 9, 0, 0));
 			site.Query("insert into JF_Task (TaskType, TaskTime, TaskCategoryID) values ('News,IndexCategory,SubCategory', @h, @c)", "@h", DateTime.Now.ToString("HH"), "@c", due);
@@ -243,11 +231,11 @@ namespace SelnoVex.Tests
 		public void PrivateScriptsAreSetUpAddedEditedRewrittenAndDeleted()
 		{
 			DataTable saved = site.Query("select PrivateJSDirPath, PrivateJSWebUrl from JF_Setup");
-			string u = Unique(), cat = Category("pj" + u, 20), dir = site.Site + "/js" + u, name = "pj" + u;
+			string u = site.Unique(""), cat = Category("pj" + u, 20), dir = site.Site + "/js" + u, name = "pj" + u;
 			News(cat, "脚本新闻" + u, "a", new DateTime(2021, 3, 5, 9, 0, 0));
 			try
 			{
-				Browser browser = Admin();
+				Browser browser = site.Admin();
 				browser.Get("manageNews/Other/JF_PrivateJS.aspx");
 				browser.Submit("p_btn_setup", "PrivateJSDirPath", dir, "PrivateJSWebUrl", site.BaseUrl + "js" + u + "/");
 				Assert.Contains("参数设置修改成功", browser.Html);
@@ -292,11 +280,11 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void StatCountsNewsByColumnForCategoryAndDates()
 		{
-			string u = Unique(), cat = Category("st" + u, 20);
+			string u = site.Unique(""), cat = Category("st" + u, 20);
 			News(cat, "统计1" + u, "甲" + u, new DateTime(2021, 3, 5));
 			News(cat, "统计2" + u, "甲" + u, new DateTime(2021, 3, 9));
 			News(cat, "统计3" + u, "乙" + u, new DateTime(2021, 3, 9));
-			Browser browser = Admin();
+			Browser browser = site.Admin();
 			browser.Get("manageNews/Other/JF_Stat.aspx");
 			Assert.DoesNotContain("value=\"Content\"", browser.Html);
 			Assert.Contains("value=\"" + cat + "\"", browser.Html);

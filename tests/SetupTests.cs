@@ -22,18 +22,6 @@ namespace SelnoVex.Tests
 			this.site = site;
 		}
 
-		Browser Admin()
-		{
-			Browser b = new Browser(site);
-			b.SignIn("admin", "admin");
-			return b;
-		}
-
-		static string Unique(string prefix)
-		{
-			return prefix + Guid.NewGuid().ToString("N").Substring(0, 10);
-		}
-
 		// Adds a folder at JF_EditFolder.aspx (a top folder under the web root when parent is "0"); returns its Fid.
 		string AddFolder(Browser b, string parent, string name)
 		{
@@ -72,14 +60,14 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void SettingsPageShowsAndSavesTheSettingsRow()
 		{
-			Browser b = Admin();
-			string folder = AddFolder(b, "0", Unique("rs"));
+			Browser b = site.Admin();
+			string folder = AddFolder(b, "0", site.Unique("rs"));
 			DataRow old = SaveSetup();
 			try
 			{
 				b.Get("manageNews/Setup/JF_Setup.aspx");
 				Assert.Equal("utf-8", b.Fields()["CharSet"]);
-				string domain = Unique("dom");
+				string domain = site.Unique("dom");
 				b.Submit("s_modify", "YourDomain", domain, "RegisterNO", "", "FileSize", "321", "FileType", "jpg,txt", "PhotoNews", "<img src=pic.gif>",
 					"FiltrationWord", "坏词,bad", "SaveFid", folder, "ReviewTemplet", "评论页", "NewsReviewTemplet", "新闻评论", "WatermarkType", "WordWatermark",
 					"WatermarkWord", "水印", "CharSet", "gb2312", "SearchTime", "7", "SearchFullTxt", "true");
@@ -104,7 +92,7 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void SettingsFullTextButtonsReportDoneThoughTheStandInRefusesTheProcedures()
 		{
-			Browser b = Admin();
+			Browser b = site.Admin();
 			b.Get("manageNews/Setup/JF_Setup.aspx");
 			b.Submit("btn_StartFullTxt");
 			Assert.Contains("全文索引建立成功", b.Html);
@@ -116,9 +104,9 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void EditFolderAddsTopChildAndGrandchildFoldersAndModifiesOne()
 		{
-			Browser b = Admin();
+			Browser b = site.Admin();
 			object maxRoot = site.Scalar("select max(Root) from JF_FileManage");
-			string top = Unique("top");
+			string top = site.Unique("top");
 			string topFid = AddFolder(b, "0", top);
 			Assert.True(Directory.Exists(Path.Combine(site.Site, top)));
 			DataRow t = Folder(topFid);
@@ -126,14 +114,14 @@ namespace SelnoVex.Tests
 				new object[] { t["Root"], t["ParentID"].ToString(), t["SubCount"], t["CompriseCount"], t["Orders"], t["WebUrl"] });
 
 			int maxOrders = Convert.ToInt32(site.Scalar("select max(Orders) from JF_FileManage"));
-			string child = Unique("child");
+			string child = site.Unique("child");
 			string childFid = AddFolder(b, topFid, child);
 			Assert.True(Directory.Exists(Path.Combine(site.Site, top, child)));
 			DataRow c = Folder(childFid);
 			Assert.Equal(new object[] { t["Root"], topFid, 1, maxOrders + 1, site.BaseUrl + top + "/" + child + "/" },
 				new object[] { c["Root"], c["ParentID"].ToString(), c["CompriseCount"], c["Orders"], c["WebUrl"] });
 
-			string grand = Unique("grand");
+			string grand = site.Unique("grand");
 			DataRow g = Folder(AddFolder(b, childFid, grand));
 			Assert.True(Directory.Exists(Path.Combine(site.Site, top, child, grand)));
 			Assert.Equal(new object[] { t["Root"], topFid + "," + childFid, 2, (int)c["Orders"] + 1 },
@@ -156,10 +144,10 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void FileManagerListsRenamesAndDeletesFilesAndFolders()
 		{
-			Browser b = Admin();
-			string name = Unique("fm");
+			Browser b = site.Admin();
+			string name = site.Unique("fm");
 			string fid = AddFolder(b, "0", name);
-			string sub = Unique("fs");
+			string sub = site.Unique("fs");
 			string subFid = AddFolder(b, fid, sub);
 			string dir = Path.Combine(site.Site, name);
 			File.WriteAllText(Path.Combine(dir, "a.txt"), "a");
@@ -193,11 +181,11 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void FileManagerDeletesATickedFolderWithItsChildrenButNotItsLaterSibling()
 		{
-			Browser b = Admin();
-			string top = AddFolder(b, "0", Unique("dt"));
-			string a = AddFolder(b, top, Unique("da"));
-			string a1 = AddFolder(b, a, Unique("da1"));
-			string later = AddFolder(b, top, Unique("db"));
+			Browser b = site.Admin();
+			string top = AddFolder(b, "0", site.Unique("dt"));
+			string a = AddFolder(b, top, site.Unique("da"));
+			string a1 = AddFolder(b, a, site.Unique("da1"));
+			string later = AddFolder(b, top, site.Unique("db"));
 			string laterPath = Folder(later)["FolderPath"].ToString();
 			b.Get("manageNews/Setup/JF_FileManage.aspx?fid=" + top);
 			b.Submit(null, "del.x", "1", "del.y", "1", "DelFolderID", a);
@@ -210,8 +198,8 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void FileManagerCopiesAndCutsFilesIntoAnotherFolder()
 		{
-			Browser b = Admin();
-			string from = Unique("cf"), to = Unique("ct");
+			Browser b = site.Admin();
+			string from = site.Unique("cf"), to = site.Unique("ct");
 			string fromFid = AddFolder(b, "0", from), toFid = AddFolder(b, "0", to);
 			File.WriteAllText(Path.Combine(site.Site, from, "x.txt"), "x");
 			File.WriteAllText(Path.Combine(site.Site, from, "y.txt"), "y");
@@ -235,8 +223,8 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void UploadSavesAllowedFilesAndRefusesOtherTypesAndLargeFiles()
 		{
-			Browser b = Admin();
-			string name = Unique("up");
+			Browser b = site.Admin();
+			string name = site.Unique("up");
 			string fid = AddFolder(b, "0", name);
 			string dir = Path.Combine(site.Site, name);
 			DataRow old = SaveSetup();
@@ -267,8 +255,8 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void UploadForTheNewsPictureMakesAThumbnailAndFillsThePictureField()
 		{
-			Browser b = Admin();
-			string name = Unique("th");
+			Browser b = site.Admin();
+			string name = site.Unique("th");
 			string fid = AddFolder(b, "0", name);
 			b.Get("manageNews/Setup/JF_UploadFile.aspx?Fid=" + fid + "&otype=picpath&ThumbWidth=40&ThumbHeight=30");
 			Assert.True(b.Fields().ContainsKey("CreateSmallImg"));
@@ -284,8 +272,8 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void UploadDrawsTheTextOrTheImageWatermark()
 		{
-			Browser b = Admin();
-			string name = Unique("wm");
+			Browser b = site.Admin();
+			string name = site.Unique("wm");
 			string fid = AddFolder(b, "0", name);
 			string dir = Path.Combine(site.Site, name);
 			DataRow old = SaveSetup();
@@ -324,8 +312,8 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void WindowUploadSavesThePostedFileAndAnswersTheEditor()
 		{
-			Browser b = Admin();
-			string name = Unique("wu");
+			Browser b = site.Admin();
+			string name = site.Unique("wu");
 			string fid = AddFolder(b, "0", name);
 			DataRow old = SaveSetup();
 			try
@@ -348,8 +336,8 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void FileBrowserConnectorAnswersFoldersFilesAndCreatesAndUploads()
 		{
-			Browser b = Admin();
-			string top = Unique("fb"), child = Unique("fc");
+			Browser b = site.Admin();
+			string top = site.Unique("fb"), child = site.Unique("fc");
 			string fid = AddFolder(b, "0", top);
 			string childFid = AddFolder(b, fid, child);
 			string dir = Path.Combine(site.Site, top);
@@ -380,8 +368,8 @@ namespace SelnoVex.Tests
 		DataRow PickList(string page, string table, string key, string nameCol, string buttons, string fields)
 		{
 			string[] btn = buttons.Split(','), f = fields.Split(',');
-			string n = Unique("pl"), url = "manageNews/Setup/" + page;
-			Browser b = Admin();
+			string n = site.Unique("pl"), url = "manageNews/Setup/" + page;
+			Browser b = site.Admin();
 			b.Get(url);
 			b.Submit(btn[0], f[0], n, f[1] == "" ? "x" : f[1], "http://example.com/" + n);
 			Assert.Contains("添加成功", b.Html);
@@ -431,10 +419,10 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void SignInLogListsAllOrOneUserAndDeletesTickedOrAll()
 		{
-			string u = Unique("lu"), v = Unique("lv");
+			string u = site.Unique("lu"), v = site.Unique("lv");
 			AddLog(u, 2);
 			AddLog(v, 1);
-			Browser b = Admin();
+			Browser b = site.Admin();
 			b.Get("manageNews/Setup/JF_LogManage.aspx");
 			Assert.Contains(">" + u + "<", b.Html);
 			Assert.Contains(">" + v + "<", b.Html);
@@ -458,9 +446,9 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void SignInLogPagerCountsTheRowsAndPagesThroughTheQueryString()
 		{
-			string u = Unique("lp");
+			string u = site.Unique("lp");
 			AddLog(u, 21);
-			Browser b = Admin();
+			Browser b = site.Admin();
 			b.Get("manageNews/Setup/JF_LogManage.aspx?UserName=" + u);
 			Assert.Contains("记录总数：<font color=\"blue\"><b>21</b>", b.Html);
 			Assert.Equal(20, Regex.Matches(b.Html, ">" + u + "<").Count);
@@ -473,10 +461,10 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void EditUserAddsAndModifiesAUserWithPermissionsAndCategories()
 		{
-			Browser b = Admin();
+			Browser b = site.Admin();
 			b.Get("manageNews/User/JF_EditUser.aspx");
 			Assert.Equal(63, Regex.Matches(b.Html, "name=\"SystemSet\"").Count);
-			string u = Unique("us");
+			string u = site.Unique("us");
 			b.Submit("u_add", "UserName", u, "UserPwd", "pw1", "con_UserPwd", "pw1", "NickName", "nick", "IsAdmin", "False",
 				"SystemSet", "system|log,system|editor", "CategoryID", "3,5", "NewsState", "on");
 			Assert.Contains("用户添加成功", b.Html);
@@ -504,7 +492,7 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void UserListDeletesAUserAndSendsANonAdministratorToMyInfo()
 		{
-			string u = Unique("ud");
+			string u = site.Unique("ud");
 			site.Query("insert into JF_User(UserName,UserPwd,NickName,NewsState,IsAdmin,CategoryID,SystemSet) values(@u,'uTg4414WtrA=',@u,0,0,'','')", "@u", u);
 			Browser ub = new Browser(site);
 			ub.SignIn(u, "admin");
@@ -512,7 +500,7 @@ namespace SelnoVex.Tests
 			Assert.DoesNotContain(">admin<", ub.Html);
 			Assert.Contains("window.location.href='JF_EditMyinfo.aspx'", ub.Get("manageNews/User/JF_EditUser.aspx"));
 
-			Browser b = Admin();
+			Browser b = site.Admin();
 			string id = site.Scalar("select UserID from JF_User where UserName=@u", "@u", u).ToString();
 			b.Get("manageNews/User/JF_User.aspx?UserID=" + id);
 			Assert.Null(site.Scalar("select UserID from JF_User where UserName=@u", "@u", u));
@@ -522,7 +510,7 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void MyInfoChangesOwnPasswordAndNicknameThenSignsInWithTheNewPassword()
 		{
-			string u = Unique("me");
+			string u = site.Unique("me");
 			site.Query("insert into JF_User(UserName,UserPwd,NickName,NewsState,IsAdmin,CategoryID,SystemSet) values(@u,'uTg4414WtrA=',@u,0,0,'','')", "@u", u);
 			Browser ub = new Browser(site);
 			ub.SignIn(u, "admin");
@@ -539,7 +527,7 @@ namespace SelnoVex.Tests
 			Assert.Contains("不匹配", new Browser(site).SignIn(u, "admin"));
 
 			Browser ghost = new Browser(site);
-			ghost.Cookies.Add(new Uri(site.BaseUrl), new System.Net.Cookie("JF_UserName", Unique("ghost")));
+			ghost.Cookies.Add(new Uri(site.BaseUrl), new System.Net.Cookie("JF_UserName", site.Unique("ghost")));
 			Assert.Contains("window.location.href='JF_User.aspx'", ghost.Get("manageNews/User/JF_EditMyinfo.aspx"));
 			site.Query("delete from JF_User where UserName=@u", "@u", u);
 		}

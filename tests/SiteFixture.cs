@@ -65,6 +65,20 @@ namespace SelnoVex.Tests
 			}
 		}
 
+		// A name that no other test uses.
+		public string Unique(string prefix)
+		{
+			return prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
+		}
+
+		// A browser signed in as the seeded administrator.
+		public Browser Admin()
+		{
+			Browser browser = new Browser(this);
+			browser.SignIn("admin", "admin");
+			return browser;
+		}
+
 		public string Log(string name)
 		{
 			string path = Path.Combine(Work, "run", name);

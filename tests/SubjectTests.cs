@@ -25,11 +25,6 @@ namespace SelnoVex.Tests
 			browser.SignIn("admin", "admin");
 		}
 
-		static string Unique()
-		{
-			return Guid.NewGuid().ToString("N").Substring(0, 8);
-		}
-
 		// A news category as a row, its files under the web root.
 		string Category(string name)
 		{
@@ -69,7 +64,7 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void SubjectCategoryAddMakesFolderAndIsListed()
 		{
-			string name = "s" + Unique();
+			string name = site.Unique("s");
 			browser.Get("manageNews/News/JF_SCategory.aspx");
 			Assert.Equal(site.Site + "/", browser.Fields()["DirPath"]);
 			browser.Submit("s_add", "CategoryName", "专题" + name, "DirName", name, "WebPath", site.BaseUrl + name + "/", "Remark", "备注");
@@ -85,7 +80,7 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void SubjectCategoryModifyChangesNameWebPathAndRemark()
 		{
-			string name = "s" + Unique();
+			string name = site.Unique("s");
 			string id = SubjectCategory(name);
 			browser.Get("manageNews/News/JF_SCategory.aspx?action=modify&SpecialtyID=" + id);
 			Assert.Equal(name, browser.Fields()["CategoryName"]);
@@ -100,9 +95,9 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void SubjectCategoryDeleteTakesItsSubjectPages()
 		{
-			string id = SubjectCategory("s" + Unique());
-			SubjectPage(id, "p" + Unique(), "a");
-			SubjectPage(id, "p" + Unique(), "b");
+			string id = SubjectCategory(site.Unique("s"));
+			SubjectPage(id, site.Unique("p"), "a");
+			SubjectPage(id, site.Unique("p"), "b");
 			browser.Get("manageNews/News/JF_SCategory.aspx?action=del&SpecialtyID=" + id);
 			Assert.Equal(0, (int)site.Scalar("select count(*) from JF_SCategory where SpecialtyID=@id", "@id", id));
 			Assert.Equal(0, (int)site.Scalar("select count(*) from JF_SNews where SpecialtyID=@id", "@id", id));
@@ -111,9 +106,9 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void SubjectCategoryListPagesThroughPostBack()
 		{
-			string first = SubjectCategory("s" + Unique());
+			string first = SubjectCategory(site.Unique("s"));
 			for (int i = 0; i < 20; i++)
-				SubjectCategory("s" + Unique());
+				SubjectCategory(site.Unique("s"));
 			string link = "JF_SNewsMain.aspx?SpecialtyID=" + first + "\"";
 			Assert.DoesNotContain(link, browser.Get("manageNews/News/JF_SCategory.aspx"));
 			Assert.Contains("__doPostBack('pager','2')", browser.Html);
@@ -123,7 +118,7 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void SubjectPageAddWritesFileAndModifyRewritesIt()
 		{
-			string name = "s" + Unique();
+			string name = site.Unique("s");
 			string id = SubjectCategory(name);
 			string file = Path.Combine(site.Site, name, "p1.htm");
 			browser.Get("manageNews/News/JF_EditSNews.aspx?SpecialtyID=" + id);
@@ -142,7 +137,7 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void SubjectPagesListRewriteAndDelete()
 		{
-			string name = "s" + Unique();
+			string name = site.Unique("s");
 			string id = SubjectCategory(name);
 			string page = SubjectPage(id, "p" + name, "<p>旧</p>");
 			string file = Path.Combine(site.Site, name, "p" + name + ".htm");
@@ -158,7 +153,7 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void NewsFormAttachesNewsThatTheSubjectPageListsAndDetachRemovesThem()
 		{
-			string t = Unique();
+			string t = site.Unique("");
 			string cat = Category("c" + t);
 			string id = SubjectCategory("s" + t);
 			string page = SubjectPage(id, "p" + t, "[JF:loop NewsType=ztnews,NewsCount=20]<li>[JF:Title]</li>[/JF:loop]");
@@ -187,15 +182,15 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void SubjectListsPageThroughPostBack()
 		{
-			string t = Unique();
+			string t = site.Unique("");
 			string id = SubjectCategory("s" + t);
 			string cat = Category("c" + t);
 			string first = SubjectPage(id, "p" + t, "");
 			string news = News(cat, "n" + t, "," + first);
 			for (int i = 0; i < 20; i++)
 			{
-				SubjectPage(id, "p" + Unique(), "");
-				News(cat, "n" + Unique(), "," + first);
+				SubjectPage(id, site.Unique("p"), "");
+				News(cat, site.Unique("n"), "," + first);
 			}
 			string box = "name=\"delid\" value=\"";
 			Assert.DoesNotContain(box + first + "\"", browser.Get("manageNews/News/JF_SNewsMain.aspx?SpecialtyID=" + id));
@@ -209,13 +204,13 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void AddRefusesAFolderOrAFileNameInUse()
 		{
-			string name = "s" + Unique();
+			string name = site.Unique("s");
 			Directory.CreateDirectory(Path.Combine(site.Site, name));
 			browser.Get("manageNews/News/JF_SCategory.aspx");
 			Assert.Contains("目录已经存在", browser.Submit("s_add", "CategoryName", name, "DirName", name));
 			Assert.Equal(0, (int)site.Scalar("select count(*) from JF_SCategory where DirName=@n", "@n", name));
 
-			string id = SubjectCategory("s" + Unique());
+			string id = SubjectCategory(site.Unique("s"));
 			SubjectPage(id, "p" + name, "<p>原来</p>");
 			browser.Get("manageNews/News/JF_EditSNews.aspx?SpecialtyID=" + id);
 			Assert.Contains("专题文件名已经存在", browser.Submit("n_add", "title", "重名", "SubjectFileName", "p" + name, "Content", "x"));
@@ -225,7 +220,7 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void RuleAddAndModify()
 		{
-			string t = Unique();
+			string t = site.Unique("");
 			string cat = Category("c" + t);
 			browser.Get("manageNews/News/JF_EditGetNews.aspx?gid=0");
 			Assert.Contains("采集规则添加成功", browser.Submit("g_add", "Title", "规则" + t, "CategoryID", cat, "GetCount", "5", "Auditing", "on",
@@ -253,7 +248,7 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void RuleListAndDelete()
 		{
-			string t = Unique();
+			string t = site.Unique("");
 			string gid = Rule(t, Category("c" + t), "0", false, false);
 			Assert.Contains("JF_GetListNews.aspx?gid=" + gid + "\"", browser.Get("manageNews/News/JF_GetNews.aspx"));
 			Assert.Contains("模板删除成功", browser.Get("manageNews/News/JF_GetNews.aspx?gid=" + gid));
@@ -263,7 +258,7 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void RunRuleListsArticlesAndImportsTheTickedOnes()
 		{
-			string t = Unique();
+			string t = site.Unique("");
 			string cat = Category("c" + t);
 			site.Query("insert into JF_FileManage(FolderTitle,FolderName,FolderPath,WebUrl,Root) values(@n,@n,@p,@u,1)", "@n", "f" + t, "@p", site.Site + "/f" + t + "/", "@u", site.BaseUrl + "f" + t + "/");
 			string folder = site.Scalar("select Fid from JF_FileManage where FolderName=@n", "@n", "f" + t).ToString();
@@ -300,7 +295,7 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void RunRuleSkipsEveryTitleAlreadyThere()
 		{
-			string t = Unique();
+			string t = site.Unique("");
 			string cat = Category("c" + t);
 			News(cat, "文章三 " + t, "");
 			string at = other.Url + t + "/";
@@ -314,7 +309,7 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void NewsFormCollectsOneArticleWithItsNextPage()
 		{
-			string t = Unique();
+			string t = site.Unique("");
 			string cat = Category("c" + t);
 			string gid = Rule(t, cat, "0", false, false);
 			browser.Get("manageNews/News/JF_EditNews.aspx?NewsUrl=" + Uri.EscapeDataString(other.Url + t + "/a1.htm") + "&gid=" + gid);
@@ -334,7 +329,7 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void EditGetTxtCollectsOneArticleAndSavesIt()
 		{
-			string t = Unique();
+			string t = site.Unique("");
 			string cat = Category("c" + t);
 			string gid = Rule(t, cat, "0", false, false);
 			site.Query("update JF_GetNews set g_Title=@a,g_Content=@b,g_Author=@c,g_Source=@d,s_ad=@e,o_ad=@f,g_Audit=1 where gid=@g",
