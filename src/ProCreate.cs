@@ -1163,7 +1163,7 @@ namespace SelnoVex
 						theCommand.Parameters.Add("@SqlType","ExecuteSql");
 						InputUser=theCommand.ExecuteScalar().ToString();
 
-						if(InputUser!=inc.GetUserCookies("UserName","/ManageNews/News/JF_TodayNews.aspx"))
+						if(InputUser!=inc.GetUserCookies("UserName","/manageNews/News/JF_TodayNews.aspx"))
 							inc.ChkPermission("news|he|auditing");
 						else
 							inc.ChkPermission("news|auditing");
