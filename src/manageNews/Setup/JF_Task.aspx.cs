@@ -130,12 +130,30 @@ namespace SelnoVex.manageNews.Setup
                         if (TaskType.ToLower().IndexOf("indexcategory") != -1)//生成栏目首页
                         {
                             string[] CategoryList = TaskCategoryID.Split(',');
-                            for (int i2 = 0; i2 < CategoryList.Length; i2++) cd.GetCategoryPro(CategoryList[i2], 1);
+                            conn.open();
+                            for (int i2 = 0; i2 < CategoryList.Length; i2++)
+                            {
+                                string cateid = CategoryList[i2];
+                                SqlCommand PaSql = new SqlCommand("select CategoryParent from JF_Category where CategoryID=@CategoryID", conn.dbconn);
+                                PaSql.Parameters.Add("@CategoryID", cateid);
+                                if (PaSql.ExecuteScalar().ToString() != "0") cateid = PaSql.ExecuteScalar().ToString() + "," + cateid;
+                                cd.GetCategoryPro(cateid, 1);
+                            }
+                            conn.close();
                         }
                         if (TaskType.ToLower().IndexOf("subcategory") != -1)//不包含首页
                         {
                             string[] CategoryList = TaskCategoryID.Split(',');
-                            for (int i2 = 0; i2 < CategoryList.Length; i2++) cd.GetCategoryPro(CategoryList[i2], 2);
+                            conn.open();
+                            for (int i2 = 0; i2 < CategoryList.Length; i2++)
+                            {
+                                string cateid = CategoryList[i2];
+                                SqlCommand PaSql = new SqlCommand("select CategoryParent from JF_Category where CategoryID=@CategoryID", conn.dbconn);
+                                PaSql.Parameters.Add("@CategoryID", cateid);
+                                if (PaSql.ExecuteScalar().ToString() != "0") cateid = PaSql.ExecuteScalar().ToString() + "," + cateid;
+                                cd.GetCategoryPro(cateid, 2);
+                            }
+                            conn.close();
                         }
                     }
                 }
