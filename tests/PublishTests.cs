@@ -194,12 +194,13 @@ namespace SelnoVex.Tests
 			Assert.Contains("栏目首页,栏目分页", browser.Html);
 			Assert.Contains("栏目tm" + u, browser.Html);
 			Assert.DoesNotContain("记录总数：<font color=\"blue\"><b>0<", browser.Html);
+			Assert.Contains("name=\"CategoryID\" value=\"" + cat + "\"", browser.Html);
 
-			browser.Submit("btn_taskadd", "TaskType", "Subject", "TaskTime", hour);
+			browser.Submit("btn_taskadd", "TaskType", "News", "TaskTime", hour, "CategoryID", cat);
 			Assert.Contains("添加成功", browser.Html);
-			string added = site.Scalar("select max(Tid) from JF_Task where TaskType='Subject' and TaskTime=@h", "@h", hour).ToString();
+			string added = site.Scalar("select max(Tid) from JF_Task where TaskType='News' and TaskCategoryID=@c", "@c", cat).ToString();
 
-			string tid = site.Scalar("select Tid from JF_Task where TaskCategoryID=@c", "@c", cat).ToString();
+			string tid = site.Scalar("select min(Tid) from JF_Task where TaskCategoryID=@c", "@c", cat).ToString();
 			browser.Get("manageNews/Setup/JF_TaskManage.aspx");
 			browser.Submit("btn_TaskDel", "delid", tid + "," + added);
 			Assert.Contains("删除成功", browser.Html);

@@ -42,6 +42,10 @@ namespace SelnoVex.manageNews.Setup
             adapter.Fill(MyDataSet, pager.PageSize * (pager.CurrentPageIndex - 1), pager.PageSize, "url");
             this.list_task.DataSource = MyDataSet.Tables["url"];
             this.list_task.DataBind();
+            DataSet CategorySet = new DataSet();
+            new SqlDataAdapter("select CategoryID,CategoryName from JF_Category order by CategoryRoot desc,orders", conn.dbconn).Fill(CategorySet);
+            this.list_category.DataSource = CategorySet;
+            this.list_category.DataBind();
             pager.CustomInfoText = "记录总数：<font color=\"blue\"><b>" + pager.RecordCount.ToString() + "</b></font>";
             pager.CustomInfoText += " 总页数：<font color=\"blue\"><b>" + pager.PageCount.ToString() + "</b></font>";
             pager.CustomInfoText += " 当前页：<font color=\"red\"><b>" + pager.CurrentPageIndex.ToString() + "</b></font>";
