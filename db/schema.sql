@@ -226,14 +226,7 @@ CREATE TABLE JF_GetNews (
 	SAd ntext NULL,
 	EAd ntext NULL,
 	CharSet nvarchar(20) NULL,
-	Remark nvarchar(255) NULL,
-	g_Title ntext NULL,
-	g_Content ntext NULL,
-	g_Author ntext NULL,
-	g_Source ntext NULL,
-	s_ad ntext NULL,
-	o_ad ntext NULL,
-	g_Audit bit NOT NULL DEFAULT 0
+	Remark nvarchar(255) NULL
 )
 GO
 

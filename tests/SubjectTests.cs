@@ -329,32 +329,33 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void EditGetTxtCollectsOneArticleAndSavesIt()
 		{
-			string t = site.Unique("");
+			// the rule as JF_EditGetNews writes it, over an article in utf-8
+			string t = site.Unique("u");
 			string cat = Category("c" + t);
-			string gid = Rule(t, cat, "0", false, false);
-			site.Query("update JF_GetNews set g_Title=@a,g_Content=@b,g_Author=@c,g_Source=@d,s_ad=@e,o_ad=@f,g_Audit=1 where gid=@g",
-				"@a", "<h1>(?<title>.+?)</h1>", "@b", "<!--begin-->(?<content>[\\s\\S]+?)<!--end-->", "@c", "<em>(?<Author>.+?)</em>",
-				"@d", "<cite>(?<Source>.+?)</cite>", "@e", "ADV\\d+", "@f", "[广告]", "@g", gid);
+			browser.Get("manageNews/News/JF_EditGetNews.aspx?gid=0");
+			browser.Submit("g_add", "Title", "rule" + t, "CategoryID", cat, "Auditing", "on", "CharSet", "utf-8", "STitle", "<h1>", "ETitle", "</h1>",
+				"SContent", "<!--begin-->", "EContent", "<!--end-->", "SAuthor", "<em>", "EAuthor", "</em>", "SSource", "<cite>", "ESource", "</cite>", "SAd", "ADV123", "EAd", "广告");
+			string gid = site.Scalar("select gid from JF_GetNews where Title=@t", "@t", "rule" + t).ToString();
 			browser.Get("manageNews/News/JF_EditGetTxt.aspx?gid=" + gid + "&NewsUrl=" + Uri.EscapeDataString(other.Url + t + "/a2.htm"));
 			var fields = browser.Fields();
 			Assert.Equal("文章二 " + t, fields["title"]);
 			Assert.Equal("作者二", fields["author"]);
 			Assert.Equal("来源二", fields["source"]);
-			Assert.Equal("<p>第二篇 [广告]</p>", fields["content"]);
+			Assert.Equal("<p>第二篇 广告</p>", fields["content"]);
 			Assert.Equal(cat, fields["category"]);
 			Assert.Equal("on", fields["audit"]);
 			Assert.Contains("录入成功", browser.Submit("n_add"));
 			DataRow news = site.Query("select * from JF_News where Title=@t", "@t", "文章二 " + t).Rows[0];
-			Assert.Equal("<p>第二篇 [广告]</p>", news["Content"]);
+			Assert.Equal("<p>第二篇 广告</p>", news["Content"]);
 			Assert.Equal(true, news["Auditing"]);
 			Assert.Equal(cat, news["CategoryID"]);
-			Assert.Contains("第二篇 [广告]", File.ReadAllText(Path.Combine(site.Site, "c" + t, (string)news["DatePath"], news["FileName"] + ".htm")));
+			Assert.Contains("第二篇 广告", File.ReadAllText(Path.Combine(site.Site, "c" + t, (string)news["DatePath"], news["FileName"] + ".htm")));
 		}
 	}
 
 	// The other site that the rules collect from, on another loopback address (the site treats
 	// pictures on its own host, 127.0.0.1, as its own): a list page with a next list page, and
-	// articles, one with a next page and a picture, in gb2312 under /<token>/.
+	// articles, one with a next page and a picture, in gb2312 under /<token>/ (utf-8 where the token starts with u).
 	class OtherSite
 	{
 		public string Url;
@@ -376,7 +377,7 @@ namespace SelnoVex.Tests
 				{
 					HttpListenerContext context = listener.GetContext();
 					string[] path = context.Request.Url.AbsolutePath.Trim('/').Split('/');
-					byte[] body = path[path.Length - 1] == "pic.gif" ? Gif : Encoding.GetEncoding("gb2312").GetBytes(Page(path[0], path[path.Length - 1]));
+					byte[] body = path[path.Length - 1] == "pic.gif" ? Gif : Encoding.GetEncoding(path[0].StartsWith("u") ? "utf-8" : "gb2312").GetBytes(Page(path[0], path[path.Length - 1]));
 					context.Response.OutputStream.Write(body, 0, body.Length);
 					context.Response.Close();
 				}

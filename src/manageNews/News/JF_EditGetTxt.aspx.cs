@@ -211,23 +211,24 @@ namespace SelnoVex.manageNews.News
 			{
 				inc.PlasesWait(true, "正在获取数据, 请稍等...");
 				conn.open();
-				SqlCommand mycommand=new SqlCommand("select g_Content,g_Title,g_Author,g_Source,CategoryID,s_ad,o_ad,FolderID,g_Audit from JF_GetNews where gid=@gid",conn.dbconn);
+				SqlCommand mycommand=new SqlCommand("select STitle,ETitle,SContent,EContent,SAuthor,EAuthor,SSource,ESource,Auditing,CategoryID,SAd,EAd,FolderID,CharSet from JF_GetNews where gid=@gid",conn.dbconn);
 				mycommand.Parameters.Add("@gid",gid);
 				SqlDataReader myreader=mycommand.ExecuteReader();
 				if (myreader.Read())
 				{
-					string g_title=myreader["g_Title"].ToString();
-					string g_Author=myreader["g_Author"].ToString();
-					string g_Content=myreader["g_Content"].ToString();
-					string g_Source=myreader["g_Source"].ToString();
+					string g_title=inc.Regstr(myreader["STitle"].ToString())+"(?<title>.+?)"+inc.Regstr(myreader["ETitle"].ToString());
+					string g_Author=inc.Regstr(myreader["SAuthor"].ToString())+"(?<Author>.+?)"+inc.Regstr(myreader["EAuthor"].ToString());
+					string g_Content=inc.Regstr(myreader["SContent"].ToString())+"(?<content>[\\s\\S]+?)"+inc.Regstr(myreader["EContent"].ToString());
+					string g_Source=inc.Regstr(myreader["SSource"].ToString())+"(?<Source>.+?)"+inc.Regstr(myreader["ESource"].ToString());
 					string g_CategoryID=myreader["CategoryID"].ToString();
-					string s_ad=myreader["s_ad"].ToString();
-					string o_ad=myreader["o_ad"].ToString();
+					string s_ad=inc.Regstr(myreader["SAd"].ToString());
+					string o_ad=inc.Regstr(myreader["EAd"].ToString());
+					string charset=myreader["CharSet"].ToString();
 					FolderID=myreader["FolderID"].ToString();
 					audit.Checked=myreader.GetBoolean(8);
 					myreader.Close();
 					//采集新闻
-					string strResult = inc.GetSource(newsUrl, "gb2312");
+					string strResult = inc.GetSource(newsUrl, charset);
 					//　获取标题
 					System.Text.RegularExpressions.Match Mstitle;
 					System.Text.RegularExpressions.Regex Rstitle = new System.Text.RegularExpressions.Regex(@"" + g_title + "", RegexOptions.Compiled | RegexOptions.IgnoreCase);
