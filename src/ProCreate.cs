@@ -1591,7 +1591,7 @@ namespace SelnoVex
 							if(strNewsType_Array[i]=="udlnews")
 								udlnews=true;
 							if(strNewsType_Array[i]=="ztnews")
-								strNewsType=strNewsType+" and SpecialtyNewsID like '%,"+SubjectID+"%'";
+								strNewsType=strNewsType+" and SpecialtyNewsID+',' like '%,"+SubjectID+",%'";
 						}
 					}
 					sql=sql+strNewsType;

@@ -123,6 +123,7 @@ namespace SelnoVex.Tests
 			string file = Path.Combine(site.Site, name, "p1.htm");
 			browser.Get("manageNews/News/JF_EditSNews.aspx?SpecialtyID=" + id);
 			Assert.StartsWith("zt@", browser.Fields()["SubjectFileName"]);
+			Assert.Contains("[JF:loop NewsType=ztnews,NewsCount=20]", browser.Html);
 			Assert.Contains("专题添加成功", browser.Submit("n_add", "title", "专题页", "editer", "编辑甲", "SubjectFileName", "p1", "Content", "<p>第一版</p>"));
 			Assert.Contains("<p>第一版</p>", File.ReadAllText(file));
 			string page = site.Scalar("select SpecialtyNewsID from JF_SNews where SpecialtyID=@id and FileName='p1'", "@id", id).ToString();
@@ -159,6 +160,7 @@ namespace SelnoVex.Tests
 			string page = SubjectPage(id, "p" + t, "[JF:loop NewsType=ztnews,NewsCount=20]<li>[JF:Title]</li>[/JF:loop]");
 			string second = SubjectPage(id, "q" + t, "");
 			string kept = News(cat, "留下" + t, "," + page);
+			News(cat, "其他" + t, "," + page + "1");
 			browser.Get("manageNews/News/JF_EditNews.aspx?CategoryID=" + cat + "&CategoryName=c" + t);
 			browser.Submit("a1", "List_NotSubject", "," + page);
 			browser.Submit("a1", "List_NotSubject", "," + second);
@@ -167,10 +169,12 @@ namespace SelnoVex.Tests
 			Assert.Equal("," + page + "," + second, site.Scalar("select SpecialtyNewsID from JF_News where NewsID=@id", "@id", news));
 			string file = Path.Combine(site.Site, "s" + t, "p" + t + ".htm");
 			Assert.Contains("<li>移出" + t + "</li><li>留下" + t + "</li>", File.ReadAllText(file));
+			Assert.DoesNotContain("其他" + t, File.ReadAllText(file));
 
 			string html = browser.Get("manageNews/News/JF_SubjectNews.aspx?SpecialtyNewsID=" + page);
 			Assert.Contains("移出" + t, html);
 			Assert.Contains("留下" + t, html);
+			Assert.DoesNotContain("其他" + t, html);
 			browser.Submit("n_exe", "delid", news);
 			Assert.Equal("," + second, site.Scalar("select SpecialtyNewsID from JF_News where NewsID=@id", "@id", news));
 			Assert.Equal("," + page, site.Scalar("select SpecialtyNewsID from JF_News where NewsID=@id", "@id", kept));

@@ -24,7 +24,7 @@ function Modify(){
 	<tr><td>文件名</td><td><asp:TextBox id="SubjectFileName" runat="server" /></td></tr>
 	<tr><td>编辑</td><td><asp:TextBox id="editer" runat="server" /></td></tr>
 	<tr><td>专题页模板</td><td><asp:TextBox id="Content" runat="server" TextMode="MultiLine" Rows="20" Columns="80" /><br>
-		专题新闻列表: [JF:loop NewsType=ztnews NewsCount=20]&lt;a href="[JF:NewsPath]"&gt;[JF:Title]&lt;/a&gt;[/JF:loop]</td></tr>
+		专题新闻列表: [JF:loop NewsType=ztnews,NewsCount=20]&lt;a href="[JF:NewsPath]"&gt;[JF:Title]&lt;/a&gt;[/JF:loop]</td></tr>
 	<tr><td colspan="2"><asp:Button id="n_add" runat="server" Text="添加专题" /> <asp:Button id="n_modify" runat="server" Text="修改专题" Visible="false" />
 		<a href="JF_SNewsMain.aspx?SpecialtyID=<%= SpecialtyID %>">返回</a></td></tr>
 </table>

@@ -28,14 +28,14 @@ namespace SelnoVex.manageNews.News
 		{
 			conn.open();
 
-			SqlCommand myComm=new SqlCommand("select Title,InputDate,CategoryID,NewsID,Auditing,DatePath,FileName,TitleColor,(select count(newsid) from JF_Review b where a.NewsID=b.NewsID) as ReviewCount from JF_News a where SpecialtyNewsID like '%,'+@SpecialtyNewsID+'%' order by NewsID desc",conn.dbconn);
+			SqlCommand myComm=new SqlCommand("select Title,InputDate,CategoryID,NewsID,Auditing,DatePath,FileName,TitleColor,(select count(newsid) from JF_Review b where a.NewsID=b.NewsID) as ReviewCount from JF_News a where SpecialtyNewsID+',' like '%,'+@SpecialtyNewsID+',%' order by NewsID desc",conn.dbconn);
 			myComm.Parameters.Add("@SpecialtyNewsID",SpecialtyNewsID==null ? "" : SpecialtyNewsID);
 			SqlDataAdapter da0=new SqlDataAdapter(myComm);
 			DataSet da1=new DataSet();
 			da0.Fill(da1,pager.PageSize*(pager.CurrentPageIndex-1),pager.PageSize,"tab");
 			list_news.DataSource=da1.Tables["tab"] ;
 			list_news.DataBind();
-			myComm.CommandText="select count(NewsID) from JF_News a where SpecialtyNewsID like '%,'+@SpecialtyNewsID+'%'";
+			myComm.CommandText="select count(NewsID) from JF_News a where SpecialtyNewsID+',' like '%,'+@SpecialtyNewsID+',%'";
 			pager.RecordCount=Convert.ToInt32(myComm.ExecuteScalar());
 			
 			pager.CustomInfoText="记录总数：<font color=\"blue\"><b>" + pager.RecordCount.ToString() + "</b></font>";
