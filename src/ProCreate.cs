@@ -1211,6 +1211,17 @@ namespace SelnoVex
 				case "recommend":
 					for (int i=0; i<strDelID.Length;i++)
 					{
+						SqlCommand userCommand=new SqlCommand("sp_jfnewsdata",conn.dbconn);
+						userCommand.CommandType=CommandType.StoredProcedure;
+						userCommand.Parameters.Add("@SqlCommand","select InputUser From JF_News where NewsID=");
+						userCommand.Parameters.Add("@ID",strDelID[i]);
+						userCommand.Parameters.Add("@SqlType","ExecuteSql");
+
+						if(userCommand.ExecuteScalar().ToString()!=inc.GetUserCookies("UserName",HttpContext.Current.Request.RawUrl))
+							inc.ChkPermission("news|he|modify");
+						else
+							inc.ChkPermission("news|modify");
+
 						SqlCommand theCommand=new SqlCommand("sp_jfnewsdata",conn.dbconn);
 						theCommand.CommandType=CommandType.StoredProcedure;	
 						theCommand.Parameters.Add("@SqlCommand","update JF_News set recommend=1 where NewsID=");
@@ -1222,6 +1233,17 @@ namespace SelnoVex
 				case "unrecommend":
 					for (int i=0; i<strDelID.Length;i++)
 					{
+						SqlCommand userCommand=new SqlCommand("sp_jfnewsdata",conn.dbconn);
+						userCommand.CommandType=CommandType.StoredProcedure;
+						userCommand.Parameters.Add("@SqlCommand","select InputUser From JF_News where NewsID=");
+						userCommand.Parameters.Add("@ID",strDelID[i]);
+						userCommand.Parameters.Add("@SqlType","ExecuteSql");
+
+						if(userCommand.ExecuteScalar().ToString()!=inc.GetUserCookies("UserName",HttpContext.Current.Request.RawUrl))
+							inc.ChkPermission("news|he|modify");
+						else
+							inc.ChkPermission("news|modify");
+
 						SqlCommand theCommand=new SqlCommand("sp_jfnewsdata",conn.dbconn);
 						theCommand.CommandType=CommandType.StoredProcedure;	
 						theCommand.Parameters.Add("@SqlCommand","update JF_News set recommend=0 where NewsID=");

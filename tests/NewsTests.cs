@@ -308,6 +308,16 @@ namespace SelnoVex.Tests
 			b.Get("manageNews/News/JF_TodayNews.aspx" + search);
 			b.Submit("n_exe", "exe", "recommend", "delid", today);
 			Assert.Equal(true, News(today)["Recommend"]);
+			string name;
+			Browser u = User(cid, "news|today,news|modify", out name);
+			string mine = Row(cid, "Mine " + path, false, name);
+			u.Get("manageNews/News/JF_TodayNews.aspx");
+			u.Submit("n_exe", "exe", "recommend", "delid", mine);
+			Assert.Equal(true, News(mine)["Recommend"]);
+			u.Get("manageNews/News/JF_TodayNews.aspx");
+			u.Submit("n_exe", "exe", "unrecommend", "delid", today);
+			Assert.Contains("权限不足", u.Html);
+			Assert.Equal(true, News(today)["Recommend"]);
 
 			for (int i = 0; i < 20; i++)
 				Row(cid, tag + " more " + i, false);
