@@ -238,7 +238,7 @@ namespace SelnoVex
 					System.Web.HttpContext.Current.Response.End();
 					return UserCookies;
 				}else{
-					CurUrl=System.Web.HttpContext.Current.Server.UrlDecode(CurUrl);
+					CurUrl=System.Web.HttpContext.Current.Server.UrlEncode(CurUrl);
 				
 					System.Web.HttpContext.Current.Response.Write("<script>top.window.location.href='../Login/JF_Login.aspx?ReturnUrl="+CurUrl+"'</script>");
 					System.Web.HttpContext.Current.Response.End();

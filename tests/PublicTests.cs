@@ -6,7 +6,7 @@ using Xunit;
 
 namespace SelnoVex.Tests
 {
-	// The public site: prev/next, clicks, search, reviews and their admin pages, polls.
+	// The public site: prev/next, clicks, search, reviews and their admin pages, polls; the way to sign-in.
 	[Collection("site")]
 	public class PublicTests
 	{
@@ -377,6 +377,13 @@ namespace SelnoVex.Tests
 			Assert.Contains(title, html);
 			Assert.Contains("<span id=\"Total\">1</span>", html);
 			Assert.Equal(new int[] { 0, 1, 0 }, new int[] { Convert.ToInt32(Options(vid).Rows[0]["StatCount"]), Convert.ToInt32(Options(vid).Rows[1]["StatCount"]), Convert.ToInt32(Options(vid).Rows[2]["StatCount"]) });
+		}
+
+		[Fact]
+		public void SignedOutVisitorGoesToSignInWithTheWholeAddress()
+		{
+			string html = new Browser(site).Get("manageNews/News/JF_TodayNews.aspx?Key=O'Neil&Field=Title");
+			Assert.Contains("top.window.location.href='../Login/JF_Login.aspx?ReturnUrl=%2fmanageNews%2fNews%2fJF_TodayNews.aspx%3fKey%3dO%27Neil%26Field%3dTitle'", html);
 		}
 	}
 }
