@@ -56,10 +56,10 @@ namespace SelnoVex
 		{
 			inc  cs  = new inc();
 			DataClass data = new DataClass();
-			cs.open();
 			bool isadmin=false;
 			string cateid= "";
 			string userName = (GetUserCookies("UserName", HttpContext.Current.Request.RawUrl) ?? "").Replace("'", "''");
+			cs.open();
 			SqlDataReader rs=data.GetDataReader("select IsAdmin,CategoryID From JF_User where UserName='"+ userName +"'",cs.dbconn);
 			if(rs.Read()){
 				cateid=rs[1].ToString();
@@ -91,10 +91,10 @@ namespace SelnoVex
 		public static Boolean ChkPermission(string PermissionStr)
 		{
 			inc cs  = new inc();
+			string userName = (inc.GetUserCookies("UserName", HttpContext.Current.Request.RawUrl) ?? "").Replace("'", "''");
 			cs.open();
 			SqlCommand myCommand  = new SqlCommand("sp_jfnewsdata",cs.dbconn);		
 			myCommand.CommandType = CommandType.StoredProcedure;
-			string userName = (inc.GetUserCookies("UserName", HttpContext.Current.Request.RawUrl) ?? "").Replace("'", "''");
 			myCommand.Parameters.Add("@SqlCommand","select IsAdmin,CategoryID,SystemSet From JF_User where UserName='"+ userName +"'");	
 			myCommand.Parameters.Add("@SqlType","ExecuteSql");
 			SqlDataReader  data = myCommand.ExecuteReader();
@@ -106,6 +106,8 @@ namespace SelnoVex
 				{
 					if(SysSet.IndexOf(PermissionStr) == -1)
 					{
+						data.Close();
+						cs.close();
 						HttpContext.Current.Response.Write("<script>alert('权限不足，当前操作需要更高的权限请与管理员联系!');history.back();</script>");
 						HttpContext.Current.Response.End();
 						return false;
@@ -114,6 +116,8 @@ namespace SelnoVex
 			}
 			else
 			{
+				data.Close();
+				cs.close();
 				HttpContext.Current.Response.Write("<script>alert('您未登录或登录超时');top.window.location.href='../Login/JF_Login.aspx'</script>");
 				return false;
 			}
