@@ -450,9 +450,10 @@ namespace SelnoVex
 						{
 
 							case "1":
+								System.Drawing.Image image = null;
 								try
 								{
-									System.Drawing.Image image =   System.Drawing.Image.FromFile(savepath+i);
+									image =   System.Drawing.Image.FromFile(savepath+i);
 									System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(image);
 									g.DrawImage( image, 0, 0, image.Width, image.Height);
 									System.Drawing.Font crFont = new  System.Drawing.Font("Verdana", 12);
@@ -462,18 +463,27 @@ namespace SelnoVex
 								
 									g.DrawString(strText,crFont,crBrush,10,10);//从00,00开始    
 									g.Dispose();
+									crFont.Dispose();
+									crBrush.Dispose();
 									image.Save(savepath + imgname2);  // 保存为打印的file
 									image.Dispose();
 									System.IO.File.Delete(savepath+i);   
 								}
-								catch{}								
+								catch
+								{
+									//不能加水印的图片(如索引色GIF)按原图保存
+									if(image!=null) image.Dispose();
+									System.IO.File.Copy(savepath+i,savepath+imgname2,true);
+									System.IO.File.Delete(savepath+i);
+								}
 								break;
 							case "2":
 								string im = System.IO.Path.GetDirectoryName(HttpContext.Current.Request.PhysicalPath);
 								im = System.IO.Path.GetDirectoryName(im) + "/images/watermark/watermark.gif";
+								System.Drawing.Image image1 = null;
 								try
 								{
-									System.Drawing.Image image1 =   System.Drawing.Image.FromFile(savepath+i);
+									image1 =   System.Drawing.Image.FromFile(savepath+i);
 									//水印只作用于宽度大于50像素的图片
 									if(image1.Width > 50)
 									{
@@ -484,12 +494,24 @@ namespace SelnoVex
 											0, 0, copyImage.Width, copyImage.Height,
 											GraphicsUnit.Pixel);
 										g1.Dispose();
+										copyImage.Dispose();
 										image1.Save(savepath + imgname2);  // 保存为打印的file
 										image1.Dispose();
 										System.IO.File.Delete(savepath+i);   
 									}
+									else
+									{
+										image1.Dispose();
+										System.IO.File.Move(savepath+i,savepath+imgname2);
+									}
 								}
-								catch {}
+								catch
+								{
+									//不能加水印的图片按原图保存
+									if(image1!=null) image1.Dispose();
+									System.IO.File.Copy(savepath+i,savepath+imgname2,true);
+									System.IO.File.Delete(savepath+i);
+								}
 								break;
 							default:
 								if(System.IO.File.Exists(savepath+imgname2))
