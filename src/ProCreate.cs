@@ -239,7 +239,8 @@ namespace SelnoVex
 
 					ReviewTotal=System.Text.RegularExpressions.Regex.Replace(ReviewTotal,"<JF:ListPage>",strListPage.ToString(),RegexOptions.IgnoreCase);
 					ReviewTotal=System.Text.RegularExpressions.Regex.Replace(ReviewTotal,@"\[JF:ListPage\]",strListPage.ToString(),RegexOptions.IgnoreCase);
-					ReviewTotal = ReviewTotal.Replace(ProTxt,ReviewTag(NewsID,Title,fp,ReviewText,intPageSize,i));
+					if(ProTxt!="")
+						ReviewTotal = ReviewTotal.Replace(ProTxt,ReviewTag(NewsID,Title,fp,ReviewText,intPageSize,i));
 					ReviewTotal=System.Text.RegularExpressions.Regex.Replace(ReviewTotal,@"\[JF:NewsPath\]",fp,RegexOptions.IgnoreCase);
 					ReviewTotal=System.Text.RegularExpressions.Regex.Replace(ReviewTotal,"<JF:NewsPath>",fp,RegexOptions.IgnoreCase);
 					ReviewTotal=System.Text.RegularExpressions.Regex.Replace(ReviewTotal,@"\[JF:Title\]",Title,RegexOptions.IgnoreCase);
@@ -281,7 +282,8 @@ namespace SelnoVex
 
 					ReviewTotal=System.Text.RegularExpressions.Regex.Replace(ReviewTotal,"<JF:ListPage>",strListPage.ToString(),RegexOptions.IgnoreCase);
 					ReviewTotal=System.Text.RegularExpressions.Regex.Replace(ReviewTotal,@"\[JF:ListPage\]",strListPage.ToString(),RegexOptions.IgnoreCase);
-					ReviewTotal = ReviewTotal.Replace(ProTxt,ReviewTag(NewsID,Title,fp,ReviewText,intPageSize,1));
+					if(ProTxt!="")
+						ReviewTotal = ReviewTotal.Replace(ProTxt,ReviewTag(NewsID,Title,fp,ReviewText,intPageSize,1));
 					ReviewTotal=System.Text.RegularExpressions.Regex.Replace(ReviewTotal,@"\[JF:NewsPath\]",fp,RegexOptions.IgnoreCase);
 					ReviewTotal=System.Text.RegularExpressions.Regex.Replace(ReviewTotal,"<JF:NewsPath>",fp,RegexOptions.IgnoreCase);
 					ReviewTotal=System.Text.RegularExpressions.Regex.Replace(ReviewTotal,@"\[JF:Title\]",Title,RegexOptions.IgnoreCase);
@@ -372,7 +374,8 @@ namespace SelnoVex
 					CreateDir(CategoryDir+CategoryPath+"\\"+DatePath);
 					string ReviewTotal=ReviewTemplet;
 					string fp_review=CategoryDir+CategoryPath+"\\"+DatePath+"\\comment_"+FileName+".js";
-					ReviewTotal = ReviewTotal.Replace(ProTxt,ReviewTag(NewsID,Title,fp,ReviewText,intPageSize,1));					
+					if(ProTxt!="")
+						ReviewTotal = ReviewTotal.Replace(ProTxt,ReviewTag(NewsID,Title,fp,ReviewText,intPageSize,1));					
 					ReviewTotal=System.Text.RegularExpressions.Regex.Replace(ReviewTotal,@"\[JF:NewsPath\]",fp,RegexOptions.IgnoreCase);
 					ReviewTotal=System.Text.RegularExpressions.Regex.Replace(ReviewTotal,"<JF:NewsPath>",fp,RegexOptions.IgnoreCase);
 					ReviewTotal=System.Text.RegularExpressions.Regex.Replace(ReviewTotal,@"\[JF:Title\]",Title,RegexOptions.IgnoreCase);
@@ -2038,7 +2041,9 @@ namespace SelnoVex
 				CorrTxt = CorrTxt.Replace(@"[JF:Content]",ReviewContent);
 
 				string FromIP=CorrData.Tables[0].Rows[i]["FromIP"].ToString();
-				FromIP=FromIP.Substring(0,FromIP.LastIndexOf("."))+".*";
+				int IPEnd=FromIP.LastIndexOfAny(new char[]{'.',':'});
+				if(IPEnd!=-1)
+					FromIP=FromIP.Substring(0,IPEnd+1)+"*";
 				
 				CorrTxt = CorrTxt.Replace(@"<JF:ReviewIP>",FromIP);
 				CorrTxt = CorrTxt.Replace(@"[JF:ReviewIP]",FromIP);

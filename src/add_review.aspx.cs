@@ -65,11 +65,17 @@ namespace SelnoVex
 			pc.AddReview(NewsID);
 			pc.AddReviewJS(NewsID);
 			pc.Dispose();
+			//来源不是本站页面时返回上页
+			if(Request.UrlReferrer==null || Request.UrlReferrer.Host!=Request.Url.Host)
+			{
+				Response.Write("<script>alert('评论添加成功!');history.back()</script>");
+				return;
+			}
 			string burl=Request.UrlReferrer.ToString();
 			string mpath=burl.Substring(0,burl.LastIndexOf("/"));//返回地址
 			string extendstr=Path.GetExtension(burl);
 			string newpath=mpath+ "/comment_"+istr+"_1" + extendstr;
-			Response.Write("<script>alert('评论添加成功!');window.location.href='"+newpath+"'</script>");
+			Response.Write("<script>alert('评论添加成功!');window.location.href='"+HttpUtility.JavaScriptStringEncode(newpath)+"'</script>");
 		}
 
 		#region Web 窗体设计器生成的代码
