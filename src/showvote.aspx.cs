@@ -56,7 +56,7 @@ namespace SelnoVex
                     System.Data.SqlClient.SqlCommand cmd = new SqlCommand("sp_jfnewsdata", conn.dbconn);
                     cmd.CommandType = CommandType.StoredProcedure;
                     cmd.Parameters.Add("@SqlCommand", "update JF_Vote set StatCount=StatCount+1 where ID=");
-                    cmd.Parameters.Add("@ID", str[i]);
+                    cmd.Parameters.Add("@ID", inc.FilterSql(str[i],true,true));
 
                     cmd.Parameters.Add("@SqlType", "ExecuteSql");
                     cmd.ExecuteNonQuery();
