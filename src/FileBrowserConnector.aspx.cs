@@ -99,7 +99,7 @@ namespace SelnoVex
 								
 
 				string sExtension = Path.GetExtension(sFileName);
-				newFilename=DateTime.Now.ToString("yyyyhhmmss")+sExtension;
+				newFilename=DateTime.Now.ToString("yyyyMMddHHmmssfff")+sExtension;
 				//读取上传文件类型及大小权限
 				string filetype="";
 				int filesize=1024;
@@ -133,6 +133,7 @@ namespace SelnoVex
 			Response.Write("<script type=\"text/javascript\">");
 			Response.Write("window.parent.frames['frmUpload'].OnUploadCompleted(" + errn + ",'" + newFilename.Replace("'", "\\'") + "') ;");
 			Response.Write("</script>");
+			conn.close();
 			Response.End();
 		}
 		

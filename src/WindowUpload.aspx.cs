@@ -57,7 +57,7 @@ namespace SelnoVex
 				else
 				{
 					string strFileExtension = System.IO.Path.GetExtension(objFile.FileName);
-					strFileName = System.DateTime.Now.ToString("yyyyhhmmss") + strFileExtension;
+					strFileName = System.DateTime.Now.ToString("yyyyMMddHHmmssfff") + strFileExtension;
 					SqlCommand Cmd = new SqlCommand("select FileSize,FileType from JF_Setup", conn.dbconn);
 					SqlDataReader Sdr = Cmd.ExecuteReader();
 					if (Sdr.Read())
@@ -84,7 +84,13 @@ namespace SelnoVex
 					else
 						objFile.SaveAs(fileFullName);
 				}
+				conn.close();
 				SendResults(errorNumber, Siteurl + strFileName, strFileName);
+			}
+			else
+			{
+				RowsSdr.Close();
+				conn.close();
 			}
 		}
 
