@@ -48,12 +48,14 @@ namespace SelnoVex {
 				Title = dr["title"].ToString();
 				Type = dr["type"].ToString();
 			} else {
+				dr.Close();
+				conn.close();
 				Response.Write("投票不存在或已删除");
 				Response.End();
 			}
 			dr.Close();
 			Script += "javastr+=\"<form method='post' action='http://" + Request.Url.Host + Request.ApplicationPath + "/showvote.aspx?VoteClassID=" + VoteClassID + "' onsubmit='windowOpener()' target='JF_Vote'>\"\n";
-			Script += "javastr+=\"" + Title + "<br>\";\n";
+			Script += "javastr+=\"" + HttpUtility.JavaScriptStringEncode(Title) + "<br>\";\n";
 			SqlCommand = "select VoteOper,StatCount,ID from JF_Vote where VoteClassID=";
 			command = new SqlCommand("sp_jfnewsdata", conn.dbconn);
 			command.CommandType = CommandType.StoredProcedure;
@@ -62,7 +64,7 @@ namespace SelnoVex {
 			command.Parameters.Add("@SqlType", "ExecuteSql");
 			dr = command.ExecuteReader();
 			while (dr.Read()) {
-				Script += "javastr+=\"<input type='" + Type + "' name='id' value='" + dr["ID"].ToString() + "'>" + dr["VoteOper"].ToString() + "<BR>\"\n";
+				Script += "javastr+=\"<input type='" + Type + "' name='id' value='" + dr["ID"].ToString() + "'>" + HttpUtility.JavaScriptStringEncode(dr["VoteOper"].ToString()) + "<BR>\"\n";
 			}
 			dr.Close();
 			conn.close();

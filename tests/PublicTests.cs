@@ -381,13 +381,14 @@ namespace SelnoVex.Tests
 			string title = site.Unique("民调");
 			site.Query("insert into JF_VoteClass (Title,Type,DateAndTime) values (@t,'radio',getdate())", "@t", title);
 			string vid = site.Scalar("select VoteClassID from JF_VoteClass where Title=@t", "@t", title).ToString();
-			foreach (string oper in new string[] { "好", "中", "差" })
+			foreach (string oper in new string[] { "好", "中", "\"差\"" })
 				site.Query("insert into JF_Vote (VoteOper,VoteClassID,StatCount) values (@o,@v,0)", "@o", oper, "@v", vid);
 			DataTable options = Options(vid);
 			Browser browser = new Browser(site);
 			string script = browser.Get("vote.aspx?VoteClassID=" + vid);
 			Assert.Contains("action='http://127.0.0.1//showvote.aspx?VoteClassID=" + vid + "'", script);
 			Assert.Contains("<input type='radio' name='id' value='" + options.Rows[1]["ID"] + "'>中<BR>", script);
+			Assert.Contains("'>\\\"差\\\"<BR>", script);
 			Assert.Contains("document.write(javastr);", script);
 			Assert.Contains(title, browser.Get("vote.aspx"));
 
