@@ -79,7 +79,7 @@ namespace SelnoVex
             string iscontent;
             key=inc.FilterSql(bot_txt.Text,false,true);
             iscontent=bot_content.Checked.ToString();
-            Response.Write("<script>window.location.href='?keyword=" + key + "&content=" + iscontent + "'</script>");
+            Response.Write("<script>window.location.href='?keyword=" + Server.UrlEncode(key) + "&content=" + iscontent + "'</script>");
         }
         public string DelHtml(string txt)
         {
@@ -162,7 +162,10 @@ namespace SelnoVex
             if (!Page.IsPostBack)
             {
                 if (keyword=="0")
+                {
+                    conn.close();
                     return ; 
+                }
 
                 try
                 {
@@ -207,6 +210,7 @@ namespace SelnoVex
                 catch
                 { }
 
+                conn.close();//BindData 自己打开连接
                 BindData(ssql);
 			}
 			else
@@ -224,6 +228,7 @@ namespace SelnoVex
                     if (Request.Cookies["SearchState"].Value == "true")
                     {
                         Response.Write("<script>alert('每次搜索时间间隔 " + SearchTime + " 秒 ');history.back();</script>");
+                        conn.close();
                         Response.End();
                     }
                 Response.Cookies["SearchState"].Value = "true";
@@ -251,7 +256,7 @@ namespace SelnoVex
             string iscontent;
             key=inc.FilterSql(top_txt.Text,false,true);
             iscontent=top_content.Checked.ToString();
-            Response.Write("<script>window.location.href='?keyword=" + key + "&content=" + iscontent + "'</script>");
+            Response.Write("<script>window.location.href='?keyword=" + Server.UrlEncode(key) + "&content=" + iscontent + "'</script>");
         }
     }
 }

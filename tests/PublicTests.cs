@@ -146,10 +146,10 @@ namespace SelnoVex.Tests
 			{
 				Browser browser = new Browser(site);
 				browser.Get("search.aspx");
-				string html = browser.Submit("top_btn", "top_txt", "新闻", "top_content", "on");
-				Assert.Equal("?keyword=新闻&content=True", ScriptTarget(html));
+				string html = browser.Submit("top_btn", "top_txt", "C++ 新闻", "top_content", "on");
+				Assert.Equal("?keyword=C%2b%2b+%e6%96%b0%e9%97%bb&content=True", ScriptTarget(html));
 				browser.Get("search.aspx" + ScriptTarget(html));
-				Assert.Equal("新闻", browser.Fields()["top_txt"]);
+				Assert.Equal("C++ 新闻", browser.Fields()["top_txt"]);
 				Assert.Equal("on", browser.Fields()["top_content"]);
 				html = browser.Submit("bot_btn", "bot_txt", "其他");
 				Assert.Contains("alert('每次搜索时间间隔 60 秒 ')", html);
