@@ -196,6 +196,11 @@ namespace SelnoVex
                 }
                 conn.close();
             }
+            else
+            {
+                adsReader.Close();
+                conn.close();
+            }
         }
     }
 }

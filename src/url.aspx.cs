@@ -132,6 +132,11 @@ namespace SelnoVex
                 conn.close();
                 Response.Write("<script>window.location.href='" +ObjUrl+ "'</script>");
             }
+            else
+            {
+                myReader.Close();
+                conn.close();
+            }
         }
     }
 }
