@@ -87,7 +87,7 @@ namespace SelnoVex
             if (myReader.Read()) 
             {
                 if(showtitle=="true")
-                    Response.Write("document.write('" + myReader["Title"].ToString()+"');");
+                    Response.Write("document.write('" + HttpUtility.JavaScriptStringEncode(myReader["Title"].ToString())+"');");
                 else 
                 {
                     string burl=prefixurl + myReader["DatePath"].ToString() + "/" + myReader["FileName"].ToString()+"."+ defaultext;
@@ -95,7 +95,7 @@ namespace SelnoVex
                     if (Boolean.Parse(myReader["TitleNews"].ToString())) 
                         burl=myReader["ObjUrl"].ToString();
 
-                    Response.Write("<script>window.location.href='" + burl + "';</script>");
+                    Response.Write("<script>window.location.href='" + HttpUtility.JavaScriptStringEncode(burl) + "';</script>");
                 }
             }
             else

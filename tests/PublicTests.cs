@@ -75,6 +75,10 @@ namespace SelnoVex.Tests
 			Assert.Equal("http://example.com/x.htm", ScriptTarget(browser.Get(link + third + "&OType=next")));
 			Assert.Contains("history.back()", browser.Get(link + linked + "&OType=next"));
 			Assert.Equal("document.write('');", browser.Get(link + first + "&OType=prev&ShowTitle=true").Trim());
+			int quoted = News(cat, "O'Neil", "");
+			Assert.Equal("document.write('O\\u0027Neil');", browser.Get(link + linked + "&OType=next&ShowTitle=true").Trim());
+			site.Query("update JF_News set TitleNews=1,ObjUrl='http://example.com/O''Neil.htm' where NewsID=@id", "@id", quoted);
+			Assert.Equal("http://example.com/O\\u0027Neil.htm", ScriptTarget(browser.Get(link + linked + "&OType=next")));
 		}
 
 		[Fact]
