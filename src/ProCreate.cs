@@ -239,7 +239,8 @@ namespace SelnoVex
 
 					ReviewTotal=System.Text.RegularExpressions.Regex.Replace(ReviewTotal,"<JF:ListPage>",strListPage.ToString(),RegexOptions.IgnoreCase);
 					ReviewTotal=System.Text.RegularExpressions.Regex.Replace(ReviewTotal,@"\[JF:ListPage\]",strListPage.ToString(),RegexOptions.IgnoreCase);
-					ReviewTotal = ReviewTotal.Replace(ProTxt,ReviewTag(NewsID,Title,fp,ReviewText,intPageSize,i));
+					if(ProTxt!="")
+						ReviewTotal = ReviewTotal.Replace(ProTxt,ReviewTag(NewsID,Title,fp,ReviewText,intPageSize,i));
 					ReviewTotal=System.Text.RegularExpressions.Regex.Replace(ReviewTotal,@"\[JF:NewsPath\]",fp,RegexOptions.IgnoreCase);
 					ReviewTotal=System.Text.RegularExpressions.Regex.Replace(ReviewTotal,"<JF:NewsPath>",fp,RegexOptions.IgnoreCase);
 					ReviewTotal=System.Text.RegularExpressions.Regex.Replace(ReviewTotal,@"\[JF:Title\]",Title,RegexOptions.IgnoreCase);
@@ -281,7 +282,8 @@ namespace SelnoVex
 
 					ReviewTotal=System.Text.RegularExpressions.Regex.Replace(ReviewTotal,"<JF:ListPage>",strListPage.ToString(),RegexOptions.IgnoreCase);
 					ReviewTotal=System.Text.RegularExpressions.Regex.Replace(ReviewTotal,@"\[JF:ListPage\]",strListPage.ToString(),RegexOptions.IgnoreCase);
-					ReviewTotal = ReviewTotal.Replace(ProTxt,ReviewTag(NewsID,Title,fp,ReviewText,intPageSize,1));
+					if(ProTxt!="")
+						ReviewTotal = ReviewTotal.Replace(ProTxt,ReviewTag(NewsID,Title,fp,ReviewText,intPageSize,1));
 					ReviewTotal=System.Text.RegularExpressions.Regex.Replace(ReviewTotal,@"\[JF:NewsPath\]",fp,RegexOptions.IgnoreCase);
 					ReviewTotal=System.Text.RegularExpressions.Regex.Replace(ReviewTotal,"<JF:NewsPath>",fp,RegexOptions.IgnoreCase);
 					ReviewTotal=System.Text.RegularExpressions.Regex.Replace(ReviewTotal,@"\[JF:Title\]",Title,RegexOptions.IgnoreCase);
@@ -372,7 +374,8 @@ namespace SelnoVex
 					CreateDir(CategoryDir+CategoryPath+"\\"+DatePath);
 					string ReviewTotal=ReviewTemplet;
 					string fp_review=CategoryDir+CategoryPath+"\\"+DatePath+"\\comment_"+FileName+".js";
-					ReviewTotal = ReviewTotal.Replace(ProTxt,ReviewTag(NewsID,Title,fp,ReviewText,intPageSize,1));					
+					if(ProTxt!="")
+						ReviewTotal = ReviewTotal.Replace(ProTxt,ReviewTag(NewsID,Title,fp,ReviewText,intPageSize,1));					
 					ReviewTotal=System.Text.RegularExpressions.Regex.Replace(ReviewTotal,@"\[JF:NewsPath\]",fp,RegexOptions.IgnoreCase);
 					ReviewTotal=System.Text.RegularExpressions.Regex.Replace(ReviewTotal,"<JF:NewsPath>",fp,RegexOptions.IgnoreCase);
 					ReviewTotal=System.Text.RegularExpressions.Regex.Replace(ReviewTotal,@"\[JF:Title\]",Title,RegexOptions.IgnoreCase);
@@ -1211,6 +1214,17 @@ namespace SelnoVex
 				case "recommend":
 					for (int i=0; i<strDelID.Length;i++)
 					{
+						SqlCommand userCommand=new SqlCommand("sp_jfnewsdata",conn.dbconn);
+						userCommand.CommandType=CommandType.StoredProcedure;
+						userCommand.Parameters.Add("@SqlCommand","select InputUser From JF_News where NewsID=");
+						userCommand.Parameters.Add("@ID",strDelID[i]);
+						userCommand.Parameters.Add("@SqlType","ExecuteSql");
+
+						if(userCommand.ExecuteScalar().ToString()!=inc.GetUserCookies("UserName",HttpContext.Current.Request.RawUrl))
+							inc.ChkPermission("news|he|modify");
+						else
+							inc.ChkPermission("news|modify");
+
 						SqlCommand theCommand=new SqlCommand("sp_jfnewsdata",conn.dbconn);
 						theCommand.CommandType=CommandType.StoredProcedure;	
 						theCommand.Parameters.Add("@SqlCommand","update JF_News set recommend=1 where NewsID=");
@@ -1222,6 +1236,17 @@ namespace SelnoVex
 				case "unrecommend":
 					for (int i=0; i<strDelID.Length;i++)
 					{
+						SqlCommand userCommand=new SqlCommand("sp_jfnewsdata",conn.dbconn);
+						userCommand.CommandType=CommandType.StoredProcedure;
+						userCommand.Parameters.Add("@SqlCommand","select InputUser From JF_News where NewsID=");
+						userCommand.Parameters.Add("@ID",strDelID[i]);
+						userCommand.Parameters.Add("@SqlType","ExecuteSql");
+
+						if(userCommand.ExecuteScalar().ToString()!=inc.GetUserCookies("UserName",HttpContext.Current.Request.RawUrl))
+							inc.ChkPermission("news|he|modify");
+						else
+							inc.ChkPermission("news|modify");
+
 						SqlCommand theCommand=new SqlCommand("sp_jfnewsdata",conn.dbconn);
 						theCommand.CommandType=CommandType.StoredProcedure;	
 						theCommand.Parameters.Add("@SqlCommand","update JF_News set recommend=0 where NewsID=");
@@ -2016,7 +2041,9 @@ namespace SelnoVex
 				CorrTxt = CorrTxt.Replace(@"[JF:Content]",ReviewContent);
 
 				string FromIP=CorrData.Tables[0].Rows[i]["FromIP"].ToString();
-				FromIP=FromIP.Substring(0,FromIP.LastIndexOf("."))+".*";
+				int IPEnd=FromIP.LastIndexOfAny(new char[]{'.',':'});
+				if(IPEnd!=-1)
+					FromIP=FromIP.Substring(0,IPEnd+1)+"*";
 				
 				CorrTxt = CorrTxt.Replace(@"<JF:ReviewIP>",FromIP);
 				CorrTxt = CorrTxt.Replace(@"[JF:ReviewIP]",FromIP);

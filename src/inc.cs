@@ -56,10 +56,10 @@ namespace SelnoVex
 		{
 			inc  cs  = new inc();
 			DataClass data = new DataClass();
-			cs.open();
 			bool isadmin=false;
 			string cateid= "";
 			string userName = (GetUserCookies("UserName", HttpContext.Current.Request.RawUrl) ?? "").Replace("'", "''");
+			cs.open();
 			SqlDataReader rs=data.GetDataReader("select IsAdmin,CategoryID From JF_User where UserName='"+ userName +"'",cs.dbconn);
 			if(rs.Read()){
 				cateid=rs[1].ToString();
@@ -91,10 +91,10 @@ namespace SelnoVex
 		public static Boolean ChkPermission(string PermissionStr)
 		{
 			inc cs  = new inc();
+			string userName = (inc.GetUserCookies("UserName", HttpContext.Current.Request.RawUrl) ?? "").Replace("'", "''");
 			cs.open();
 			SqlCommand myCommand  = new SqlCommand("sp_jfnewsdata",cs.dbconn);		
 			myCommand.CommandType = CommandType.StoredProcedure;
-			string userName = (inc.GetUserCookies("UserName", HttpContext.Current.Request.RawUrl) ?? "").Replace("'", "''");
 			myCommand.Parameters.Add("@SqlCommand","select IsAdmin,CategoryID,SystemSet From JF_User where UserName='"+ userName +"'");	
 			myCommand.Parameters.Add("@SqlType","ExecuteSql");
 			SqlDataReader  data = myCommand.ExecuteReader();
@@ -106,6 +106,8 @@ namespace SelnoVex
 				{
 					if(SysSet.IndexOf(PermissionStr) == -1)
 					{
+						data.Close();
+						cs.close();
 						HttpContext.Current.Response.Write("<script>alert('权限不足，当前操作需要更高的权限请与管理员联系!');history.back();</script>");
 						HttpContext.Current.Response.End();
 						return false;
@@ -114,6 +116,8 @@ namespace SelnoVex
 			}
 			else
 			{
+				data.Close();
+				cs.close();
 				HttpContext.Current.Response.Write("<script>alert('您未登录或登录超时');top.window.location.href='../Login/JF_Login.aspx'</script>");
 				return false;
 			}
@@ -238,7 +242,7 @@ namespace SelnoVex
 					System.Web.HttpContext.Current.Response.End();
 					return UserCookies;
 				}else{
-					CurUrl=System.Web.HttpContext.Current.Server.UrlDecode(CurUrl);
+					CurUrl=System.Web.HttpContext.Current.Server.UrlEncode(CurUrl);
 				
 					System.Web.HttpContext.Current.Response.Write("<script>top.window.location.href='../Login/JF_Login.aspx?ReturnUrl="+CurUrl+"'</script>");
 					System.Web.HttpContext.Current.Response.End();
@@ -446,9 +450,10 @@ namespace SelnoVex
 						{
 
 							case "1":
+								System.Drawing.Image image = null;
 								try
 								{
-									System.Drawing.Image image =   System.Drawing.Image.FromFile(savepath+i);
+									image =   System.Drawing.Image.FromFile(savepath+i);
 									System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(image);
 									g.DrawImage( image, 0, 0, image.Width, image.Height);
 									System.Drawing.Font crFont = new  System.Drawing.Font("Verdana", 12);
@@ -458,18 +463,27 @@ namespace SelnoVex
 								
 									g.DrawString(strText,crFont,crBrush,10,10);//从00,00开始    
 									g.Dispose();
+									crFont.Dispose();
+									crBrush.Dispose();
 									image.Save(savepath + imgname2);  // 保存为打印的file
 									image.Dispose();
 									System.IO.File.Delete(savepath+i);   
 								}
-								catch{}								
+								catch
+								{
+									//不能加水印的图片(如索引色GIF)按原图保存
+									if(image!=null) image.Dispose();
+									System.IO.File.Copy(savepath+i,savepath+imgname2,true);
+									System.IO.File.Delete(savepath+i);
+								}
 								break;
 							case "2":
 								string im = System.IO.Path.GetDirectoryName(HttpContext.Current.Request.PhysicalPath);
 								im = System.IO.Path.GetDirectoryName(im) + "/images/watermark/watermark.gif";
+								System.Drawing.Image image1 = null;
 								try
 								{
-									System.Drawing.Image image1 =   System.Drawing.Image.FromFile(savepath+i);
+									image1 =   System.Drawing.Image.FromFile(savepath+i);
 									//水印只作用于宽度大于50像素的图片
 									if(image1.Width > 50)
 									{
@@ -480,12 +494,24 @@ namespace SelnoVex
 											0, 0, copyImage.Width, copyImage.Height,
 											GraphicsUnit.Pixel);
 										g1.Dispose();
+										copyImage.Dispose();
 										image1.Save(savepath + imgname2);  // 保存为打印的file
 										image1.Dispose();
 										System.IO.File.Delete(savepath+i);   
 									}
+									else
+									{
+										image1.Dispose();
+										System.IO.File.Move(savepath+i,savepath+imgname2);
+									}
 								}
-								catch {}
+								catch
+								{
+									//不能加水印的图片按原图保存
+									if(image1!=null) image1.Dispose();
+									System.IO.File.Copy(savepath+i,savepath+imgname2,true);
+									System.IO.File.Delete(savepath+i);
+								}
 								break;
 							default:
 								if(System.IO.File.Exists(savepath+imgname2))

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace SelnoVex.Tests
 {
-	// The public site: prev/next, clicks, search, reviews and their admin pages, polls.
+	// The public site: prev/next, clicks, search, reviews and their admin pages, polls; the way to sign-in.
 	[Collection("site")]
 	public class PublicTests
 	{
@@ -75,6 +75,10 @@ namespace SelnoVex.Tests
 			Assert.Equal("http://example.com/x.htm", ScriptTarget(browser.Get(link + third + "&OType=next")));
 			Assert.Contains("history.back()", browser.Get(link + linked + "&OType=next"));
 			Assert.Equal("document.write('');", browser.Get(link + first + "&OType=prev&ShowTitle=true").Trim());
+			int quoted = News(cat, "O'Neil", "");
+			Assert.Equal("document.write('O\\u0027Neil');", browser.Get(link + linked + "&OType=next&ShowTitle=true").Trim());
+			site.Query("update JF_News set TitleNews=1,ObjUrl='http://example.com/O''Neil.htm' where NewsID=@id", "@id", quoted);
+			Assert.Equal("http://example.com/O\\u0027Neil.htm", ScriptTarget(browser.Get(link + linked + "&OType=next")));
 		}
 
 		[Fact]
@@ -146,10 +150,10 @@ namespace SelnoVex.Tests
 			{
 				Browser browser = new Browser(site);
 				browser.Get("search.aspx");
-				string html = browser.Submit("top_btn", "top_txt", "新闻", "top_content", "on");
-				Assert.Equal("?keyword=新闻&content=True", ScriptTarget(html));
+				string html = browser.Submit("top_btn", "top_txt", "C++ 新闻", "top_content", "on");
+				Assert.Equal("?keyword=C%2b%2b+%e6%96%b0%e9%97%bb&content=True", ScriptTarget(html));
 				browser.Get("search.aspx" + ScriptTarget(html));
-				Assert.Equal("新闻", browser.Fields()["top_txt"]);
+				Assert.Equal("C++ 新闻", browser.Fields()["top_txt"]);
 				Assert.Equal("on", browser.Fields()["top_content"]);
 				html = browser.Submit("bot_btn", "bot_txt", "其他");
 				Assert.Contains("alert('每次搜索时间间隔 60 秒 ')", html);
@@ -249,6 +253,24 @@ namespace SelnoVex.Tests
 				html = browser.Get(folder + "comment_" + file + "_1.htm");
 				Assert.True(html.IndexOf("李四|") < html.IndexOf("张三|"));
 				Assert.Equal(2, site.Query("select * from JF_Review where NewsID=@id", "@id", id).Rows.Count);
+
+				// Reviews kept from an IPv6 or no address; a browser that sends no referrer, or comes from another site or a folder with an apostrophe.
+				site.Query("insert into JF_Review (NewsID,ReviewName,ReviewContent,FromIP) values (@id,'v6','六','2001:db8::1')", "@id", id);
+				site.Query("insert into JF_Review (NewsID,ReviewName,ReviewContent,FromIP) values (@id,'none','空','')", "@id", id);
+				string[] form = { "NewsID", id.ToString(), "ReviewName", "王五", "ReviewContent", "不错" };
+				Assert.Contains("alert('评论添加成功!');history.back()", Post(new Browser(site), site.BaseUrl + "add_review.aspx", form));
+				html = browser.Get(folder + "comment_" + file + "_1.htm");
+				Assert.Contains("<p>v6|2001:db8::*|六</p>", html);
+				Assert.Contains("<p>none||空</p>", html);
+				Assert.Contains("history.back()", PostReview(new Browser(site), "http://example.com/x.htm", form));
+				Assert.Contains("window.location.href='" + site.BaseUrl + "O\\u0027Neil/comment_" + file + "_1.htm'", PostReview(new Browser(site), site.BaseUrl + "O'Neil/x.htm", form));
+
+				// Templates without the loop tag write the pages without a list.
+				Setting("ReviewTemplet", "<h1>[JF:Title]</h1>");
+				Setting("NewsReviewTemplet", "<b>[JF:Title]</b>");
+				Assert.Contains("评论添加成功", PostReview(browser, folder + file + ".htm", form));
+				Assert.Contains("<h1>评论新闻</h1>", browser.Get(folder + "comment_" + file + "_1.htm"));
+				Assert.Contains("<b>评论新闻<\\/b>", browser.Get(folder + "comment_" + file + ".js"));
 			});
 		}
 
@@ -363,13 +385,14 @@ namespace SelnoVex.Tests
 			string title = site.Unique("民调");
 			site.Query("insert into JF_VoteClass (Title,Type,DateAndTime) values (@t,'radio',getdate())", "@t", title);
 			string vid = site.Scalar("select VoteClassID from JF_VoteClass where Title=@t", "@t", title).ToString();
-			foreach (string oper in new string[] { "好", "中", "差" })
+			foreach (string oper in new string[] { "好", "中", "\"差\"" })
 				site.Query("insert into JF_Vote (VoteOper,VoteClassID,StatCount) values (@o,@v,0)", "@o", oper, "@v", vid);
 			DataTable options = Options(vid);
 			Browser browser = new Browser(site);
 			string script = browser.Get("vote.aspx?VoteClassID=" + vid);
 			Assert.Contains("action='http://127.0.0.1//showvote.aspx?VoteClassID=" + vid + "'", script);
 			Assert.Contains("<input type='radio' name='id' value='" + options.Rows[1]["ID"] + "'>中<BR>", script);
+			Assert.Contains("'>\\\"差\\\"<BR>", script);
 			Assert.Contains("document.write(javastr);", script);
 			Assert.Contains(title, browser.Get("vote.aspx"));
 
@@ -377,6 +400,13 @@ namespace SelnoVex.Tests
 			Assert.Contains(title, html);
 			Assert.Contains("<span id=\"Total\">1</span>", html);
 			Assert.Equal(new int[] { 0, 1, 0 }, new int[] { Convert.ToInt32(Options(vid).Rows[0]["StatCount"]), Convert.ToInt32(Options(vid).Rows[1]["StatCount"]), Convert.ToInt32(Options(vid).Rows[2]["StatCount"]) });
+		}
+
+		[Fact]
+		public void SignedOutVisitorGoesToSignInWithTheWholeAddress()
+		{
+			string html = new Browser(site).Get("manageNews/News/JF_TodayNews.aspx?Key=O'Neil&Field=Title");
+			Assert.Contains("top.window.location.href='../Login/JF_Login.aspx?ReturnUrl=%2fmanageNews%2fNews%2fJF_TodayNews.aspx%3fKey%3dO%27Neil%26Field%3dTitle'", html);
 		}
 	}
 }
