@@ -65,8 +65,8 @@ namespace SelnoVex
 			pc.AddReview(NewsID);
 			pc.AddReviewJS(NewsID);
 			pc.Dispose();
-			//来源不是本站页面时返回上页
-			if(Request.UrlReferrer==null || Request.UrlReferrer.Host!=Request.Url.Host)
+			//浏览器不送来源地址时返回上页
+			if(Request.UrlReferrer==null)
 			{
 				Response.Write("<script>alert('评论添加成功!');history.back()</script>");
 				return;

@@ -254,7 +254,7 @@ namespace SelnoVex.Tests
 				Assert.True(html.IndexOf("李四|") < html.IndexOf("张三|"));
 				Assert.Equal(2, site.Query("select * from JF_Review where NewsID=@id", "@id", id).Rows.Count);
 
-				// Reviews kept from an IPv6 or no address; a browser that sends no referrer, or comes from another site or a folder with an apostrophe.
+				// Reviews kept from an IPv6 or no address; a browser that sends no referrer, or comes from a folder with an apostrophe.
 				site.Query("insert into JF_Review (NewsID,ReviewName,ReviewContent,FromIP) values (@id,'v6','六','2001:db8::1')", "@id", id);
 				site.Query("insert into JF_Review (NewsID,ReviewName,ReviewContent,FromIP) values (@id,'none','空','')", "@id", id);
 				string[] form = { "NewsID", id.ToString(), "ReviewName", "王五", "ReviewContent", "不错" };
@@ -262,7 +262,6 @@ namespace SelnoVex.Tests
 				html = browser.Get(folder + "comment_" + file + "_1.htm");
 				Assert.Contains("<p>v6|2001:db8::*|六</p>", html);
 				Assert.Contains("<p>none||空</p>", html);
-				Assert.Contains("history.back()", PostReview(new Browser(site), "http://example.com/x.htm", form));
 				Assert.Contains("window.location.href='" + site.BaseUrl + "O\\u0027Neil/comment_" + file + "_1.htm'", PostReview(new Browser(site), site.BaseUrl + "O'Neil/x.htm", form));
 
 				// Templates without the loop tag write the pages without a list.
