@@ -123,12 +123,13 @@ namespace SelnoVex.Tests
 			return Read(Client.PostAsync(target, content).Result);
 		}
 
-		// Signs in at the sign-in page with the code that the captcha set in its cookie.
-		public string SignIn(string user, string password)
+		// Signs in at the sign-in page (given a return address) with the code that the captcha kept in the session.
+		public string SignIn(string user, string password, string returnUrl = null)
 		{
 			GetBytes("manageNews/include/CheckCode.aspx");
-			Get("manageNews/Login/JF_Login.aspx");
-			return Submit("login", "UserName", user, "UserPwd", password, "inputcode", Cookie("CheckCode"));
+			string code = Get("manageNews/include/SessionCode.aspx").Trim();
+			Get("manageNews/Login/JF_Login.aspx" + (returnUrl == null ? "" : "?ReturnUrl=" + Uri.EscapeDataString(returnUrl)));
+			return Submit("login", "UserName", user, "UserPwd", password, "inputcode", code);
 		}
 
 		string Read(HttpResponseMessage response)

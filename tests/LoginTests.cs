@@ -15,12 +15,13 @@ namespace SelnoVex.Tests
 		}
 
 		[Fact]
-		public void CaptchaAnswersGifAndSetsCookie()
+		public void CaptchaAnswersGifAndKeepsTheCodeInTheSession()
 		{
 			Browser browser = new Browser(site);
 			byte[] image = browser.GetBytes("manageNews/include/CheckCode.aspx");
 			Assert.Equal("GIF8", Encoding.ASCII.GetString(image, 0, 4));
-			Assert.Matches("^[0-9A-Z]{5}$", browser.Cookie("CheckCode"));
+			Assert.Null(browser.Cookie("CheckCode"));
+			Assert.Matches("^[0-9A-Z]{5}$", browser.Get("manageNews/include/SessionCode.aspx"));
 		}
 
 		[Fact]
@@ -50,8 +51,11 @@ namespace SelnoVex.Tests
 			Assert.Equal(rows + 1, (int)site.Scalar("select count(*) from JF_Log where UserName='admin' and IsError=1 and ErrorPwd='*****'"));
 
 			browser.GetBytes("manageNews/include/CheckCode.aspx");
+			string code = browser.Get("manageNews/include/SessionCode.aspx");
 			browser.Get("manageNews/Login/JF_Login.aspx");
 			Assert.Contains("验证码错误", browser.Submit("login", "UserName", "admin", "UserPwd", "admin", "inputcode", "wrong"));
+			// one code, one try
+			browser.Submit("login", "UserName", "admin", "UserPwd", "admin", "inputcode", code);
 			Assert.Null(browser.Cookie("JF_UserName"));
 		}
 

@@ -36,6 +36,8 @@ namespace SelnoVex.Tests
 			BaseUrl = "http://127.0.0.1:" + port + "/";
 			string config = Path.Combine(Site, "Web.config");
 			File.WriteAllText(config, File.ReadAllText(config).Replace("127.0.0.1,1433", "127.0.0.1," + DbPort).Replace("http://127.0.0.1/", BaseUrl));
+			// The captcha code stays in the session; this page of the copy shows it to the tests.
+			File.WriteAllText(Path.Combine(Site, "manageNews", "include", "SessionCode.aspx"), "<%@ Page Language=\"C#\" %><%= Session[\"CheckCode\"] %>");
 
 			ProcessStartInfo start = new ProcessStartInfo("bash", Path.Combine(Root, "start.sh"));
 			start.Environment["PORT"] = port.ToString();

@@ -73,14 +73,16 @@ namespace SelnoVex.manageNews.Login
 			
 			chkmsg.Visible = true;
 			
-			if (Request.Cookies["CheckCode"] == null)
+			if (Session["CheckCode"] == null)
 			{
 				chkmsg.Text = "您的浏览器设置已被禁用 Cookies，您必须设置浏览器允许使用 Cookies 选项后才能注册用户!";
 				chkmsg.Visible = true;
 				return;
 			}
 			
-			if (String.Compare(Request.Cookies["CheckCode"].Value, inputcode.Text, true) != 0)
+			String checkCode = Session["CheckCode"].ToString();
+			Session.Remove("CheckCode");//一个验证码只能用一次
+			if (String.Compare(checkCode, inputcode.Text, true) != 0)
 			{
 				chkmsg.Text = "验证码错误，请输入正确的验证码。";
 				chkmsg.Visible = true;

@@ -112,8 +112,8 @@ namespace SelnoVex.manageNews.Include
 				else
 					checkCode += (char)('A' + (char)(number % 26));
 			}
-			//向客户端写cookie
-			Response.Cookies.Add(new HttpCookie("CheckCode",checkCode));
+			//验证码只留在服务器端的会话里
+			Session["CheckCode"] = checkCode;
 			return checkCode;
 		}
 	}
