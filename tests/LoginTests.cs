@@ -37,6 +37,8 @@ namespace SelnoVex.Tests
 			Assert.Equal("True", browser.Cookie("JF_NewsState"));
 			Assert.Equal(count + 1, (int)site.Scalar("select LogCount from JF_User where UserName='admin'"));
 			Assert.Equal(rows + 1, (int)site.Scalar("select count(*) from JF_Log where UserName='admin' and IsError=0 and LoginIP='127.0.0.1'"));
+			// back to the page that asked for the sign-in, its query whole
+			Assert.Contains("window.location.href='/manageNews/News/JF_News.aspx?keyword=O\\u0027Neil'", new Browser(site).SignIn("admin", "admin", "/manageNews/News/JF_News.aspx?keyword=O'Neil"));
 		}
 
 		[Fact]
@@ -49,6 +51,8 @@ namespace SelnoVex.Tests
 			Assert.Null(browser.Cookie("JF_UserName"));
 			Assert.Equal(errors + 1, (int)site.Scalar("select ErrLogCount from JF_User where UserName='admin'"));
 			Assert.Equal(rows + 1, (int)site.Scalar("select count(*) from JF_Log where UserName='admin' and IsError=1 and ErrorPwd='*****'"));
+			string name = site.Unique("O'Neil");
+			Assert.Contains("您提供的用户名为 " + name.Replace("'", "&#39;") + "）", new Browser(site).SignIn(name, "x"));
 
 			browser.GetBytes("manageNews/include/CheckCode.aspx");
 			string code = browser.Get("manageNews/include/SessionCode.aspx");

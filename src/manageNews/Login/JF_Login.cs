@@ -2,6 +2,7 @@ namespace SelnoVex.manageNews.Login
 {
 	using System;
 	using System.Data.SqlClient;
+	using System.Text.RegularExpressions;
 	using System.Web;
 	using System.Web.UI.WebControls;
 	using System.Web.UI.HtmlControls;
@@ -111,7 +112,7 @@ namespace SelnoVex.manageNews.Login
 				}
 				rs.Close();
 				
-				String url = Server.UrlEncode(Request.QueryString["ReturnUrl"]);
+				String url = Request.QueryString["ReturnUrl"];
 				Response.Cookies["JF_UserName"].Value = string_UserName;
 				Request.Cookies.Set(Response.Cookies["JF_UserName"]);//Mono 不把响应 Cookie 同步到请求
 
@@ -121,8 +122,9 @@ namespace SelnoVex.manageNews.Login
 					return;
 				}
 
-				if(url != null) 
-					Response.Write("<script>window.location.href='"+Server.UrlDecode(url)+"';</script>"); 
+				//只回到本站的路径：以一个 "/" 开头，或不带协议的相对路径；不含反斜杠、空白和控制字符
+				if(url != null && Regex.IsMatch(url, "^(?!.*[\\\\\\x00-\\x20])(/(?!/)|[^/:]+(/|$))")) 
+					Response.Write("<script>window.location.href='"+HttpUtility.JavaScriptStringEncode(url)+"';</script>"); 
 				else
 					Response.Write("<script>window.location.href='../News/JF_News.aspx';</script>");
 				
@@ -153,7 +155,7 @@ namespace SelnoVex.manageNews.Login
 				cmd_UpdateLog.Parameters.Add("@UserName",string_UserName);
 				cmd_UpdateLog.ExecuteNonQuery();
 
-				chkmsg.Text = "用户名和密码不匹配。（您提供的用户名为 "+string_UserName+"）";
+				chkmsg.Text = "用户名和密码不匹配。（您提供的用户名为 "+Server.HtmlEncode(string_UserName)+"）";
 			}
 			conn.close(); 
 		}
