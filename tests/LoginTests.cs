@@ -77,9 +77,9 @@ namespace SelnoVex.Tests
 		public void ErrorPagesShowWhatTheyAreGiven()
 		{
 			Browser browser = new Browser(site);
-			string html = browser.Get("manageNews/include/error.aspx?err_depict=" + Uri.EscapeDataString("栏目不存在") + "&err_code=42&err_url=/x.aspx");
+			string html = browser.Get("manageNews/include/error.aspx?err_depict=" + Uri.EscapeDataString("栏目不存在") + "&err_code=" + Uri.EscapeDataString("at X () in <filename unknown>:0") + "&err_url=/x.aspx");
 			Assert.Contains("<span id=\"err_depict\">栏目不存在</span>", html);
-			Assert.Contains("<span id=\"err_code\">42</span>", html);
+			Assert.Contains("<span id=\"err_code\">at X () in &lt;filename unknown&gt;:0</span>", html);
 			Assert.Contains("<span id=\"err_url\">/x.aspx</span>", html);
 			Assert.Contains("<span id=\"err_depict\">无</span>", browser.Get("manageNews/include/Result.aspx"));
 		}

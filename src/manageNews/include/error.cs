@@ -34,9 +34,9 @@ namespace SelnoVex.manageNews.include
 
 		private void Page_Load(object sender, System.EventArgs e)
 		{
-			err_depict.Text=Request.QueryString["err_depict"];
-			err_code.Text=Request.QueryString["err_code"];
-			err_url.Text=Request.QueryString["err_url"];
+			err_depict.Text=Server.HtmlEncode(Request.QueryString["err_depict"]);
+			err_code.Text=Server.HtmlEncode(Request.QueryString["err_code"]);
+			err_url.Text=Server.HtmlEncode(Request.QueryString["err_url"]);
 		}
 
 	}
