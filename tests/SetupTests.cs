@@ -503,6 +503,10 @@ namespace SelnoVex.Tests
 			Browser b = site.Admin();
 			string id = site.Scalar("select UserID from JF_User where UserName=@u", "@u", u).ToString();
 			b.Get("manageNews/User/JF_User.aspx?UserID=" + id);
+			Assert.NotNull(site.Scalar("select UserID from JF_User where UserName=@u", "@u", u));
+			// the row's delete button posts the list's form with its UserID
+			Assert.Contains("<button name=\"UserID\" value=\"" + id + "\"", b.Html);
+			b.Submit(null, "UserID", id);
 			Assert.Null(site.Scalar("select UserID from JF_User where UserName=@u", "@u", u));
 			Assert.Contains(">admin<", b.Html);
 		}

@@ -18,7 +18,7 @@
 		<td><%# DataBinder.Eval(Container.DataItem, "LogCount") %></td>
 		<td><%# DataBinder.Eval(Container.DataItem, "ErrLogCount") %></td>
 		<td><a href="JF_EditUser.aspx?UserID=<%# DataBinder.Eval(Container.DataItem, "UserID") %>">修改</a>
-			<a href="JF_User.aspx?UserID=<%# DataBinder.Eval(Container.DataItem, "UserID") %>" onclick="return confirm('确定删除此用户吗?')">删除</a></td></tr>
+			<button name="UserID" value="<%# DataBinder.Eval(Container.DataItem, "UserID") %>" onclick="return confirm('确定删除此用户吗?')">删除</button></td></tr>
 </ItemTemplate></asp:Repeater>
 </table>
 <webdiyer:AspNetPager id="pager" runat="server" PageSize="20" UrlPaging="true" />

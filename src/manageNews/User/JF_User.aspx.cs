@@ -43,6 +43,8 @@ namespace SelnoVex.manageNews.User
             // CODEGEN: 该调用是 ASP.NET Web 窗体设计器所必需的。
             //
             InitializeComponent();
+            // 删除用户须是本页的回发；视图状态按当前用户名生成（ViewStateUserKey，Mono 不核对此项）
+            ViewStateUserKey = inc.GetUserCookies("UserName",Request.RawUrl);
             base.OnInit(e);
         }
         
@@ -67,7 +69,7 @@ namespace SelnoVex.manageNews.User
                 conn.close();
                 Response.End();
             }
-            UserID = inc.FilterSql(Request.QueryString["UserID"],true,false);
+            UserID = Page.IsPostBack ? inc.FilterSql(Request.Form["UserID"],true,false) : "0";
             if (UserID!="0")
             {
                 System.Data.SqlClient.SqlDataAdapter mydata = new System.Data.SqlClient.SqlDataAdapter("select Userid from JF_User",conn.dbconn);
@@ -77,6 +79,7 @@ namespace SelnoVex.manageNews.User
                 {
                     mydata.Dispose();
                     myset.Dispose();
+                    conn.close();
                     Response.Write("<script>alert(\"抱歉！这是最后一个用户，因此您不能删除! ^_^ \");window.location.href='JF_User.aspx';</script>");
                     return;
                 }
