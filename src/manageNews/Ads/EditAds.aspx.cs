@@ -76,6 +76,7 @@ namespace SelnoVex.manageNews.Ads
 					AdsType.SelectedValue=dr["AdsType"].ToString();
 				}
 				dr.Close();
+				conn.close();
 			}
 		}
 

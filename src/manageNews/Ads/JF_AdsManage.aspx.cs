@@ -172,10 +172,12 @@ namespace SelnoVex.manageNews.Ads
 						cmdupsp.Parameters.Add("@AdsID", newsp_adsid[i]);
 						cmdupsp.ExecuteNonQuery();
 					}
-					// The connection is only closed here, when the id list was posted.
+					// The connection is closed here when the id list was posted, else below.
 					conn.close();
 					Response.Write ("<script>alert('显示比例设定成功，点击确定键返回!');window.location.href='JF_AdsManage.aspx?AdsCategoryID="+ScriptQueryValue(AdsCategoryID)+"'</script>");
 				}
+				else
+					conn.close();
 			}
 			catch(Exception err)
 			{
@@ -251,6 +253,7 @@ namespace SelnoVex.manageNews.Ads
 					}
 					Response.Write ("<script>alert('条件设定成功，点击确定键返回!');window.location.href='JF_AdsManage.aspx?AdsCategoryID="+ScriptQueryValue(AdsCategoryID)+"'</script>");
 				}
+				conn.close();
 			}
 			catch(Exception err)
 			{
@@ -322,6 +325,7 @@ namespace SelnoVex.manageNews.Ads
 					}
 					Response.Write ("<script>alert('计数设定成功，点击确定键返回!');window.location.href='JF_AdsManage.aspx?AdsCategoryID="+ScriptQueryValue(AdsCategoryID)+"'</script>");
 				}
+				conn.close();
 			}
 			catch(Exception err)
 			{
@@ -354,6 +358,8 @@ namespace SelnoVex.manageNews.Ads
 					conn.close();
 					Response.Write ("<script>alert('广告删除成功，点击确定键返回!');window.location.href='JF_AdsManage.aspx?AdsCategoryID="+ScriptQueryValue(AdsCategoryID)+"'</script>");
 				}
+				else
+					conn.close();
 			}
 			catch(Exception err)
 			{
