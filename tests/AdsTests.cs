@@ -349,6 +349,8 @@ namespace SelnoVex.Tests
 			Assert.Equal(expectedIps(r => true), ips(browser.Get(page)));
 			Assert.Equal(expectedIps(r => isToday((DateTime)r["AccessTime"])), ips(browser.Submit("submit", "range", "Today")));
 			Assert.Equal(expectedIps(r => lastYear((DateTime)r["AccessTime"])), ips(browser.Submit("submit", "range", "Spec", "stime", yearAgo.ToString("yyyy-MM-dd"), "etime", yearAgo.ToString("yyyy-MM-dd"))));
+			// the chosen days, not their whole month
+			Assert.Empty(ips(browser.Submit("submit", "range", "Spec", "stime", yearAgo.AddDays(1).ToString("yyyy-MM-dd"), "etime", yearAgo.AddDays(2).ToString("yyyy-MM-dd"))));
 		}
 	}
 }

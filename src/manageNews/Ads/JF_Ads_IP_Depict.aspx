@@ -14,7 +14,7 @@
 <a href="JF_Ads_IP_Depict.aspx?AdsID=<%= AdsID %>&AdsCategoryID=<%= AdsCategoryID %>">按IP</a> |
 <a href="JF_AdsManage.aspx?AdsCategoryID=<%= AdsCategoryID %>">返回</a></p>
 <p><asp:RadioButton id="All" runat="server" GroupName="range" Checked="true" Text="全部" />
-<asp:RadioButton id="Spec" runat="server" GroupName="range" Text="指定月份" /> 从 <asp:TextBox id="stime" runat="server" Columns="10" /> 到 <asp:TextBox id="etime" runat="server" Columns="10" />
+<asp:RadioButton id="Spec" runat="server" GroupName="range" Text="指定日期" /> 从 <asp:TextBox id="stime" runat="server" Columns="10" /> 到 <asp:TextBox id="etime" runat="server" Columns="10" />
 <asp:RadioButton id="Today" runat="server" GroupName="range" Text="今日" />
 <asp:Button id="submit" runat="server" Text="查询" /></p>
 <table border="1" width="600">

@@ -113,9 +113,9 @@ namespace SelnoVex.manageNews.Ads
 				{
 					DateTime stimes=Convert.ToDateTime(stime.Text);
 					DateTime etimes=Convert.ToDateTime(etime.Text);
-					// Only the year and month are used: from the first day of the first month to the
-					// last second of the last month.
-					ShowData(stimes.Year.ToString() + "-" + stimes.Month.ToString() + "-1" ,etimes.Year.ToString() + "-" + etimes.Month + "-" + DateTime.DaysInMonth(etimes.Year, etimes.Month) + " 23:59:59");
+					// The chosen days, as for 今日: from the start of the first day to the last second
+					// of the last day.
+					ShowData(stimes.ToString("yyyy-MM-dd") ,etimes.ToString("yyyy-MM-dd") + " 23:59:59");
 				}
 				catch
 				{
