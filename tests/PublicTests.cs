@@ -355,6 +355,15 @@ namespace SelnoVex.Tests
 			Assert.Contains("投票删除成功", html);
 			Assert.Equal(0, site.Query("select * from JF_VoteClass where VoteClassID=@v", "@v", vid).Rows.Count);
 			Assert.Equal(0, Options(vid).Rows.Count);
+
+			// a poll saved without options gets its first ones by modify
+			browser.Get("manageNews/Other/JF_Vote.aspx");
+			browser.Submit("v_add", "remotecode", null, "VoteTitle", title, "Votetype", "radio", "VoteOper", ",,,,", "StatCount", "0,0,0,0,0");
+			vid = site.Scalar("select VoteClassID from JF_VoteClass where Title=@t", "@t", title).ToString();
+			browser.Get("manageNews/Other/JF_Vote.aspx?action=modify&VoteClassID=" + vid);
+			Assert.Contains("投票修改成功", browser.Submit("v_modify", "remotecode", null, "VoteTitle", title, "Votetype", "radio", "VoteOper", "丁,", "StatCount", "2,0"));
+			Assert.Equal("丁", Options(vid).Rows[0]["VoteOper"]);
+			browser.Get("manageNews/Other/JF_Vote.aspx?action=del&VoteClassID=" + vid);
 		}
 
 		[Fact]

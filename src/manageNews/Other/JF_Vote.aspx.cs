@@ -186,13 +186,14 @@ namespace SelnoVex.manageNews.Other
 				myCommand.Parameters.Add("@VoteClassID",VoteClassID);
 				myCommand.ExecuteNonQuery();
 
-				string OldVoteOper=Request["OldVoteOper"];
-				string OldStatCount=Request["OldStatCount"];
-				string OldID=Request["OldID"];
+				// 没有原选项的投票不回发这三项
+				string OldVoteOper=Request["OldVoteOper"]??"";
+				string OldStatCount=Request["OldStatCount"]??"";
+				string OldID=Request["OldID"]??"";
 				string[] voper=OldVoteOper.Split(',');
 				string[] st=OldStatCount.Split(',');
 				string[] id=OldID.Split(',');
-				for(int i=0;i<id.Length;i++)
+				for(int i=0;OldID!="" && i<id.Length;i++)
 				{
 					if(voper[i]=="")
 					{
