@@ -367,6 +367,17 @@ namespace SelnoVex.Tests
 		}
 
 		[Fact]
+		public void StatCountsTheNewsOfTheWholeEndDay()
+		{
+			string author = site.Unique("作者");
+			site.Query("insert into JF_News(Title,CategoryID,Content,Author) values(@a,'1','x',@a)", "@a", author);
+			Browser browser = site.Admin();
+			browser.Get("manageNews/Other/JF_Stat.aspx");
+			Assert.Contains("<td>" + author + "</td><td>1</td>", browser.Submit("s_submit", "Otype", "Author"));
+			site.Query("delete from JF_News where Author=@a", "@a", author);
+		}
+
+		[Fact]
 		public void VoteWritesTheFormAndShowVoteCountsTicks()
 		{
 			string title = site.Unique("民调");

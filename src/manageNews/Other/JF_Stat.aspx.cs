@@ -97,7 +97,7 @@ namespace SelnoVex.manageNews.Other
 			if(!AllDate.Checked)
 			{
 				myCommand.Parameters.Add("@stime",stime.Text);
-				myCommand.Parameters.Add("@etime",etime.Text);
+				myCommand.Parameters.Add("@etime",etime.Text+" 23:59:59");//截止日整天都算
 			}
 			SqlDataReader dr=myCommand.ExecuteReader();
 
