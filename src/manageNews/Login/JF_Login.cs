@@ -2,6 +2,7 @@ namespace SelnoVex.manageNews.Login
 {
 	using System;
 	using System.Data.SqlClient;
+	using System.Text.RegularExpressions;
 	using System.Web;
 	using System.Web.UI.WebControls;
 	using System.Web.UI.HtmlControls;
@@ -73,14 +74,16 @@ namespace SelnoVex.manageNews.Login
 			
 			chkmsg.Visible = true;
 			
-			if (Request.Cookies["CheckCode"] == null)
+			if (Session["CheckCode"] == null)
 			{
 				chkmsg.Text = "您的浏览器设置已被禁用 Cookies，您必须设置浏览器允许使用 Cookies 选项后才能注册用户!";
 				chkmsg.Visible = true;
 				return;
 			}
 			
-			if (String.Compare(Request.Cookies["CheckCode"].Value, inputcode.Text, true) != 0)
+			String checkCode = Session["CheckCode"].ToString();
+			Session.Remove("CheckCode");//一个验证码只能用一次
+			if (String.Compare(checkCode, inputcode.Text, true) != 0)
 			{
 				chkmsg.Text = "验证码错误，请输入正确的验证码。";
 				chkmsg.Visible = true;
@@ -109,7 +112,7 @@ namespace SelnoVex.manageNews.Login
 				}
 				rs.Close();
 				
-				String url = Server.UrlEncode(Request.QueryString["ReturnUrl"]);
+				String url = Request.QueryString["ReturnUrl"];
 				Response.Cookies["JF_UserName"].Value = string_UserName;
 				Request.Cookies.Set(Response.Cookies["JF_UserName"]);//Mono 不把响应 Cookie 同步到请求
 
@@ -119,8 +122,9 @@ namespace SelnoVex.manageNews.Login
 					return;
 				}
 
-				if(url != null) 
-					Response.Write("<script>window.location.href='"+Server.UrlDecode(url)+"';</script>"); 
+				//只回到本站的路径：以一个 "/" 开头，或不带协议的相对路径；不含反斜杠、空白和控制字符
+				if(url != null && Regex.IsMatch(url, "^(?!.*[\\\\\\x00-\\x20])(/(?!/)|[^/:]+(/|$))")) 
+					Response.Write("<script>window.location.href='"+HttpUtility.JavaScriptStringEncode(url)+"';</script>"); 
 				else
 					Response.Write("<script>window.location.href='../News/JF_News.aspx';</script>");
 				
@@ -151,7 +155,7 @@ namespace SelnoVex.manageNews.Login
 				cmd_UpdateLog.Parameters.Add("@UserName",string_UserName);
 				cmd_UpdateLog.ExecuteNonQuery();
 
-				chkmsg.Text = "用户名和密码不匹配。（您提供的用户名为 "+string_UserName+"）";
+				chkmsg.Text = "用户名和密码不匹配。（您提供的用户名为 "+Server.HtmlEncode(string_UserName)+"）";
 			}
 			conn.close(); 
 		}
