@@ -506,6 +506,10 @@ namespace SelnoVex.Tests
 			Assert.NotNull(site.Scalar("select UserID from JF_User where UserName=@u", "@u", u));
 			// the row's delete button posts the list's form with its UserID
 			Assert.Contains("<button name=\"UserID\" value=\"" + id + "\"", b.Html);
+			// a post without this page's state for this user deletes nothing either
+			b.Submit(null, "UserID", id, "__VIEWSTATE", "");
+			Assert.NotNull(site.Scalar("select UserID from JF_User where UserName=@u", "@u", u));
+			b.Get("manageNews/User/JF_User.aspx");
 			b.Submit(null, "UserID", id);
 			Assert.Null(site.Scalar("select UserID from JF_User where UserName=@u", "@u", u));
 			Assert.Contains(">admin<", b.Html);

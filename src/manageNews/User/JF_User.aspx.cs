@@ -43,8 +43,6 @@ namespace SelnoVex.manageNews.User
             // CODEGEN: 该调用是 ASP.NET Web 窗体设计器所必需的。
             //
             InitializeComponent();
-            // 删除用户须是本页的回发；视图状态按当前用户名生成（ViewStateUserKey，Mono 不核对此项）
-            ViewStateUserKey = inc.GetUserCookies("UserName",Request.RawUrl);
             base.OnInit(e);
         }
         
@@ -69,7 +67,9 @@ namespace SelnoVex.manageNews.User
                 conn.close();
                 Response.End();
             }
-            UserID = Page.IsPostBack ? inc.FilterSql(Request.Form["UserID"],true,false) : "0";
+            // 删除用户须是本页为当前用户生成的回发：视图状态带校验码，别的页面伪造不了其中的用户名
+            if (!Page.IsPostBack) ViewState["UserName"] = inc.GetUserCookies("UserName",Request.RawUrl);
+            UserID = Page.IsPostBack && inc.GetUserCookies("UserName",Request.RawUrl).Equals(ViewState["UserName"]) ? inc.FilterSql(Request.Form["UserID"],true,false) : "0";
             if (UserID!="0")
             {
                 System.Data.SqlClient.SqlDataAdapter mydata = new System.Data.SqlClient.SqlDataAdapter("select Userid from JF_User",conn.dbconn);
