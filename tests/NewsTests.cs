@@ -380,6 +380,23 @@ namespace SelnoVex.Tests
 			b.Get(del + theirs);
 			Assert.Contains("新闻删除成功", b.Html);
 			Assert.Equal(true, News(theirs)["isdel"]);
+
+			// recommending and the edit form's buttons ask for the permissions the edit form's page asks for
+			string other = Row(cid, "Other " + path, false);
+			b.Get("manageNews/News/JF_News_Main.aspx?CategoryID=" + cid);
+			Assert.Contains("权限不足", b.Submit("n_exe", "exe", "recommend", "delid", other));
+			Assert.Equal(false, News(other)["Recommend"]);
+			Action<string, string, string> revoked = delegate (string form, string button, string title)
+			{
+				site.Query("update JF_User set SystemSet='news|add,news|he|modify' where UserName=@n", "@n", name);
+				b.Get("manageNews/News/JF_EditNews.aspx?CategoryID=" + cid + form);
+				site.Query("update JF_User set SystemSet='news|modify' where UserName=@n", "@n", name);
+				Assert.Contains("权限不足", b.Submit(button, "title", title));
+			};
+			revoked("&NewsID=" + other, "n_modify", "Changed " + path);
+			Assert.Equal("Other " + path, News(other)["Title"]);
+			revoked("", "n_add", "Added " + path);
+			Assert.Equal(0, site.Query("select NewsID from JF_News where Title=@t", "@t", "Added " + path).Rows.Count);
 		}
 
 		[Fact]

@@ -133,6 +133,15 @@ namespace SelnoVex.Tests
 			Assert.Contains("专题修改成功", browser.Submit("n_modify", "title", "专题页改", "Content", "<p>第二版</p>"));
 			Assert.Contains("<p>第二版</p>", File.ReadAllText(file));
 			Assert.Equal("专题页改", site.Scalar("select Title from JF_SNews where SpecialtyNewsID=@id", "@id", page));
+
+			// the modify button asks for the permission that the form asked for
+			site.Query("insert into JF_User(UserName,UserPwd,NickName,NewsState,IsAdmin,CategoryID,SystemSet,LogCount,ErrLogCount) values(@n,'QFHps79XGLP5R2enPydqmQ==',@n,1,0,'','subject|modify',0,0)", "@n", name);
+			Browser user = new Browser(site);
+			user.SignIn(name, "admin888");
+			user.Get("manageNews/News/JF_EditSNews.aspx?action=modify&SpecialtyID=" + id + "&SpecialtyNewsID=" + page);
+			site.Query("update JF_User set SystemSet='' where UserName=@n", "@n", name);
+			Assert.Contains("权限不足", user.Submit("n_modify", "title", "越权"));
+			Assert.Equal("专题页改", site.Scalar("select Title from JF_SNews where SpecialtyNewsID=@id", "@id", page));
 		}
 
 		[Fact]

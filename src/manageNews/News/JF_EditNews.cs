@@ -244,6 +244,7 @@ namespace SelnoVex.manageNews.News
 
 		private void n_add_Click(object sender, System.EventArgs e)
 		{
+			inc.ChkPermission("news|add");
 			conn.open();
             string News_File, News_datapath, G_TempletUrl, News_IndexFile, News_NewsFile;
 			News_IndexFile="index";
@@ -359,6 +360,13 @@ namespace SelnoVex.manageNews.News
 
 		private void n_modify_Click(object sender, System.EventArgs e)
 		{
+			conn.open();
+			SqlCommand cmd_inputuser=new SqlCommand("select InputUser From JF_News where NewsID=@NewsID",conn.dbconn);
+			cmd_inputuser.Parameters.Add("@NewsID",NewsID);
+			string inputuser=Convert.ToString(cmd_inputuser.ExecuteScalar());
+			conn.close();
+			if(inputuser!=inc.GetUserCookies("UserName",Request.RawUrl)) inc.ChkPermission("news|he|modify");
+			else inc.ChkPermission("news|modify");
 			conn.open();
 			string g_date=System.DateTime.Now.ToString();
 			bool g_categoryauto=false;

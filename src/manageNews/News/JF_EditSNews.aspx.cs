@@ -83,6 +83,7 @@ namespace SelnoVex.manageNews.News
 
 		private void n_modify_Click(object sender, System.EventArgs e)
 		{
+			inc.ChkPermission("subject|modify");
 			conn.open();
 			System.Data.SqlClient.SqlCommand pageConnCMD;
 			pageConnCMD=new System.Data.SqlClient.SqlCommand("update JF_SNews set Title=@Title,Editer=@Editer,Content=@Content where SpecialtyNewsID=@SpecialtyNewsID",conn.dbconn);

@@ -208,6 +208,11 @@ namespace SelnoVex.manageNews.News
 				case "recommend"://推荐新闻
 					for(int i=0;i<rid.Length;i++)
 					{
+						SqlCommand cmd_newsinputuser = new SqlCommand("select InputUser From JF_News where NewsID=@NewsID",conn.dbconn);
+						cmd_newsinputuser.Parameters.Add("@NewsID",rid[i]);
+						if(cmd_newsinputuser.ExecuteScalar().ToString() != inc.GetUserCookies("UserName",Request.RawUrl)) inc.ChkPermission("news|he|modify");
+						else inc.ChkPermission("news|modify");
+
 						SqlCommand cmd = new SqlCommand("update JF_News set recommend=1 where NewsID=@NewsID",conn.dbconn);
 						cmd.Parameters.Add("@NewsID",rid[i]);
 						cmd.ExecuteNonQuery();
@@ -218,6 +223,11 @@ namespace SelnoVex.manageNews.News
 				case "unrecommend"://取消推荐
 					for(int i=0;i<rid.Length;i++)
 					{
+						SqlCommand cmd_newsinputuser = new SqlCommand("select InputUser From JF_News where NewsID=@NewsID",conn.dbconn);
+						cmd_newsinputuser.Parameters.Add("@NewsID",rid[i]);
+						if(cmd_newsinputuser.ExecuteScalar().ToString() != inc.GetUserCookies("UserName",Request.RawUrl)) inc.ChkPermission("news|he|modify");
+						else inc.ChkPermission("news|modify");
+
 						SqlCommand cmd = new SqlCommand("update JF_News set recommend=0 where NewsID=@NewsID",conn.dbconn);
 						cmd.Parameters.Add("@NewsID",rid[i]);
 						cmd.ExecuteNonQuery();
