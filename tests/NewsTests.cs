@@ -225,6 +225,12 @@ namespace SelnoVex.Tests
 			Assert.Equal(1, Regex.Matches(b.Html, "name=\"delid\"").Count);
 			Assert.Contains("match " + path + " 0<", b.Html);
 			Assert.DoesNotContain("other " + path, b.Html);
+
+			// a name and a key with an apostrophe stay inside the script's address
+			string named = "manageNews/News/JF_News_Main.aspx?CategoryID=" + cid + "&CategoryName=O%27Neil";
+			b.Get(named);
+			Assert.Contains("Key=O%27Neil&Field=Title&CategoryID=" + cid + "&CategoryName=O%27Neil';", b.Submit("p_search", "Field", "Title", "key", "O'Neil"));
+			Assert.Contains("&CategoryName=O%27Neil';", b.Get(named + "&Action=DelNews&NewsID=" + Row(cid, "Gone " + path, false)));
 		}
 
 		[Fact]
@@ -318,6 +324,13 @@ namespace SelnoVex.Tests
 			b.PostBack("pager", "2");
 			Assert.Equal(1, Regex.Matches(b.Html, "name=\"delid\"").Count);
 			Assert.Contains(tag + " today audited", b.Html);
+
+			// each list's search stays on that list, with the key whole
+			foreach (string list in new string[] { "JF_TodayNews.aspx", "JF_TodayNotAuditNews.aspx", "JF_AllNotAuditNews.aspx" })
+			{
+				b.Get("manageNews/News/" + list);
+				Assert.Contains("='" + list + "?Key=O%27Neil&Field=Title'", b.Submit("p_search", "Field", "Title", "key", "O'Neil"));
+			}
 		}
 
 		[Fact]

@@ -96,8 +96,9 @@ namespace SelnoVex.Tests
 			for (int i = 1; i <= 3; i++)
 				News(cat, "栏目新闻" + i + u, "a", new DateTime(2021, 3, i, 8, 0, 0));
 			Browser browser = site.Admin();
-			browser.Get("manageNews/News/JF_UpdatePage.aspx?Action=UpCatIndex&CategoryID=" + cat + "&CategoryName=x");
+			browser.Get("manageNews/News/JF_UpdatePage.aspx?Action=UpCatIndex&CategoryID=" + cat + "&CategoryName=O%27Neil");
 			Assert.Contains("栏目更新成功", browser.Html);
+			Assert.Contains("&CategoryName=O%27Neil';", browser.Html);
 			string index = Fetch(site.BaseUrl + path + "/index.htm");
 			Assert.Contains("nav-" + path, index);
 			Assert.Contains(">栏目新闻3" + u + "</a>", index);

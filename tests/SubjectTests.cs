@@ -74,7 +74,9 @@ namespace SelnoVex.Tests
 			Assert.Equal(site.Site + "/", row["DirPath"]);
 			Assert.Equal("htm", row["FileExt"]);
 			Assert.Contains("JF_SNewsMain.aspx?SpecialtyID=" + row["SpecialtyID"] + "\">专题" + name + "</a>", browser.Get("manageNews/News/JF_SCategory.aspx"));
-			Assert.Contains("'JF_SNewsMain.aspx?SpecialtyID=" + row["SpecialtyID"] + "&SpecialtyName=专题" + name + "'", browser.Get("manageNews/News/JF_News_Menu.aspx"));
+			Assert.Contains("'JF_SNewsMain.aspx?SpecialtyID=" + row["SpecialtyID"] + "&SpecialtyName=" + System.Web.HttpUtility.UrlEncode("专题" + name) + "'", browser.Get("manageNews/News/JF_News_Menu.aspx"));
+			string odd = SubjectCategory("O'Neil" + name);
+			Assert.Contains("'O\\u0027Neil" + name + "', 'JF_SNewsMain.aspx?SpecialtyID=" + odd + "&SpecialtyName=O%27Neil" + name + "'", browser.Get("manageNews/News/JF_News_Menu.aspx"));
 		}
 
 		[Fact]

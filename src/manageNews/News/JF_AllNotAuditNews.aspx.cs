@@ -151,8 +151,8 @@ namespace SelnoVex.manageNews.News
             string key = this.key.Text;
             string Field = this.Field.SelectedValue;
             // The key is URL-encoded first and then escaped so it fits inside a JavaScript string
-            // literal. The search opens JF_TodayNews.aspx, not this page.
-            Response.Write("<script>window.location.href='JF_TodayNews.aspx?Key=" + HttpUtility.JavaScriptStringEncode(Server.UrlEncode(key)) + "&Field=" + HttpUtility.JavaScriptStringEncode(Server.UrlEncode(Field)) + "';</script>");
+            // literal. The search opens this page again with the key and field in its address.
+            Response.Write("<script>window.location.href='JF_AllNotAuditNews.aspx?Key=" + HttpUtility.JavaScriptStringEncode(Server.UrlEncode(key)) + "&Field=" + HttpUtility.JavaScriptStringEncode(Server.UrlEncode(Field)) + "';</script>");
         }
         #endregion
         #region 加 载 事 件 

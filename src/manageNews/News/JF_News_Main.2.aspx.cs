@@ -45,11 +45,11 @@ namespace SelnoVex.manageNews.News
 			{
 				case "UpIndex":
 					UpIndex();
-					Response.Write("<script>alert('首页更新成功! 点击确定返回');window.location.href='JF_News_Main.aspx?CategoryID="+CategoryID+"&CategoryName="+CategoryName+"';</script>");
+					Response.Write("<script>alert('首页更新成功! 点击确定返回');window.location.href='JF_News_Main.aspx?CategoryID="+CategoryID+"&CategoryName="+Server.UrlEncode(CategoryName)+"';</script>");
 					break;
 				case "UpCatIndex":
 					UpPage(action,CategoryID);
-					Response.Write("<script>alert('栏目更新成功! 点击确定返回');window.location.href='JF_News_Main.aspx?CategoryID="+CategoryID+"&CategoryName="+CategoryName+"';</script>");
+					Response.Write("<script>alert('栏目更新成功! 点击确定返回');window.location.href='JF_News_Main.aspx?CategoryID="+CategoryID+"&CategoryName="+Server.UrlEncode(CategoryName)+"';</script>");
 					break;
 				case "Index":
 					UpIndex();
@@ -57,7 +57,7 @@ namespace SelnoVex.manageNews.News
 					break;
 				default:
 					UpPage(action,CategoryID);
-					Response.Write("<script>alert('栏目更新成功! 点击确定返回');window.location.href='JF_News_Main.aspx?CategoryID="+CategoryID+"&CategoryName="+CategoryName+"';</script>");
+					Response.Write("<script>alert('栏目更新成功! 点击确定返回');window.location.href='JF_News_Main.aspx?CategoryID="+CategoryID+"&CategoryName="+Server.UrlEncode(CategoryName)+"';</script>");
 					break;
 			}
 		}

@@ -155,7 +155,7 @@ namespace SelnoVex.manageNews.News
 				case "recrnews"://重写选定的新闻
 					inc.ChkPermission("news|rewrite");
 					Rewrite(delid);
-					Response.Write("<script>alert('新闻重写成功! 点击确定返回');window.location.href='JF_News_Main.aspx?CategoryID="+CategoryID+"&CategoryName="+CategoryName+"';</script>");
+					Response.Write("<script>alert('新闻重写成功! 点击确定返回');window.location.href='JF_News_Main.aspx?CategoryID="+CategoryID+"&CategoryName="+Server.UrlEncode(CategoryName)+"';</script>");
 					break;
 				case "recrreview"://重新生成评论
 					inc.ChkPermission("review|rewrite");
@@ -164,12 +164,12 @@ namespace SelnoVex.manageNews.News
 						cd.AddReview(rid[i]);
 						cd.AddReviewJS(rid[i]);
 					}
-					Response.Write("<script>alert('评论重写成功! 点击确定返回');window.location.href='JF_News_Main.aspx?CategoryID="+CategoryID+"&CategoryName="+CategoryName+"';</script>");
+					Response.Write("<script>alert('评论重写成功! 点击确定返回');window.location.href='JF_News_Main.aspx?CategoryID="+CategoryID+"&CategoryName="+Server.UrlEncode(CategoryName)+"';</script>");
 					break;
 				case "del"://删除选定的新闻
 					del(delid,true);
 					cd.GetCategoryPro(CategoryID,3);
-					Response.Write("<script>alert('新闻删除成功! 点击确定返回');window.location.href='JF_News_Main.aspx?CategoryID="+CategoryID+"&CategoryName="+CategoryName+"';</script>");
+					Response.Write("<script>alert('新闻删除成功! 点击确定返回');window.location.href='JF_News_Main.aspx?CategoryID="+CategoryID+"&CategoryName="+Server.UrlEncode(CategoryName)+"';</script>");
 					break;
 				case "audit"://审核新闻
 					for(int i=0;i<rid.Length;i++)
@@ -187,7 +187,7 @@ namespace SelnoVex.manageNews.News
 					}
 					Rewrite(delid);
 					cd.GetCategoryPro(CategoryID,1);
-					Response.Write("<script>alert('新闻审核成功! 点击确定返回');window.location.href='JF_News_Main.aspx?CategoryID="+CategoryID+"&CategoryName="+CategoryName+"';</script>");
+					Response.Write("<script>alert('新闻审核成功! 点击确定返回');window.location.href='JF_News_Main.aspx?CategoryID="+CategoryID+"&CategoryName="+Server.UrlEncode(CategoryName)+"';</script>");
 					break;
 				case "deaudit"://取消审核
 					for(int i=0;i<rid.Length;i++)
@@ -203,7 +203,7 @@ namespace SelnoVex.manageNews.News
 					}
 					del(delid,false);
 					cd.GetCategoryPro(CategoryID,3);
-					Response.Write("<script>alert('新闻取消审核成功! 点击确定返回');window.location.href='JF_News_Main.aspx?CategoryID="+CategoryID+"&CategoryName="+CategoryName+"';</script>");
+					Response.Write("<script>alert('新闻取消审核成功! 点击确定返回');window.location.href='JF_News_Main.aspx?CategoryID="+CategoryID+"&CategoryName="+Server.UrlEncode(CategoryName)+"';</script>");
 					break;
 				case "recommend"://推荐新闻
 					for(int i=0;i<rid.Length;i++)
@@ -218,7 +218,7 @@ namespace SelnoVex.manageNews.News
 						cmd.ExecuteNonQuery();
 					}
 					cd.GetCategoryPro(CategoryID,1);
-					Response.Write("<script>alert('新闻推荐成功! 点击确定返回');window.location.href='JF_News_Main.aspx?CategoryID="+CategoryID+"&CategoryName="+CategoryName+"';</script>");
+					Response.Write("<script>alert('新闻推荐成功! 点击确定返回');window.location.href='JF_News_Main.aspx?CategoryID="+CategoryID+"&CategoryName="+Server.UrlEncode(CategoryName)+"';</script>");
 					break;
 				case "unrecommend"://取消推荐
 					for(int i=0;i<rid.Length;i++)
@@ -233,7 +233,7 @@ namespace SelnoVex.manageNews.News
 						cmd.ExecuteNonQuery();
 					}
 					cd.GetCategoryPro(CategoryID,1);
-					Response.Write("<script>alert('新闻推荐成功! 点击确定返回');window.location.href='JF_News_Main.aspx?CategoryID="+CategoryID+"&CategoryName="+CategoryName+"';</script>");
+					Response.Write("<script>alert('新闻推荐成功! 点击确定返回');window.location.href='JF_News_Main.aspx?CategoryID="+CategoryID+"&CategoryName="+Server.UrlEncode(CategoryName)+"';</script>");
 					break;
 				case "move"://转移新闻
 					string newCategoryID = category.SelectedValue;
@@ -260,7 +260,7 @@ namespace SelnoVex.manageNews.News
 					}
 					//生成栏目生成文件
 					cd.GetCategoryPro(CategoryID,3);
-					Response.Write("<script>alert('新闻转移成功! 点击确定返回');window.location.href='JF_News_Main.aspx?CategoryID="+CategoryID+"&CategoryName="+CategoryName+"';</script>");
+					Response.Write("<script>alert('新闻转移成功! 点击确定返回');window.location.href='JF_News_Main.aspx?CategoryID="+CategoryID+"&CategoryName="+Server.UrlEncode(CategoryName)+"';</script>");
 					break;
 			}
 			conn.close();
@@ -293,7 +293,7 @@ namespace SelnoVex.manageNews.News
 		{	
 			string key0=key.Text;
 			string field=Field.SelectedValue;
-			Response.Write("<script>window.location.href='JF_News_Main.aspx?Key="+key0+"&Field="+field+"&CategoryID="+CategoryID+"&CategoryName="+CategoryName+"';</script>");
+			Response.Write("<script>window.location.href='JF_News_Main.aspx?Key="+Server.UrlEncode(key0)+"&Field="+field+"&CategoryID="+CategoryID+"&CategoryName="+Server.UrlEncode(CategoryName)+"';</script>");
 		}
 		private void Page_Load(object sender, System.EventArgs e)
 		{
@@ -330,7 +330,7 @@ namespace SelnoVex.manageNews.News
 				else inc.ChkPermission("news|del");
 				del(inc.FilterSql(Request.QueryString["NewsID"],true,true),true);
 				cd.GetCategoryPro(CategoryID,1);
-				Response.Write("<script>alert('新闻删除成功! 点击确定返回');window.location.href='JF_News_Main.aspx?CategoryID="+CategoryID+"&CategoryName="+CategoryName+"';</script>");
+				Response.Write("<script>alert('新闻删除成功! 点击确定返回');window.location.href='JF_News_Main.aspx?CategoryID="+CategoryID+"&CategoryName="+Server.UrlEncode(CategoryName)+"';</script>");
 				return;
 			}
 			string key0 = Request.QueryString["Key"];

@@ -124,7 +124,7 @@ namespace SelnoVex.manageNews.News
 		{
 			string key=this.key.Text;
 			string field=Field.SelectedValue;
-			Response.Write("<script>window.location.href='JF_TodayNews.aspx?Key=" + key + "&Field=" + field +"';</script>");
+			Response.Write("<script>window.location.href='JF_TodayNews.aspx?Key=" + Server.UrlEncode(key) + "&Field=" + field +"';</script>");
 		}
 
 		private void Page_Load(object sender, EventArgs e)

@@ -116,7 +116,7 @@ namespace SelnoVex.manageNews.News
 		{	
 			string key=this.key.Text;
 			string field=this.Field.SelectedValue;
-			Response.Write("<script>window.location.href='JF_TodayNews.aspx?Key="+key+"&Field="+field+"';</script>");
+			Response.Write("<script>window.location.href='JF_TodayNotAuditNews.aspx?Key="+Server.UrlEncode(key)+"&Field="+field+"';</script>");
 		}
 
 		private void n_exe_Click(object sender, System.EventArgs e)
