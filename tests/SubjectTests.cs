@@ -283,6 +283,7 @@ namespace SelnoVex.Tests
 			Assert.Contains("value=\"" + at + "a1.htm\"", html);
 			Assert.Contains("value=\"" + at + "a2.htm\"", html);
 			Assert.Contains("value=\"" + at + "a3.htm\"", html);
+			Assert.Contains("value=\"https://127.0.0.2/" + t + "/a4.htm\"", html);
 			Assert.Contains("新闻采集录入成功", browser.Submit("n_input", "url", at + "a1.htm," + at + "a3.htm"));
 
 			DataTable rows = site.Query("select * from JF_News where CategoryID=@c order by NewsID", "@c", cat);
@@ -315,10 +316,10 @@ namespace SelnoVex.Tests
 			News(cat, "文章三 " + t, "");
 			string at = other.Url + t + "/";
 			browser.Get("manageNews/News/JF_GetListNews.aspx?gid=" + Rule(t, cat, "0", false, false));
-			browser.Submit("n_input", "url", at + "a1.htm," + at + "a3.htm");
+			browser.Submit("n_input", "url", at + "a1.htm," + at + "a3.htm," + at + "a4.htm");
 			Assert.Equal(1, (int)site.Scalar("select count(*) from JF_News where Title=@t", "@t", "文章一 " + t));
 			Assert.Equal(1, (int)site.Scalar("select count(*) from JF_News where Title=@t", "@t", "文章三 " + t));
-
+			Assert.Equal("<img src=\"" + at + "pic.gif\"><img src=\"" + at + "pic.gif\">", site.Scalar("select Content from JF_News where Title=@t", "@t", "文章四 " + t));
 		}
 
 		[Fact]
@@ -339,6 +340,8 @@ namespace SelnoVex.Tests
 			Assert.Equal(cat, news["CategoryID"]);
 			Assert.Equal("作者一", news["Author"]);
 			Assert.EndsWith("[JF:Page]<p>第二页</p>", (string)news["Content"]);
+			browser.Get("manageNews/News/JF_EditNews.aspx?NewsUrl=" + Uri.EscapeDataString(other.Url + t + "/a4.htm") + "&gid=" + gid);
+			Assert.Equal("<img src=\"" + other.Url + t + "/pic.gif\"><img src=\"" + other.Url + t + "/pic.gif\">", browser.Fields()["Content"]);
 		}
 
 		[Fact]
@@ -370,7 +373,7 @@ namespace SelnoVex.Tests
 
 	// The other site that the rules collect from, on another loopback address (the site treats
 	// pictures on its own host, 127.0.0.1, as its own): a list page with a next list page, and
-	// articles, one with a next page and a picture, in gb2312 under /<token>/ (utf-8 where the token starts with u).
+	// articles, one with a next page and a picture, one with a picture twice, in gb2312 under /<token>/ (utf-8 where the token starts with u).
 	class OtherSite
 	{
 		public string Url;
@@ -406,13 +409,15 @@ namespace SelnoVex.Tests
 			switch (name)
 			{
 				case "list.htm":
-					return "<html><body><ul><li><a href=\"a1.htm\">一</a></li><li><a href=\"/" + t + "/a2.htm\">二</a></li></ul><div class=\"next\"><a href=\"list2.htm\">下一页</a></div></body></html>";
+					return "<html><body><ul><li><a href=\"a1.htm\">一</a></li><li><a href=\"/" + t + "/a2.htm\">二</a></li><li><a href=\"https://127.0.0.2/" + t + "/a4.htm\">四</a></li></ul><div class=\"next\"><a href=\"list2.htm\">下一页</a></div></body></html>";
 				case "list2.htm":
 					return "<html><body><ul><li><a href=\"a3.htm\">三</a></li></ul></body></html>";
 				case "a1.htm":
 					return Article(t, "一", "<p>第一页</p><img src=\"pic.gif\">", "<p class=\"pages\"><a href=\"a1_2.htm\">2</a></p>");
 				case "a1_2.htm":
 					return Article(t, "一", "<p>第二页</p>", "");
+				case "a4.htm":
+					return Article(t, "四", "<img src=\"pic.gif\"><img src=\"pic.gif\">", "");
 				case "a2.htm":
 					return Article(t, "二", "<p>第二篇 ADV123</p>", "");
 				default:

@@ -190,14 +190,14 @@ namespace SelnoVex.manageNews.News
 			for(;m.Success;m=m.NextMatch())
 			{
 				string p=m.Groups["src"].ToString();
-				txt=txt.Replace(p,chkurl(p,DomainUrla,DomainUrlb));
+				txt=txt.Replace(m.Value,m.Value.Replace(p,chkurl(p,DomainUrla,DomainUrlb)));
 			}
 			return txt;
 		}
 
 		public string chkurl(string txt,string DomainUrla,string DomainUrlb)
 		{
-			if (txt.IndexOf("http://")==0)
+			if (txt.IndexOf("http://")==0 || txt.IndexOf("https://")==0)
 			{ 
 				txt=txt;
 				return txt;
@@ -603,7 +603,7 @@ namespace SelnoVex.manageNews.News
 				{mUrl=p_url.Substring(0,p_url.Length-(p_url.Length-p_url.LastIndexOf("/")));}
 				try
 				{
-					sUrl=p_url.Substring(0,p_url.IndexOf("/",7));
+					sUrl=p_url.Substring(0,p_url.IndexOf("/",8));
 				} 
 				catch 
 				{

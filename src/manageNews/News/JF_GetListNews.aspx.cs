@@ -32,7 +32,7 @@ namespace SelnoVex.manageNews.News
 			for (Match match = imgReg.Match(txt); match.Success; match = match.NextMatch())
 			{
 				picpath= match.Groups["src"].ToString();
-				txt=txt.Replace(picpath,chkurl(picpath,DomainUrla,DomainUrlb));
+				txt=txt.Replace(match.Value,match.Value.Replace(picpath,chkurl(picpath,DomainUrla,DomainUrlb)));
 			}
 			return txt;
 		}
@@ -50,7 +50,7 @@ namespace SelnoVex.manageNews.News
 		}
 		public string chkurl(string txt,string DomainUrla,string DomainUrlb)
 		{
-			if(txt.IndexOf("http://")==0)
+			if(txt.IndexOf("http://")==0||txt.IndexOf("https://")==0)
 			{
 				txt=txt;
 			}
@@ -221,7 +221,7 @@ namespace SelnoVex.manageNews.News
 				string domain;
 				try
 				{
-					domain=webUrl.Substring(0,webUrl.IndexOf("/",7));
+					domain=webUrl.Substring(0,webUrl.IndexOf("/",8));
 				}
 				catch
 				{
@@ -386,7 +386,7 @@ namespace SelnoVex.manageNews.News
 					}
 					try
 					{
-						domain=listUrl.Substring(0,listUrl.IndexOf("/",7));
+						domain=listUrl.Substring(0,listUrl.IndexOf("/",8));
 					}
 					catch
 					{
