@@ -84,6 +84,7 @@ namespace SelnoVex.Tests
 
 			// a folder that does not exist is refused and nothing is saved
 			browser.Get("manageNews/News/JF_Index.aspx");
+			Assert.Equal(site.Site + "/" + file, browser.Fields()["IndexPath"]);
 			browser.Submit("i_modify", "IndexPath", site.Site + "/none" + u + "/index.html", "IndexTemplet", "x");
 			Assert.Contains("路径不存在", browser.Html);
 			Assert.Equal(site.Site + "/" + file, site.Scalar("select IndexPath from JF_Index"));

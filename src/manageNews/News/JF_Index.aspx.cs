@@ -105,7 +105,7 @@ namespace SelnoVex.manageNews.News
                 if (dr_index.Read())
                 {
                     IndexTemplet.Text = dr_index["IndexTemplet"].ToString();
-                    IndexPath.Text = d_ip.Text + "index.html";
+                    IndexPath.Text = dr_index["IndexPath"].ToString();
                     AutoUpdate.Checked = (bool)dr_index["AutoUpdate"];
                 }
                 dr_index.Close();
