@@ -124,6 +124,10 @@ namespace SelnoVex.Tests
 			int root = MaxRoot() + 1;
 			browser.Get("manageNews/Category/JF_EditCategory.aspx");
 			Assert.Equal(site.Site + "/", browser.Fields()["CategoryDir"]);
+			// without client script the form's validators still stop the add: no name, nothing added
+			Assert.DoesNotContain("栏目添加成功", browser.Submit("add", "CategoryName", "", "CategoryPath", "none" + u));
+			Assert.False(Directory.Exists(Path.Combine(site.Site, "none" + u)));
+			Assert.Equal(0, (int)site.Scalar("select count(*) from JF_Category where CategoryPath=@p", "@p", "none" + u));
 			browser.PostBack("CategoryPath", "", "CategoryName", "top" + u, "CategoryPath", "top" + u);
 			Assert.Equal(site.BaseUrl + "top" + u + "/", browser.Fields()["CategoryDomain"]);
 			Assert.Contains("首页</a> >> top" + u, browser.Fields()["CatNavigation"]);

@@ -228,6 +228,7 @@ ProCreate chkDir = new ProCreate();
 					inc.Err(err);
 				}								
 			}			
+			conn.close();
 		}
 
 
@@ -369,6 +370,7 @@ ProCreate chkDir = new ProCreate();
 		private void add_Click(object sender, System.EventArgs e)
 		{				
 			inc.ChkPermission("category|add");
+			if(!Page.IsValid) return;
 
 			try
 			{
