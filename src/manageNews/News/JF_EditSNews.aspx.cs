@@ -66,6 +66,7 @@ namespace SelnoVex.manageNews.News
 			if(Convert.ToInt32(pageConnCMD.ExecuteScalar())>0)
 			{
 				Response.Write("<script>alert('专题文件名已经存在，请更换!');history.back();</script>");
+				conn.close();
 				return;
 			}
 			pageConnCMD=new System.Data.SqlClient.SqlCommand("insert into JF_SNews(Title,Editer,Content,FileName,SpecialtyID)values(@Title,@Editer,@Content,@FileName,@SpecialtyID)",conn.dbconn);
