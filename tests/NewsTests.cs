@@ -225,6 +225,12 @@ namespace SelnoVex.Tests
 			Assert.Equal(1, Regex.Matches(b.Html, "name=\"delid\"").Count);
 			Assert.Contains("match " + path + " 0<", b.Html);
 			Assert.DoesNotContain("other " + path, b.Html);
+
+			// a name and a key with an apostrophe stay inside the script's address
+			string named = "manageNews/News/JF_News_Main.aspx?CategoryID=" + cid + "&CategoryName=O%27Neil";
+			b.Get(named);
+			Assert.Contains("Key=O%27Neil&Field=Title&CategoryID=" + cid + "&CategoryName=O%27Neil';", b.Submit("p_search", "Field", "Title", "key", "O'Neil"));
+			Assert.Contains("&CategoryName=O%27Neil';", b.Get(named + "&Action=DelNews&NewsID=" + Row(cid, "Gone " + path, false)));
 		}
 
 		[Fact]
@@ -328,6 +334,13 @@ namespace SelnoVex.Tests
 			b.PostBack("pager", "2");
 			Assert.Equal(1, Regex.Matches(b.Html, "name=\"delid\"").Count);
 			Assert.Contains(tag + " today audited", b.Html);
+
+			// each list's search stays on that list, with the key whole
+			foreach (string list in new string[] { "JF_TodayNews.aspx", "JF_TodayNotAuditNews.aspx", "JF_AllNotAuditNews.aspx" })
+			{
+				b.Get("manageNews/News/" + list);
+				Assert.Contains("='" + list + "?Key=O%27Neil&Field=Title'", b.Submit("p_search", "Field", "Title", "key", "O'Neil"));
+			}
 		}
 
 		[Fact]
@@ -390,6 +403,23 @@ namespace SelnoVex.Tests
 			b.Get(del + theirs);
 			Assert.Contains("新闻删除成功", b.Html);
 			Assert.Equal(true, News(theirs)["isdel"]);
+
+			// recommending and the edit form's buttons ask for the permissions the edit form's page asks for
+			string other = Row(cid, "Other " + path, false);
+			b.Get("manageNews/News/JF_News_Main.aspx?CategoryID=" + cid);
+			Assert.Contains("权限不足", b.Submit("n_exe", "exe", "recommend", "delid", other));
+			Assert.Equal(false, News(other)["Recommend"]);
+			Action<string, string, string> revoked = delegate (string form, string button, string title)
+			{
+				site.Query("update JF_User set SystemSet='news|add,news|he|modify' where UserName=@n", "@n", name);
+				b.Get("manageNews/News/JF_EditNews.aspx?CategoryID=" + cid + form);
+				site.Query("update JF_User set SystemSet='news|modify' where UserName=@n", "@n", name);
+				Assert.Contains("权限不足", b.Submit(button, "title", title));
+			};
+			revoked("&NewsID=" + other, "n_modify", "Changed " + path);
+			Assert.Equal("Other " + path, News(other)["Title"]);
+			revoked("", "n_add", "Added " + path);
+			Assert.Equal(0, site.Query("select NewsID from JF_News where Title=@t", "@t", "Added " + path).Rows.Count);
 		}
 
 		[Fact]

@@ -84,6 +84,7 @@ namespace SelnoVex.Tests
 
 			// a folder that does not exist is refused and nothing is saved
 			browser.Get("manageNews/News/JF_Index.aspx");
+			Assert.Equal(site.Site + "/" + file, browser.Fields()["IndexPath"]);
 			browser.Submit("i_modify", "IndexPath", site.Site + "/none" + u + "/index.html", "IndexTemplet", "x");
 			Assert.Contains("路径不存在", browser.Html);
 			Assert.Equal(site.Site + "/" + file, site.Scalar("select IndexPath from JF_Index"));
@@ -96,8 +97,9 @@ namespace SelnoVex.Tests
 			for (int i = 1; i <= 3; i++)
 				News(cat, "栏目新闻" + i + u, "a", new DateTime(2021, 3, i, 8, 0, 0));
 			Browser browser = site.Admin();
-			browser.Get("manageNews/News/JF_UpdatePage.aspx?Action=UpCatIndex&CategoryID=" + cat + "&CategoryName=x");
+			browser.Get("manageNews/News/JF_UpdatePage.aspx?Action=UpCatIndex&CategoryID=" + cat + "&CategoryName=O%27Neil");
 			Assert.Contains("栏目更新成功", browser.Html);
+			Assert.Contains("&CategoryName=O%27Neil';", browser.Html);
 			string index = Fetch(site.BaseUrl + path + "/index.htm");
 			Assert.Contains("nav-" + path, index);
 			Assert.Contains(">栏目新闻3" + u + "</a>", index);

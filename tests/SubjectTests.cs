@@ -74,7 +74,9 @@ namespace SelnoVex.Tests
 			Assert.Equal(site.Site + "/", row["DirPath"]);
 			Assert.Equal("htm", row["FileExt"]);
 			Assert.Contains("JF_SNewsMain.aspx?SpecialtyID=" + row["SpecialtyID"] + "\">专题" + name + "</a>", browser.Get("manageNews/News/JF_SCategory.aspx"));
-			Assert.Contains("'JF_SNewsMain.aspx?SpecialtyID=" + row["SpecialtyID"] + "&SpecialtyName=专题" + name + "'", browser.Get("manageNews/News/JF_News_Menu.aspx"));
+			Assert.Contains("'JF_SNewsMain.aspx?SpecialtyID=" + row["SpecialtyID"] + "&SpecialtyName=" + System.Web.HttpUtility.UrlEncode("专题" + name) + "'", browser.Get("manageNews/News/JF_News_Menu.aspx"));
+			string odd = SubjectCategory("O'Neil" + name);
+			Assert.Contains("'O\\u0027Neil" + name + "', 'JF_SNewsMain.aspx?SpecialtyID=" + odd + "&SpecialtyName=O%27Neil" + name + "'", browser.Get("manageNews/News/JF_News_Menu.aspx"));
 		}
 
 		[Fact]
@@ -132,6 +134,15 @@ namespace SelnoVex.Tests
 			Assert.Equal("专题页", browser.Fields()["title"]);
 			Assert.Contains("专题修改成功", browser.Submit("n_modify", "title", "专题页改", "Content", "<p>第二版</p>"));
 			Assert.Contains("<p>第二版</p>", File.ReadAllText(file));
+			Assert.Equal("专题页改", site.Scalar("select Title from JF_SNews where SpecialtyNewsID=@id", "@id", page));
+
+			// the modify button asks for the permission that the form asked for
+			site.Query("insert into JF_User(UserName,UserPwd,NickName,NewsState,IsAdmin,CategoryID,SystemSet,LogCount,ErrLogCount) values(@n,'QFHps79XGLP5R2enPydqmQ==',@n,1,0,'','subject|modify',0,0)", "@n", name);
+			Browser user = new Browser(site);
+			user.SignIn(name, "admin888");
+			user.Get("manageNews/News/JF_EditSNews.aspx?action=modify&SpecialtyID=" + id + "&SpecialtyNewsID=" + page);
+			site.Query("update JF_User set SystemSet='' where UserName=@n", "@n", name);
+			Assert.Contains("权限不足", user.Submit("n_modify", "title", "越权"));
 			Assert.Equal("专题页改", site.Scalar("select Title from JF_SNews where SpecialtyNewsID=@id", "@id", page));
 		}
 
@@ -272,6 +283,7 @@ namespace SelnoVex.Tests
 			Assert.Contains("value=\"" + at + "a1.htm\"", html);
 			Assert.Contains("value=\"" + at + "a2.htm\"", html);
 			Assert.Contains("value=\"" + at + "a3.htm\"", html);
+			Assert.Contains("value=\"https://127.0.0.2/" + t + "/a4.htm\"", html);
 			Assert.Contains("新闻采集录入成功", browser.Submit("n_input", "url", at + "a1.htm," + at + "a3.htm"));
 
 			DataTable rows = site.Query("select * from JF_News where CategoryID=@c order by NewsID", "@c", cat);
@@ -304,10 +316,10 @@ namespace SelnoVex.Tests
 			News(cat, "文章三 " + t, "");
 			string at = other.Url + t + "/";
 			browser.Get("manageNews/News/JF_GetListNews.aspx?gid=" + Rule(t, cat, "0", false, false));
-			browser.Submit("n_input", "url", at + "a1.htm," + at + "a3.htm");
+			browser.Submit("n_input", "url", at + "a1.htm," + at + "a3.htm," + at + "a4.htm");
 			Assert.Equal(1, (int)site.Scalar("select count(*) from JF_News where Title=@t", "@t", "文章一 " + t));
 			Assert.Equal(1, (int)site.Scalar("select count(*) from JF_News where Title=@t", "@t", "文章三 " + t));
-
+			Assert.Equal("<img src=\"" + at + "pic.gif\"><img src=\"" + at + "pic.gif\">", site.Scalar("select Content from JF_News where Title=@t", "@t", "文章四 " + t));
 		}
 
 		[Fact]
@@ -328,6 +340,8 @@ namespace SelnoVex.Tests
 			Assert.Equal(cat, news["CategoryID"]);
 			Assert.Equal("作者一", news["Author"]);
 			Assert.EndsWith("[JF:Page]<p>第二页</p>", (string)news["Content"]);
+			browser.Get("manageNews/News/JF_EditNews.aspx?NewsUrl=" + Uri.EscapeDataString(other.Url + t + "/a4.htm") + "&gid=" + gid);
+			Assert.Equal("<img src=\"" + other.Url + t + "/pic.gif\"><img src=\"" + other.Url + t + "/pic.gif\">", browser.Fields()["Content"]);
 		}
 
 		[Fact]
@@ -359,7 +373,7 @@ namespace SelnoVex.Tests
 
 	// The other site that the rules collect from, on another loopback address (the site treats
 	// pictures on its own host, 127.0.0.1, as its own): a list page with a next list page, and
-	// articles, one with a next page and a picture, in gb2312 under /<token>/ (utf-8 where the token starts with u).
+	// articles, one with a next page and a picture, one with a picture twice, in gb2312 under /<token>/ (utf-8 where the token starts with u).
 	class OtherSite
 	{
 		public string Url;
@@ -395,13 +409,15 @@ namespace SelnoVex.Tests
 			switch (name)
 			{
 				case "list.htm":
-					return "<html><body><ul><li><a href=\"a1.htm\">一</a></li><li><a href=\"/" + t + "/a2.htm\">二</a></li></ul><div class=\"next\"><a href=\"list2.htm\">下一页</a></div></body></html>";
+					return "<html><body><ul><li><a href=\"a1.htm\">一</a></li><li><a href=\"/" + t + "/a2.htm\">二</a></li><li><a href=\"https://127.0.0.2/" + t + "/a4.htm\">四</a></li></ul><div class=\"next\"><a href=\"list2.htm\">下一页</a></div></body></html>";
 				case "list2.htm":
 					return "<html><body><ul><li><a href=\"a3.htm\">三</a></li></ul></body></html>";
 				case "a1.htm":
 					return Article(t, "一", "<p>第一页</p><img src=\"pic.gif\">", "<p class=\"pages\"><a href=\"a1_2.htm\">2</a></p>");
 				case "a1_2.htm":
 					return Article(t, "一", "<p>第二页</p>", "");
+				case "a4.htm":
+					return Article(t, "四", "<img src=\"pic.gif\"><img src=\"pic.gif\">", "");
 				case "a2.htm":
 					return Article(t, "二", "<p>第二篇 ADV123</p>", "");
 				default:

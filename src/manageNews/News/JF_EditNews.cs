@@ -190,14 +190,14 @@ namespace SelnoVex.manageNews.News
 			for(;m.Success;m=m.NextMatch())
 			{
 				string p=m.Groups["src"].ToString();
-				txt=txt.Replace(p,chkurl(p,DomainUrla,DomainUrlb));
+				txt=txt.Replace(m.Value,m.Value.Replace(p,chkurl(p,DomainUrla,DomainUrlb)));
 			}
 			return txt;
 		}
 
 		public string chkurl(string txt,string DomainUrla,string DomainUrlb)
 		{
-			if (txt.IndexOf("http://")==0)
+			if (txt.IndexOf("http://")==0 || txt.IndexOf("https://")==0)
 			{ 
 				txt=txt;
 				return txt;
@@ -244,6 +244,7 @@ namespace SelnoVex.manageNews.News
 
 		private void n_add_Click(object sender, System.EventArgs e)
 		{
+			inc.ChkPermission("news|add");
 			conn.open();
             string News_File, News_datapath, G_TempletUrl, News_IndexFile, News_NewsFile;
 			News_IndexFile="index";
@@ -359,6 +360,13 @@ namespace SelnoVex.manageNews.News
 
 		private void n_modify_Click(object sender, System.EventArgs e)
 		{
+			conn.open();
+			SqlCommand cmd_inputuser=new SqlCommand("select InputUser From JF_News where NewsID=@NewsID",conn.dbconn);
+			cmd_inputuser.Parameters.Add("@NewsID",NewsID);
+			string inputuser=Convert.ToString(cmd_inputuser.ExecuteScalar());
+			conn.close();
+			if(inputuser!=inc.GetUserCookies("UserName",Request.RawUrl)) inc.ChkPermission("news|he|modify");
+			else inc.ChkPermission("news|modify");
 			conn.open();
 			string g_date=System.DateTime.Now.ToString();
 			bool g_categoryauto=false;
@@ -595,7 +603,7 @@ namespace SelnoVex.manageNews.News
 				{mUrl=p_url.Substring(0,p_url.Length-(p_url.Length-p_url.LastIndexOf("/")));}
 				try
 				{
-					sUrl=p_url.Substring(0,p_url.IndexOf("/",7));
+					sUrl=p_url.Substring(0,p_url.IndexOf("/",8));
 				} 
 				catch 
 				{

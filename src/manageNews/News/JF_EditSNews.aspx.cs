@@ -66,6 +66,7 @@ namespace SelnoVex.manageNews.News
 			if(Convert.ToInt32(pageConnCMD.ExecuteScalar())>0)
 			{
 				Response.Write("<script>alert('专题文件名已经存在，请更换!');history.back();</script>");
+				conn.close();
 				return;
 			}
 			pageConnCMD=new System.Data.SqlClient.SqlCommand("insert into JF_SNews(Title,Editer,Content,FileName,SpecialtyID)values(@Title,@Editer,@Content,@FileName,@SpecialtyID)",conn.dbconn);
@@ -83,6 +84,7 @@ namespace SelnoVex.manageNews.News
 
 		private void n_modify_Click(object sender, System.EventArgs e)
 		{
+			inc.ChkPermission("subject|modify");
 			conn.open();
 			System.Data.SqlClient.SqlCommand pageConnCMD;
 			pageConnCMD=new System.Data.SqlClient.SqlCommand("update JF_SNews set Title=@Title,Editer=@Editer,Content=@Content where SpecialtyNewsID=@SpecialtyNewsID",conn.dbconn);
