@@ -182,6 +182,14 @@ namespace SelnoVex.Tests
 			Assert.Equal("SubCategory", task.Rows[0]["TaskType"]);
 			Assert.Equal(later, task.Rows[0]["TaskTime"]);
 			site.Query("delete from JF_Task where Tid=" + tid);
+
+			// a user without the task permission is refused
+			string user = site.Unique("tu");
+			site.Query("insert into JF_User(UserName,UserPwd,NickName,NewsState,IsAdmin,CategoryID,SystemSet) values(@u,'uTg4414WtrA=',@u,0,0,'','system|log')", "@u", user);
+			Browser other = new Browser(site);
+			other.SignIn(user, "admin");
+			Assert.Contains("权限不足", other.Get("manageNews/Setup/JF_EditTask.aspx"));
+			site.Query("delete from JF_User where UserName=@u", "@u", user);
 		}
 
 		[Fact]

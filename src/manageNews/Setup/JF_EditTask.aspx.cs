@@ -81,6 +81,7 @@ namespace SelnoVex.manageNews.Setup
 
 		private void Page_Load(object sender, System.EventArgs e)
 		{
+			inc.ChkPermission("system|taskmanage");
 			tid = inc.FilterSql(Request["tid"],true,false);
 			conn.open();
 			if (!this.Page.IsPostBack)
