@@ -130,11 +130,13 @@ namespace SelnoVex.Tests
 			News(cat, "旧新闻" + u, "a", new DateTime(2020, 1, 5, 9, 0, 0));
 			News(cat, "新新闻" + u, "a", new DateTime(2021, 3, 5, 9, 0, 0));
 			News(other, "未选" + u, "a", new DateTime(2021, 3, 5, 9, 0, 0));
+			News(cat, "O'Neil \"说\"" + u, "a", new DateTime(2020, 1, 4, 9, 0, 0));
 			Browser browser = site.Admin();
 			browser.Get("manageNews/Setup/JF_RefurNews.aspx");
 			Assert.Contains("value=\"" + cat + "\"", browser.Html);
 			browser.Submit("s_refurnews", "retype", "1", "categoryid", cat, "stime", "2020-01-01", "etime", "2020-01-31");
 			Assert.Contains("刷新新闻完成", browser.Html);
+			Assert.Contains("gettitle.innerText = \"O\\u0027Neil \\\"说\\\"" + u + " \\n (1/2)\";", browser.Html);
 			Assert.Contains("<h1>旧新闻" + u + "</h1>", File.ReadAllText(NewsFile(path, "旧新闻" + u)));
 			Assert.False(File.Exists(NewsFile(path, "新新闻" + u)));
 			Assert.False(File.Exists(Path.Combine(site.Site, path, "index.htm")));

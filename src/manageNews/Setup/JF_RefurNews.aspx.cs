@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using System.Globalization;
+using System.Web;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 
@@ -103,7 +104,7 @@ public class JF_RefurNews : System.Web.UI.Page
                         while (dr.Read())
                         {
                              Response.Flush();
-                             Response.Write("<script>gettitle.innerText = \""+dr["Title"].ToString()+" \\n ("+count+"/"+rscount+")\";</script>"); 
+                             Response.Write("<script>gettitle.innerText = \""+HttpUtility.JavaScriptStringEncode(dr["Title"].ToString())+" \\n ("+count+"/"+rscount+")\";</script>"); 
                              Response.Flush();
 
 
@@ -121,7 +122,7 @@ public class JF_RefurNews : System.Web.UI.Page
                  {
 
                        Response.Flush(); 
-                       Response.Write("<script>gettitle.innerText = \"正在刷新《"+ c_name +"》栏目首页\";</script>"); 
+                       Response.Write("<script>gettitle.innerText = \"正在刷新《"+ HttpUtility.JavaScriptStringEncode(c_name) +"》栏目首页\";</script>"); 
                        Response.Flush();  
 
 
@@ -133,7 +134,7 @@ public class JF_RefurNews : System.Web.UI.Page
                  {
 
                         Response.Flush(); 
-                        Response.Write("<script>gettitle.innerText = \"正在刷新《"+ c_name +"》栏目分页\";</script>"); 
+                        Response.Write("<script>gettitle.innerText = \"正在刷新《"+ HttpUtility.JavaScriptStringEncode(c_name) +"》栏目分页\";</script>"); 
                         Response.Flush();  
 
  					    cd.GetCategoryPro(c_id,2);
