@@ -70,12 +70,12 @@ namespace SelnoVex.Tests
 				string domain = site.Unique("dom");
 				b.Submit("s_modify", "YourDomain", domain, "RegisterNO", "", "FileSize", "321", "FileType", "jpg,txt", "PhotoNews", "<img src=pic.gif>",
 					"FiltrationWord", "坏词,bad", "SaveFid", folder, "ReviewTemplet", "评论页", "NewsReviewTemplet", "新闻评论", "WatermarkType", "WordWatermark",
-					"WatermarkWord", "水印", "CharSet", "gb2312", "SearchTime", "7", "SearchFullTxt", "true");
+					"WatermarkWord", "水印", "CharSet", "gb2312", "SearchTime", "7", "SearchFullTxt", "true", "PageWordCount", "1500");
 				Assert.Contains("修改成功", b.Html);
 				DataRow r = SaveSetup();
-				Assert.Equal(new object[] { domain, 321, "jpg,txt", "<img src=pic.gif>", "坏词,bad", int.Parse(folder), "评论页", "水印", "1", "新闻评论", "gb2312", 7, true },
+				Assert.Equal(new object[] { domain, 321, "jpg,txt", "<img src=pic.gif>", "坏词,bad", int.Parse(folder), "评论页", "水印", "1", "新闻评论", "gb2312", 7, true, 1500 },
 					new object[] { r["YourDomain"], r["FileSize"], r["FileType"], r["PhotoNews"], r["FiltrationWord"], r["RemoteImageSavePath"], r["ReviewTemplet"],
-						r["WordWatermark"], r["WatermarkType"].ToString(), r["NewsReviewTemplet"], r["CharSet"], r["SearchTime"], r["SearchFullTxt"] });
+						r["WordWatermark"], r["WatermarkType"].ToString(), r["NewsReviewTemplet"], r["CharSet"], r["SearchTime"], r["SearchFullTxt"], r["PageWordCount"] });
 				Assert.Equal(1, site.Query("select * from JF_Setup").Rows.Count);
 
 				b.Get("manageNews/Setup/JF_Setup.aspx");
@@ -533,7 +533,7 @@ namespace SelnoVex.Tests
 		}
 
 		static readonly string[] SetupColumns = { "YourDomain", "RegisterNO", "FileSize", "FileType", "PhotoNews", "FiltrationWord", "RemoteImageSavePath",
-			"ReviewTemplet", "WordWatermark", "WatermarkType", "NewsReviewTemplet", "CharSet", "SearchTime", "SearchFullTxt" };
+			"ReviewTemplet", "WordWatermark", "WatermarkType", "NewsReviewTemplet", "CharSet", "SearchTime", "SearchFullTxt", "PageWordCount" };
 
 		DataRow SaveSetup()
 		{

@@ -194,7 +194,7 @@ public class JF_Setup : System.Web.UI.Page
          int Record = (int)comm.ExecuteScalar();
          if (Record== 0)
          {
-            SqlCommand myCommand1=new SqlCommand("insert into JF_Setup(YourDomain,RegisterNO,FileSize,FileType,PhotoNews,FiltrationWord,RemoteImageSavePath,ReviewTemplet,WordWatermark,WatermarkType,NewsReviewTemplet,CharSet,SearchTime,SearchFullTxt)values(@YourDomain,@RegisterNO,@FileSize,@FileType,@PhotoNews,@FiltrationWord,@RemoteImageSavePath,@ReviewTemplet,@WordWatermark,@WatermarkType,@NewsReviewTemplet,@CharSet,@SearchTime,@SearchFullTxt)",conn.dbconn);
+            SqlCommand myCommand1=new SqlCommand("insert into JF_Setup(YourDomain,RegisterNO,FileSize,FileType,PhotoNews,FiltrationWord,RemoteImageSavePath,PageWordCount,ReviewTemplet,WordWatermark,WatermarkType,NewsReviewTemplet,CharSet,SearchTime,SearchFullTxt)values(@YourDomain,@RegisterNO,@FileSize,@FileType,@PhotoNews,@FiltrationWord,@RemoteImageSavePath,@PageWordCount,@ReviewTemplet,@WordWatermark,@WatermarkType,@NewsReviewTemplet,@CharSet,@SearchTime,@SearchFullTxt)",conn.dbconn);
 			myCommand1.Parameters.Add("@YourDomain",your_domain);
 			myCommand1.Parameters.Add("@RegisterNO",your_no);
 			myCommand1.Parameters.Add("@FileSize",filesize);
@@ -202,6 +202,7 @@ public class JF_Setup : System.Web.UI.Page
 			myCommand1.Parameters.Add("@PhotoNews",photonews);
 			myCommand1.Parameters.Add("@FiltrationWord",filtration);
 			myCommand1.Parameters.Add("@RemoteImageSavePath",remote_save);
+			myCommand1.Parameters.Add("@PageWordCount",page_wordcount);
 			myCommand1.Parameters.Add("@ReviewTemplet",reviewTemplet);
 			myCommand1.Parameters.Add("@WordWatermark",wmkword);
 			myCommand1.Parameters.Add("@WatermarkType",waterMark);
@@ -216,7 +217,7 @@ public class JF_Setup : System.Web.UI.Page
          else
          {
             try{
-                SqlCommand myCommand= new SqlCommand("update JF_Setup set YourDomain=@YourDomain,RegisterNO=@RegisterNO,FileSize=@FileSize,FileType=@FileType,PhotoNews=@PhotoNews,FiltrationWord=@FiltrationWord,RemoteImageSavePath=@RemoteImageSavePath,ReviewTemplet=@ReviewTemplet,WordWatermark=@WordWatermark,WatermarkType=@WatermarkType,NewsReviewTemplet=@NewsReviewTemplet,CharSet=@CharSet,SearchTime=@SearchTime,SearchFullTxt=@SearchFullTxt",conn.dbconn);
+                SqlCommand myCommand= new SqlCommand("update JF_Setup set YourDomain=@YourDomain,RegisterNO=@RegisterNO,FileSize=@FileSize,FileType=@FileType,PhotoNews=@PhotoNews,FiltrationWord=@FiltrationWord,RemoteImageSavePath=@RemoteImageSavePath,PageWordCount=@PageWordCount,ReviewTemplet=@ReviewTemplet,WordWatermark=@WordWatermark,WatermarkType=@WatermarkType,NewsReviewTemplet=@NewsReviewTemplet,CharSet=@CharSet,SearchTime=@SearchTime,SearchFullTxt=@SearchFullTxt",conn.dbconn);
 				myCommand.Parameters.Add("@YourDomain",your_domain);
 				myCommand.Parameters.Add("@RegisterNO",your_no);
 				myCommand.Parameters.Add("@FileSize",filesize);
@@ -224,6 +225,7 @@ public class JF_Setup : System.Web.UI.Page
 				myCommand.Parameters.Add("@PhotoNews",photonews);
 				myCommand.Parameters.Add("@FiltrationWord",filtration);
 				myCommand.Parameters.Add("@RemoteImageSavePath",remote_save);
+				myCommand.Parameters.Add("@PageWordCount",page_wordcount);
 				myCommand.Parameters.Add("@ReviewTemplet",reviewTemplet);
 				myCommand.Parameters.Add("@WordWatermark",wmkword);
 				myCommand.Parameters.Add("@WatermarkType",waterMark);
