@@ -220,12 +220,13 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void TimerRequestRunsTasksDueThisHour()
 		{
-			// the due category is a sub-category: its news and pages go by its path "parent,id"
-			string u = site.Unique(""), parent = Category("tp" + u, 20), due = Category("td" + u, 20), notDue = Category("tn" + u, 20);
+			// the due category is a sub-category: its news and pages go by its path "parent,id"; a deleted category in the list is passed over
+			string u = site.Unique(""), parent = Category("tp" + u, 20), due = Category("td" + u, 20), notDue = Category("tn" + u, 20), gone = Category("tg" + u, 20);
+			site.Query("delete from JF_Category where CategoryID=" + gone);
 			site.Query("update JF_Category set CategoryParent=@p where CategoryID=@c", "@p", parent, "@c", due);
 			News(parent + "," + due, "定时" + u, "a", new DateTime(2021, 3, 5, 9, 0, 0));
 			News(notDue, "不定时" + u, "a", new DateTime(2021, 3, 5, 9, 0, 0));
-			site.Query("insert into JF_Task (TaskType, TaskTime, TaskCategoryID) values ('News,IndexCategory,SubCategory', @h, @c)", "@h", DateTime.Now.ToString("HH"), "@c", due);
+			site.Query("insert into JF_Task (TaskType, TaskTime, TaskCategoryID) values ('News,IndexCategory,SubCategory', @h, @c)", "@h", DateTime.Now.ToString("HH"), "@c", gone + "," + due);
 			site.Query("insert into JF_Task (TaskType, TaskTime, TaskCategoryID) values ('News,IndexCategory', @h, @c)", "@h", DateTime.Now.AddHours(12).ToString("HH"), "@c", notDue);
 
 			// as Global.Fun does: a plain GET of site_url + manageNews/Setup/JF_Task.aspx, without signing in
@@ -237,7 +238,7 @@ namespace SelnoVex.Tests
 			Assert.Contains("<li>定时" + u + "</li>", File.ReadAllText(Path.Combine(site.Site, "td" + u, parent + "," + due + "_1.htm")));
 			Assert.False(File.Exists(NewsFile("tn" + u, "不定时" + u)));
 			Assert.False(File.Exists(Path.Combine(site.Site, "tn" + u, "index.htm")));
-			site.Query("delete from JF_Task where TaskCategoryID=@a or TaskCategoryID=@b", "@a", due, "@b", notDue);
+			site.Query("delete from JF_Task where TaskCategoryID=@a or TaskCategoryID=@b", "@a", gone + "," + due, "@b", notDue);
 		}
 
 		[Fact]

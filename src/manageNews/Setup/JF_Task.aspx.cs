@@ -94,6 +94,7 @@ namespace SelnoVex.manageNews.Setup
                                 string cateid = CategoryList[j];
                                 SqlCommand PaSql = new SqlCommand("select CategoryParent from JF_Category where CategoryID=@CategoryID", conn.dbconn);
                                 PaSql.Parameters.Add("@CategoryID", cateid);
+                                if (PaSql.ExecuteScalar() == null) continue;
                                 if (PaSql.ExecuteScalar().ToString() != "0") cateid = PaSql.ExecuteScalar().ToString() + "," + cateid;
                                 SqlCommand sqlC0 = new SqlCommand("select NewsID from JF_News where isdel=0 and auditing=1 and CategoryID=@CategoryID", conn.dbconn);
                                 sqlC0.Parameters.Add("@CategoryID",cateid);
@@ -113,6 +114,7 @@ namespace SelnoVex.manageNews.Setup
                                 string cateid = CategoryList[j];
                                 SqlCommand PaSql = new SqlCommand ("select CategoryParent from JF_Category where CategoryID=@CategoryID", conn.dbconn);
                                 PaSql.Parameters.Add("@CategoryID", cateid);
+                                if (PaSql.ExecuteScalar() == null) continue;
                                 if (PaSql.ExecuteScalar().ToString() != "0") cateid = PaSql.ExecuteScalar().ToString() + "," + cateid;
                                 SqlCommand sqlC = new SqlCommand("select NewsID from JF_News where isdel=0 and auditing=1 and CategoryID=@CategoryID", conn.dbconn);
                                 sqlC.Parameters.Add("@CategoryID", cateid);
@@ -136,6 +138,7 @@ namespace SelnoVex.manageNews.Setup
                                 string cateid = CategoryList[i2];
                                 SqlCommand PaSql = new SqlCommand("select CategoryParent from JF_Category where CategoryID=@CategoryID", conn.dbconn);
                                 PaSql.Parameters.Add("@CategoryID", cateid);
+                                if (PaSql.ExecuteScalar() == null) continue;
                                 if (PaSql.ExecuteScalar().ToString() != "0") cateid = PaSql.ExecuteScalar().ToString() + "," + cateid;
                                 cd.GetCategoryPro(cateid, 1);
                             }
@@ -150,6 +153,7 @@ namespace SelnoVex.manageNews.Setup
                                 string cateid = CategoryList[i2];
                                 SqlCommand PaSql = new SqlCommand("select CategoryParent from JF_Category where CategoryID=@CategoryID", conn.dbconn);
                                 PaSql.Parameters.Add("@CategoryID", cateid);
+                                if (PaSql.ExecuteScalar() == null) continue;
                                 if (PaSql.ExecuteScalar().ToString() != "0") cateid = PaSql.ExecuteScalar().ToString() + "," + cateid;
                                 cd.GetCategoryPro(cateid, 2);
                             }
