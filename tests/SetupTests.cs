@@ -204,6 +204,11 @@ namespace SelnoVex.Tests
 			File.WriteAllText(Path.Combine(site.Site, from, "x.txt"), "x");
 			File.WriteAllText(Path.Combine(site.Site, from, "y.txt"), "y");
 
+			// paste with nothing copied or cut yet only shows the folder again
+			b.Get("manageNews/Setup/JF_FileManage.aspx?fid=" + toFid);
+			b.Submit(null, "pas.x", "1", "pas.y", "1");
+			Assert.Equal(System.Net.HttpStatusCode.OK, b.Status);
+
 			b.Get("manageNews/Setup/JF_FileManage.aspx?fid=" + fromFid);
 			b.Submit(null, "copy.x", "1", "copy.y", "1", "DelFileName", "x.txt");
 			b.Get("manageNews/Setup/JF_FileManage.aspx?fid=" + toFid);
@@ -218,6 +223,9 @@ namespace SelnoVex.Tests
 			Assert.Equal("y", File.ReadAllText(Path.Combine(site.Site, to, "y.txt")));
 			Assert.False(File.Exists(Path.Combine(site.Site, from, "y.txt")));
 			Assert.Contains(">y.txt<", b.Get("manageNews/Setup/JF_FileManage.aspx?fid=" + toFid));
+			// pasting again: what was cut has moved already
+			b.Submit(null, "pas.x", "1", "pas.y", "1");
+			Assert.Equal(System.Net.HttpStatusCode.OK, b.Status);
 		}
 
 		[Fact]

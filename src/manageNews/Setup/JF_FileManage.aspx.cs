@@ -299,7 +299,7 @@ namespace SelnoVex.manageNews.Setup
 		private void pas_Click(object sender, System.Web.UI.ImageClickEventArgs e)
 		{
 			string[] delArrary;
-			if ((bool)Session["otype"] )
+			if (Session["otype"] != null && (bool)Session["otype"] )
 			{
 				if (Session["copyFile"]==null)
 				{
@@ -332,6 +332,7 @@ namespace SelnoVex.manageNews.Setup
 						}
 						System.IO.File.Move(Session["path"].ToString()+delArrary[i],path+delArrary[i]);
 					}
+					Session["cutFile"] = null;
 					Response.Write("<script>window.location.href='JF_FileManage.aspx?fid="+fid+"'</script>");
 				}
 			}
