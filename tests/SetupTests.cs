@@ -245,6 +245,7 @@ namespace SelnoVex.Tests
 				Assert.Contains("文件上传成功", r);
 				string[] saved = Directory.GetFiles(dir);
 				Assert.Single(saved);
+				Assert.Matches("^" + DateTime.Now.ToString("yyyyMMdd") + "\\d{9}0\\.txt$", Path.GetFileName(saved[0]));
 				Assert.Equal("hello", File.ReadAllText(saved[0]));
 
 				Assert.Contains("当前文件格式拒绝上传", Upload(b, "run.exe", "application/octet-stream", new byte[10]));
@@ -275,6 +276,10 @@ namespace SelnoVex.Tests
 			byte[] thumb = b.GetBytes(url);
 			int sof = Enumerable.Range(0, thumb.Length - 9).First(i => thumb[i] == 0xFF && thumb[i + 1] == 0xC0);
 			Assert.Equal(new[] { 0xFF, 0xD8, 40, 20 }, new[] { thumb[0], thumb[1], thumb[sof + 7] * 256 + thumb[sof + 8], thumb[sof + 5] * 256 + thumb[sof + 6] });
+
+			// the original name kept: the field gets its address as a whole
+			b.Get("manageNews/Setup/JF_UploadFile.aspx?Fid=" + fid + "&otype=picpath");
+			Assert.Contains("picpath.value='" + site.BaseUrl + name + "/Thumb_O\\u0027Neil.jpg'", Upload(b, "O'Neil.jpg", "image/jpeg", Bmp(20, 20), "NotReName", "on"));
 		}
 
 		[Fact]

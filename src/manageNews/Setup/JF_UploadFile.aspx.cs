@@ -96,14 +96,15 @@ namespace SelnoVex.manageNews.Setup
                         {
                             bool isupfile = false;
                             string fileExtension = Path.GetExtension(myfile.FileName).ToLower();
-                            string str5 = DateTime.Now.ToString("yyyyhhmmss") + i + fileExtension;
+                            string str5 = DateTime.Now.ToString("yyyyMMddHHmmssfff") + i + fileExtension;
                             if (NotReName.Checked) str5 = Path.GetFileName(myfile.FileName);
                             if (otype == "watermark")
                             {
-                                Response.Write(fileExtension);
+                                Response.Write(Server.HtmlEncode(fileExtension));
                                 if (fileExtension != ".gif" && fileExtension != ".jpg")
                                 {
                                     Response.Write("<script>alert(\"水印文件请上传GIF、JPG格式的文件\")</script>");
+                                    conn.close();
                                     return;
                                 }
                                 str5 = "watermark" + fileExtension;
@@ -165,6 +166,7 @@ namespace SelnoVex.manageNews.Setup
                                                     System.Drawing.Graphics gimgWaterMark = System.Drawing.Graphics.FromImage(imgSource);
                                                     gimgWaterMark.DrawImage(imgWaterMark, new Rectangle(imgSource.Width - imgWaterMark.Width - 5, imgSource.Height - imgWaterMark.Height - 5, imgWaterMark.Width, imgWaterMark.Height), 0, 0, imgWaterMark.Width, imgWaterMark.Height, GraphicsUnit.Pixel);
                                                     gimgWaterMark.Dispose();
+                                                    imgWaterMark.Dispose();
                                                     imgSource.Save(truefilepath + str5);
                                                 }
                                                 else
@@ -199,7 +201,7 @@ namespace SelnoVex.manageNews.Setup
             if (otype == "picpath")
             {
                 Response.Write("<script>alert('上传成功　点击确定关闭窗口');" +
-                "opener.frames.document.Form1.picpath.value='" + muluurl + "';" +
+                "opener.frames.document.Form1.picpath.value='" + HttpUtility.JavaScriptStringEncode(muluurl) + "';" +
                 "window.close();" + "</script>");
             }
             else if (otype == "watermark")
