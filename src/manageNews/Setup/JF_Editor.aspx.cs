@@ -81,7 +81,7 @@ namespace SelnoVex.manageNews.Setup
 					mycommand.ExecuteNonQuery();
 				}
 				conn.close();
-				Response.Write("<script>alert('删除成功!点击确定返回');window.location.href='JF_Editor.aspx?page="+Request.QueryString["page"]+"'</script>");
+				Response.Write("<script>alert('删除成功!点击确定返回');window.location.href='JF_Editor.aspx?page="+HttpUtility.UrlEncode(Request.QueryString["page"])+"'</script>");
 			}
 		}
 
@@ -108,7 +108,7 @@ namespace SelnoVex.manageNews.Setup
 			mycommand.Parameters.Add("@id",id);
 			mycommand.ExecuteNonQuery();
 			conn.close();
-			Response.Write("<script>alert('修改成功!点击确定返回');window.location.href='JF_Editor.aspx?page="+Request.QueryString["page"]+"'</script>");
+			Response.Write("<script>alert('修改成功!点击确定返回');window.location.href='JF_Editor.aspx?page="+HttpUtility.UrlEncode(Request.QueryString["page"])+"'</script>");
 		}
 
 		#region Web 窗体设计器生成的代码

@@ -85,7 +85,7 @@ namespace SelnoVex.manageNews.Setup
 					cmd.ExecuteNonQuery();
 				}
 				conn.close();
-				Response.Write("<script>alert('删除成功!点击确定返回');window.location.href='JF_FromManage.aspx?page="+Request.QueryString["page"]+"'</script>");
+				Response.Write("<script>alert('删除成功!点击确定返回');window.location.href='JF_FromManage.aspx?page="+HttpUtility.UrlEncode(Request.QueryString["page"])+"'</script>");
 			}
 		}
 
@@ -114,7 +114,7 @@ namespace SelnoVex.manageNews.Setup
 			mycommand.Parameters.Add("@FromID",FromID);
 			mycommand.ExecuteNonQuery();
 			conn.close();
-			Response.Write("<script>alert('修改成功!点击确定返回');window.location.href='JF_FromManage.aspx?page="+Request.QueryString["page"]+"'</script>");
+			Response.Write("<script>alert('修改成功!点击确定返回');window.location.href='JF_FromManage.aspx?page="+HttpUtility.UrlEncode(Request.QueryString["page"])+"'</script>");
 		}
 
 		#region Web 窗体设计器生成的代码

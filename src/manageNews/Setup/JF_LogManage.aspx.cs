@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Data.SqlClient;
+using System.Web;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 
@@ -58,7 +59,7 @@ public class JF_LogManage : System.Web.UI.Page
                 conn.close();
 
 
-             Response.Write("<script>alert('日志删除成功!点击确定返回');window.location.href='JF_LogManage.aspx?page="+Request.QueryString["page"]+"'</script>");  
+             Response.Write("<script>alert('日志删除成功!点击确定返回');window.location.href='JF_LogManage.aspx?page="+HttpUtility.UrlEncode(Request.QueryString["page"])+"'</script>");  
 
               }
     }

@@ -80,7 +80,7 @@ namespace SelnoVex.manageNews.Setup
                         SqlC.ExecuteNonQuery();
                     }
                     conn.close();
-                    Response.Write("<script>alert('删除成功!点击确定返回');window.location.href='JF_TaskManage.aspx?page=" + Request.QueryString["page"] + "'</script>");
+                    Response.Write("<script>alert('删除成功!点击确定返回');window.location.href='JF_TaskManage.aspx?page=" + HttpUtility.UrlEncode(Request.QueryString["page"]) + "'</script>");
                 }
         }
         public string e2z(string txt)
