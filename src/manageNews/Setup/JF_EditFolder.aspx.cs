@@ -72,6 +72,7 @@ namespace SelnoVex.manageNews.Setup
                     {
                         chkmsg.Visible = true;
                         chkmsg.Text = "目录已经存在，请更换文件夹名称";
+                        conn.close();
                         return;
                     }
                     dir.Create();
@@ -144,6 +145,7 @@ namespace SelnoVex.manageNews.Setup
                     {
                         chkmsg.Visible = true;
                         chkmsg.Text = "目录已经存在，请更换文件夹名称";
+                        conn.close();
                         return;
                     }
                     dir.Create();

@@ -71,6 +71,7 @@ public class JF_LogManage : System.Web.UI.Page
        conn.open();
 	   SqlCommand comm=new SqlCommand("delete from JF_log", conn.dbconn);
        comm.ExecuteNonQuery();
+       conn.close();
        Response.Write("<script>alert('日志全部删除成功!点击确定返回');window.location.href='JF_LogManage.aspx'</script>");  
 
     }

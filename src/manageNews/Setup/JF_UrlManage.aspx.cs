@@ -120,6 +120,7 @@ namespace SelnoVex.manageNews.Setup
 			mycomm.Parameters.Add("@UrlName",u_name);
 			if ((int)mycomm.ExecuteScalar()>0)
 			{
+				conn.close();
 				Response.Write("<script>alert('连接名称已经存在，请更换');</script>");
 				return;
 			}
@@ -166,6 +167,7 @@ namespace SelnoVex.manageNews.Setup
 			mycomm2.Parameters.Add("@Urlid",urlid);			
 			if ((int)mycomm2.ExecuteScalar()>0)
 			{
+				conn.close();
 				Response.Write("<script>alert('连接名称已经存在，请更换');</script>");
 				return;
 			}
