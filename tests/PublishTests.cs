@@ -132,11 +132,13 @@ namespace SelnoVex.Tests
 			News(cat, "旧新闻" + u, "a", new DateTime(2020, 1, 5, 9, 0, 0));
 			News(cat, "新新闻" + u, "a", new DateTime(2021, 3, 5, 9, 0, 0));
 			News(other, "未选" + u, "a", new DateTime(2021, 3, 5, 9, 0, 0));
+			News(cat, "O'Neil \"说\"" + u, "a", new DateTime(2020, 1, 4, 9, 0, 0));
 			Browser browser = site.Admin();
 			browser.Get("manageNews/Setup/JF_RefurNews.aspx");
 			Assert.Contains("value=\"" + cat + "\"", browser.Html);
 			browser.Submit("s_refurnews", "retype", "1", "categoryid", cat, "stime", "2020-01-01", "etime", "2020-01-31");
 			Assert.Contains("刷新新闻完成", browser.Html);
+			Assert.Contains("gettitle.innerText = \"O\\u0027Neil \\\"说\\\"" + u + " \\n (1/2)\";", browser.Html);
 			Assert.Contains("<h1>旧新闻" + u + "</h1>", File.ReadAllText(NewsFile(path, "旧新闻" + u)));
 			Assert.False(File.Exists(NewsFile(path, "新新闻" + u)));
 			Assert.False(File.Exists(Path.Combine(site.Site, path, "index.htm")));
@@ -184,6 +186,14 @@ namespace SelnoVex.Tests
 			Assert.Equal("SubCategory", task.Rows[0]["TaskType"]);
 			Assert.Equal(later, task.Rows[0]["TaskTime"]);
 			site.Query("delete from JF_Task where Tid=" + tid);
+
+			// a user without the task permission is refused
+			string user = site.Unique("tu");
+			site.Query("insert into JF_User(UserName,UserPwd,NickName,NewsState,IsAdmin,CategoryID,SystemSet) values(@u,'uTg4414WtrA=',@u,0,0,'','system|log')", "@u", user);
+			Browser other = new Browser(site);
+			other.SignIn(user, "admin");
+			Assert.Contains("权限不足", other.Get("manageNews/Setup/JF_EditTask.aspx"));
+			site.Query("delete from JF_User where UserName=@u", "@u", user);
 		}
 
 		[Fact]
@@ -212,12 +222,13 @@ namespace SelnoVex.Tests
 		[Fact]
 		public void TimerRequestRunsTasksDueThisHour()
 		{
-			// the due category is a sub-category: its news and pages go by its path "parent,id"
-			string u = site.Unique(""), parent = Category("tp" + u, 20), due = Category("td" + u, 20), notDue = Category("tn" + u, 20);
+			// the due category is a sub-category: its news and pages go by its path "parent,id"; a deleted category in the list is passed over
+			string u = site.Unique(""), parent = Category("tp" + u, 20), due = Category("td" + u, 20), notDue = Category("tn" + u, 20), gone = Category("tg" + u, 20);
+			site.Query("delete from JF_Category where CategoryID=" + gone);
 			site.Query("update JF_Category set CategoryParent=@p where CategoryID=@c", "@p", parent, "@c", due);
 			News(parent + "," + due, "定时" + u, "a", new DateTime(2021, 3, 5, 9, 0, 0));
 			News(notDue, "不定时" + u, "a", new DateTime(2021, 3, 5, 9, 0, 0));
-			site.Query("insert into JF_Task (TaskType, TaskTime, TaskCategoryID) values ('News,IndexCategory,SubCategory', @h, @c)", "@h", DateTime.Now.ToString("HH"), "@c", due);
+			site.Query("insert into JF_Task (TaskType, TaskTime, TaskCategoryID) values ('News,IndexCategory,SubCategory', @h, @c)", "@h", DateTime.Now.ToString("HH"), "@c", gone + "," + due);
 			site.Query("insert into JF_Task (TaskType, TaskTime, TaskCategoryID) values ('News,IndexCategory', @h, @c)", "@h", DateTime.Now.AddHours(12).ToString("HH"), "@c", notDue);
 
 			// as Global.Fun does: a plain GET of site_url + manageNews/Setup/JF_Task.aspx, without signing in
@@ -229,7 +240,7 @@ namespace SelnoVex.Tests
 			Assert.Contains("<li>定时" + u + "</li>", File.ReadAllText(Path.Combine(site.Site, "td" + u, parent + "," + due + "_1.htm")));
 			Assert.False(File.Exists(NewsFile("tn" + u, "不定时" + u)));
 			Assert.False(File.Exists(Path.Combine(site.Site, "tn" + u, "index.htm")));
-			site.Query("delete from JF_Task where TaskCategoryID=@a or TaskCategoryID=@b", "@a", due, "@b", notDue);
+			site.Query("delete from JF_Task where TaskCategoryID=@a or TaskCategoryID=@b", "@a", gone + "," + due, "@b", notDue);
 		}
 
 		[Fact]

@@ -70,12 +70,12 @@ namespace SelnoVex.Tests
 				string domain = site.Unique("dom");
 				b.Submit("s_modify", "YourDomain", domain, "RegisterNO", "", "FileSize", "321", "FileType", "jpg,txt", "PhotoNews", "<img src=pic.gif>",
 					"FiltrationWord", "坏词,bad", "SaveFid", folder, "ReviewTemplet", "评论页", "NewsReviewTemplet", "新闻评论", "WatermarkType", "WordWatermark",
-					"WatermarkWord", "水印", "CharSet", "gb2312", "SearchTime", "7", "SearchFullTxt", "true");
+					"WatermarkWord", "水印", "CharSet", "gb2312", "SearchTime", "7", "SearchFullTxt", "true", "PageWordCount", "1500");
 				Assert.Contains("修改成功", b.Html);
 				DataRow r = SaveSetup();
-				Assert.Equal(new object[] { domain, 321, "jpg,txt", "<img src=pic.gif>", "坏词,bad", int.Parse(folder), "评论页", "水印", "1", "新闻评论", "gb2312", 7, true },
+				Assert.Equal(new object[] { domain, 321, "jpg,txt", "<img src=pic.gif>", "坏词,bad", int.Parse(folder), "评论页", "水印", "1", "新闻评论", "gb2312", 7, true, 1500 },
 					new object[] { r["YourDomain"], r["FileSize"], r["FileType"], r["PhotoNews"], r["FiltrationWord"], r["RemoteImageSavePath"], r["ReviewTemplet"],
-						r["WordWatermark"], r["WatermarkType"].ToString(), r["NewsReviewTemplet"], r["CharSet"], r["SearchTime"], r["SearchFullTxt"] });
+						r["WordWatermark"], r["WatermarkType"].ToString(), r["NewsReviewTemplet"], r["CharSet"], r["SearchTime"], r["SearchFullTxt"], r["PageWordCount"] });
 				Assert.Equal(1, site.Query("select * from JF_Setup").Rows.Count);
 
 				b.Get("manageNews/Setup/JF_Setup.aspx");
@@ -204,6 +204,11 @@ namespace SelnoVex.Tests
 			File.WriteAllText(Path.Combine(site.Site, from, "x.txt"), "x");
 			File.WriteAllText(Path.Combine(site.Site, from, "y.txt"), "y");
 
+			// paste with nothing copied or cut yet only shows the folder again
+			b.Get("manageNews/Setup/JF_FileManage.aspx?fid=" + toFid);
+			b.Submit(null, "pas.x", "1", "pas.y", "1");
+			Assert.Equal(System.Net.HttpStatusCode.OK, b.Status);
+
 			b.Get("manageNews/Setup/JF_FileManage.aspx?fid=" + fromFid);
 			b.Submit(null, "copy.x", "1", "copy.y", "1", "DelFileName", "x.txt");
 			b.Get("manageNews/Setup/JF_FileManage.aspx?fid=" + toFid);
@@ -218,6 +223,9 @@ namespace SelnoVex.Tests
 			Assert.Equal("y", File.ReadAllText(Path.Combine(site.Site, to, "y.txt")));
 			Assert.False(File.Exists(Path.Combine(site.Site, from, "y.txt")));
 			Assert.Contains(">y.txt<", b.Get("manageNews/Setup/JF_FileManage.aspx?fid=" + toFid));
+			// pasting again: what was cut has moved already
+			b.Submit(null, "pas.x", "1", "pas.y", "1");
+			Assert.Equal(System.Net.HttpStatusCode.OK, b.Status);
 		}
 
 		[Fact]
@@ -237,6 +245,7 @@ namespace SelnoVex.Tests
 				Assert.Contains("文件上传成功", r);
 				string[] saved = Directory.GetFiles(dir);
 				Assert.Single(saved);
+				Assert.Matches("^" + DateTime.Now.ToString("yyyyMMdd") + "\\d{9}0\\.txt$", Path.GetFileName(saved[0]));
 				Assert.Equal("hello", File.ReadAllText(saved[0]));
 
 				Assert.Contains("当前文件格式拒绝上传", Upload(b, "run.exe", "application/octet-stream", new byte[10]));
@@ -267,6 +276,10 @@ namespace SelnoVex.Tests
 			byte[] thumb = b.GetBytes(url);
 			int sof = Enumerable.Range(0, thumb.Length - 9).First(i => thumb[i] == 0xFF && thumb[i + 1] == 0xC0);
 			Assert.Equal(new[] { 0xFF, 0xD8, 40, 20 }, new[] { thumb[0], thumb[1], thumb[sof + 7] * 256 + thumb[sof + 8], thumb[sof + 5] * 256 + thumb[sof + 6] });
+
+			// the original name kept: the field gets its address as a whole
+			b.Get("manageNews/Setup/JF_UploadFile.aspx?Fid=" + fid + "&otype=picpath");
+			Assert.Contains("picpath.value='" + site.BaseUrl + name + "/Thumb_O\\u0027Neil.jpg'", Upload(b, "O'Neil.jpg", "image/jpeg", Bmp(20, 20), "NotReName", "on"));
 		}
 
 		[Fact]
@@ -541,7 +554,7 @@ namespace SelnoVex.Tests
 		}
 
 		static readonly string[] SetupColumns = { "YourDomain", "RegisterNO", "FileSize", "FileType", "PhotoNews", "FiltrationWord", "RemoteImageSavePath",
-			"ReviewTemplet", "WordWatermark", "WatermarkType", "NewsReviewTemplet", "CharSet", "SearchTime", "SearchFullTxt" };
+			"ReviewTemplet", "WordWatermark", "WatermarkType", "NewsReviewTemplet", "CharSet", "SearchTime", "SearchFullTxt", "PageWordCount" };
 
 		DataRow SaveSetup()
 		{
