@@ -119,6 +119,7 @@ namespace SelnoVex
 				data.Close();
 				cs.close();
 				HttpContext.Current.Response.Write("<script>alert('您未登录或登录超时');top.window.location.href='../Login/JF_Login.aspx'</script>");
+				HttpContext.Current.Response.End();
 				return false;
 			}
 			data.Close();

@@ -526,6 +526,9 @@ namespace SelnoVex.Tests
 			b.Submit(null, "UserID", id);
 			Assert.Null(site.Scalar("select UserID from JF_User where UserName=@u", "@u", u));
 			Assert.Contains(">admin<", b.Html);
+			// the deleted user's browser, still holding its sign-in cookie, gets no page
+			Assert.Contains("您未登录或登录超时", ub.Get("manageNews/Setup/JF_EditTask.aspx"));
+			Assert.DoesNotContain("<form", ub.Html);
 		}
 
 		[Fact]
