@@ -270,6 +270,11 @@ namespace SelnoVex
 				Response.End();
 					
 			}
+			else
+			{
+				colreader.Close();
+				conn.close();
+			}
 
 		}
 		#region 路径计算

@@ -95,7 +95,11 @@ namespace SelnoVex
 				Title=RdCategory["Title"].ToString();
 			}
 			else
+			{
+				RdCategory.Close();
+				conn.close();
 				return "";
+			}
 
 			RdCategory.Close();
 
@@ -292,6 +296,8 @@ namespace SelnoVex
 				}
 				conn.close();
 			}
+			else
+				conn.close();
 			return ReviewTemplet;
 		}
 
@@ -388,6 +394,8 @@ namespace SelnoVex
 					CreateFile(fp_review,etext);
 					conn.close();
 				}
+				else
+					conn.close();
 			}
 		}
 
