@@ -130,7 +130,7 @@ namespace SelnoVex
 
 
                 conn.close();
-                Response.Write("<script>window.location.href='" +ObjUrl+ "'</script>");
+                Response.Write("<script>window.location.href='" +HttpUtility.JavaScriptStringEncode(ObjUrl)+ "'</script>");
             }
             else
             {

@@ -221,6 +221,9 @@ namespace SelnoVex.Tests
 			Assert.Equal(slot, Convert.ToInt32(log["AdsCategoryID"]));
 			Assert.Equal("127.0.0.1", log["ClickIP"]);
 			Assert.True(Math.Abs((DateTime.Now - (DateTime)log["ClickTime"]).TotalMinutes) < 5);
+			// an address with an apostrophe stays whole inside the script
+			site.Query("update JF_Ads set ObjUrl='http://target.example/O''Neil' where AdsID=@id", "@id", ad);
+			Assert.Equal("<script>window.location.href='http://target.example/O\\u0027Neil'</script>", visitor.Get("url.aspx?AdsID=" + ad));
 		}
 
 		[Fact]
