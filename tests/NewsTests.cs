@@ -150,7 +150,7 @@ namespace SelnoVex.Tests
 			HttpListener server = new HttpListener();
 			server.Prefixes.Add("http://localhost:" + port + "/");
 			server.Start();
-			byte[] picture = BlueBmp();
+			byte[] picture = BlueBmp(), dot = Convert.FromBase64String("R0lGODlhAQABAIAAAAAAAP///yH5BAEAAAAALAAAAAABAAEAAAIBRAA7");
 			Task.Run(() =>
 			{
 				while (server.IsListening)
@@ -158,7 +158,8 @@ namespace SelnoVex.Tests
 					try
 					{
 						HttpListenerContext c = server.GetContext();
-						c.Response.OutputStream.Write(picture, 0, picture.Length);
+						byte[] body = c.Request.Url.AbsolutePath.EndsWith(".gif") ? dot : picture;
+						c.Response.OutputStream.Write(body, 0, body.Length);
 						c.Response.Close();
 					}
 					catch (Exception)
@@ -180,7 +181,7 @@ namespace SelnoVex.Tests
 					site.Query("update JF_Setup set WatermarkType=@t, RemoteImageSavePath=(select max(Fid) from JF_FileManage where FolderName=@n)", "@t", type, "@n", folder);
 					string title = "Picture " + type + " " + path;
 					b.Get("manageNews/News/JF_EditNews.aspx?CategoryID=" + cid + "&CategoryName=cat" + path);
-					b.Submit("n_add", "title", title, "Content", "<p><img src=\"http://localhost:" + port + "/pic.bmp\" border=0></p>", "audit", null);
+					b.Submit("n_add", "title", title, "Content", "<p><img src=\"http://localhost:" + port + "/pic.bmp\" border=0><img src=\"http://localhost:" + port + "/dot.gif\" border=0></p>", "audit", null);
 					string content = (string)site.Scalar("select Content from JF_News where Title=@t", "@t", title);
 					Match m = Regex.Match(content, Regex.Escape(site.BaseUrl + folder + "/") + "(\\d{12}1\\.bmp)");
 					Assert.True(m.Success, content);
@@ -190,6 +191,9 @@ namespace SelnoVex.Tests
 						Assert.Equal(picture, saved);
 					else
 						Assert.True(Marked(saved), "no watermark with type " + type);
+					// a picture 50 pixels wide or less, or in indexed colour, is kept as it came
+					Match small = Regex.Match(content, Regex.Escape(site.BaseUrl + folder + "/") + "(\\d{12}2\\.gif)");
+					Assert.Equal(dot, File.ReadAllBytes(Path.Combine(site.Site, folder, small.Groups[1].Value)));
 				}
 			}
 			finally

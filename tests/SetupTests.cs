@@ -335,6 +335,7 @@ namespace SelnoVex.Tests
 				string r = PostFile(b, "WindowUpload.aspx?Fid=" + fid, "NewFile", "doc.txt", "text/plain", Encoding.ASCII.GetBytes("doc"), null);
 				Match m = Regex.Match(r, "window\\.parent\\.OnUploadCompleted\\(0,'([^']*)','([^']*)',''\\)");
 				Assert.True(m.Success, r);
+				Assert.Matches("^" + DateTime.Now.ToString("yyyyMMdd") + "\\d{9}\\.txt$", m.Groups[2].Value);
 				Assert.Equal(site.BaseUrl + name + "/" + m.Groups[2].Value, m.Groups[1].Value);
 				Assert.Equal("doc", File.ReadAllText(Path.Combine(site.Site, name, m.Groups[2].Value)));
 				Assert.Contains("OnUploadCompleted(203,", PostFile(b, "WindowUpload.aspx?Fid=" + fid, "NewFile", "x.exe", "application/octet-stream", new byte[1], null));
@@ -374,6 +375,7 @@ namespace SelnoVex.Tests
 			string r = PostFile(b, url + "FileUpload", "NewFile", "up.txt", "text/plain", Encoding.ASCII.GetBytes("up"), null);
 			Match m = Regex.Match(r, "OnUploadCompleted\\(0,'([^']*)'\\)");
 			Assert.True(m.Success, r);
+			Assert.Matches("^" + DateTime.Now.ToString("yyyyMMdd") + "\\d{9}\\.txt$", m.Groups[1].Value);
 			Assert.Equal("up", File.ReadAllText(Path.Combine(dir, m.Groups[1].Value)));
 		}
 
