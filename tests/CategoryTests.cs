@@ -83,7 +83,7 @@ namespace SelnoVex.Tests
 			int a = Category("menua" + u, root, "0", 0, 1);
 			int a1 = Category("menua1" + u, root, a.ToString(), 1, 0);
 			int b = Category("menub" + u, root + 1, "0", 0, 0);
-			int c = Category("menu'c" + u, root + 2, "0", 0, 0);
+			int c = Category("menu'<c>" + u, root + 2, "0", 0, 0);
 
 			Browser admin = site.Admin();
 			string html = admin.Get("manageNews/News/JF_News_Menu.aspx");
@@ -91,7 +91,7 @@ namespace SelnoVex.Tests
 			Assert.Contains("folderTree.add(" + (a + 100) + ", -1, 'menua" + u + "', 'JF_News_Main.aspx?CategoryID=" + a + "&CategoryName=menua" + u + "','','main');", html);
 			Assert.Contains("folderTree.add(" + (a1 + 100) + ", " + (a + 100) + ", 'menua1" + u + "', 'JF_News_Main.aspx?CategoryID=" + a + "," + a1 + "&CategoryName=menua1" + u + "','','main');", html);
 			Assert.Contains("'menub" + u + "'", html);
-			Assert.Contains("folderTree.add(" + (c + 100) + ", -1, 'menu\\u0027c" + u + "', 'JF_News_Main.aspx?CategoryID=" + c + "&CategoryName=menu%27c" + u + "','','main');", html);
+			Assert.Contains("folderTree.add(" + (c + 100) + ", -1, 'menu&#39;&lt;c&gt;" + u + "', 'JF_News_Main.aspx?CategoryID=" + c + "&CategoryName=menu%27%3cc%3e" + u + "','','main');", html);
 			Assert.Contains("'../Setup/JF_RefurNews.aspx'", html);
 			Assert.Contains("'../Other/JF_ModifyTemplet.aspx'", html);
 			Assert.Contains("folderTree.draw();", html);

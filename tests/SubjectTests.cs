@@ -75,8 +75,8 @@ namespace SelnoVex.Tests
 			Assert.Equal("htm", row["FileExt"]);
 			Assert.Contains("JF_SNewsMain.aspx?SpecialtyID=" + row["SpecialtyID"] + "\">专题" + name + "</a>", browser.Get("manageNews/News/JF_SCategory.aspx"));
 			Assert.Contains("'JF_SNewsMain.aspx?SpecialtyID=" + row["SpecialtyID"] + "&SpecialtyName=" + System.Web.HttpUtility.UrlEncode("专题" + name) + "'", browser.Get("manageNews/News/JF_News_Menu.aspx"));
-			string odd = SubjectCategory("O'Neil" + name);
-			Assert.Contains("'O\\u0027Neil" + name + "', 'JF_SNewsMain.aspx?SpecialtyID=" + odd + "&SpecialtyName=O%27Neil" + name + "'", browser.Get("manageNews/News/JF_News_Menu.aspx"));
+			string odd = SubjectCategory("O'Neil<" + name);
+			Assert.Contains("'O&#39;Neil&lt;" + name + "', 'JF_SNewsMain.aspx?SpecialtyID=" + odd + "&SpecialtyName=O%27Neil%3c" + name + "'", browser.Get("manageNews/News/JF_News_Menu.aspx"));
 		}
 
 		[Fact]

@@ -112,7 +112,7 @@ namespace SelnoVex.manageNews.News
                         TPrt = (System.Convert.ToInt16(strs[strs.Length - 1]) + 100).ToString();
                         T1 = ds.Tables[0].Rows[i]["CategoryParent"].ToString() + "," + T1;
                     }
-                    treetxt += "folderTree.add(" + (System.Convert.ToInt16(ds.Tables[0].Rows[i]["CategoryID"]) + 100) + ", " + TPrt + ", '" + HttpUtility.JavaScriptStringEncode(T2) + "', 'JF_News_Main.aspx?CategoryID=" + T1 + "&CategoryName=" + HttpUtility.UrlEncode(T2) + "','','main');\r\n";
+                    treetxt += "folderTree.add(" + (System.Convert.ToInt16(ds.Tables[0].Rows[i]["CategoryID"]) + 100) + ", " + TPrt + ", '" + HttpUtility.JavaScriptStringEncode(HttpUtility.HtmlEncode(T2)) + "', 'JF_News_Main.aspx?CategoryID=" + T1 + "&CategoryName=" + HttpUtility.UrlEncode(T2) + "','','main');\r\n";
                 }
                 else
                 {
@@ -131,7 +131,7 @@ namespace SelnoVex.manageNews.News
                             TPrt = (System.Convert.ToInt16(strs[strs.Length - 1]) + 100).ToString();
                             T1 = ds.Tables[0].Rows[i]["CategoryParent"].ToString() + "," + T1;
                         }
-                        treetxt += "folderTree.add(" + (System.Convert.ToInt16(ds.Tables[0].Rows[i]["CategoryID"]) + 100) + ", " + TPrt + ", '" + HttpUtility.JavaScriptStringEncode(T2) + "', 'JF_News_Main.aspx?CategoryID=" + T1 + "&CategoryName=" + HttpUtility.UrlEncode(T2) + "','','main');\r\n";
+                        treetxt += "folderTree.add(" + (System.Convert.ToInt16(ds.Tables[0].Rows[i]["CategoryID"]) + 100) + ", " + TPrt + ", '" + HttpUtility.JavaScriptStringEncode(HttpUtility.HtmlEncode(T2)) + "', 'JF_News_Main.aspx?CategoryID=" + T1 + "&CategoryName=" + HttpUtility.UrlEncode(T2) + "','','main');\r\n";
                     }
                 }
 
@@ -189,7 +189,7 @@ namespace SelnoVex.manageNews.News
                     string TPrt = "10";
                     string T1 = (System.Convert.ToInt16(ds2.Tables[0].Rows[i]["SpecialtyID"]) + 11).ToString();
                     string T2 = ds2.Tables[0].Rows[i]["SpecialtyName"].ToString();
-                    treetxt += "folderTree.add(" + T1 + ", " + TPrt + ", '" + HttpUtility.JavaScriptStringEncode(T2) + "', 'JF_SNewsMain.aspx?SpecialtyID=" + ds2.Tables[0].Rows[i]["SpecialtyID"] + "&SpecialtyName=" + HttpUtility.UrlEncode(T2) + "','','main','../images/Tree/images/default.url.gif');\r\n";
+                    treetxt += "folderTree.add(" + T1 + ", " + TPrt + ", '" + HttpUtility.JavaScriptStringEncode(HttpUtility.HtmlEncode(T2)) + "', 'JF_SNewsMain.aspx?SpecialtyID=" + ds2.Tables[0].Rows[i]["SpecialtyID"] + "&SpecialtyName=" + HttpUtility.UrlEncode(T2) + "','','main','../images/Tree/images/default.url.gif');\r\n";
                 }
             }
 			conn.close();
