@@ -151,6 +151,10 @@ namespace SelnoVex.Tests
 			Assert.Equal(site.Site + "/", top["CategoryDir"]);
 			Assert.Equal(site.BaseUrl + "top" + u + "/", top["CategoryDomain"]);
 			Assert.True(Directory.Exists(Path.Combine(site.Site, "top" + u)));
+			// a folder that is there already: the add is refused, nothing added
+			browser.Get("manageNews/Category/JF_EditCategory.aspx");
+			Assert.Contains("目录名已存在", browser.Submit("add", "CategoryName", "again" + u, "CategoryPath", "top" + u, "CategoryDomain", site.BaseUrl + "top" + u + "/"));
+			Assert.Equal(1, (int)site.Scalar("select count(*) from JF_Category where CategoryPath=@p", "@p", "top" + u));
 			int topId = Convert.ToInt32(top["CategoryID"]);
 
 			// A child of a top-level category goes after every category's Orders.

@@ -252,6 +252,7 @@ ProCreate chkDir = new ProCreate();
 			this.modify.Click += new System.EventHandler(this.modify_Click);
 			this.ParentID.SelectedIndexChanged += new System.EventHandler(this.ParentID_SelectedIndexChanged);
 			this.CategoryPath.TextChanged += new System.EventHandler(this.CategoryPath_TextChanged);
+			this.checkdir.ServerValidate += new System.Web.UI.WebControls.ServerValidateEventHandler(this.checkdir_ServerValidate);
 			this.Load += new System.EventHandler(this.Page_Load);
 
 		}
