@@ -55,86 +55,93 @@ namespace SelnoVex
 
             AdsID= inc.FilterSql(Request["AdsID"],true,true);
             conn.open();
-            System.Data.SqlClient.SqlCommand cmd = new SqlCommand("sp_jfnewsdata", conn.dbconn);
-            cmd.CommandType = CommandType.StoredProcedure;
-            cmd.Parameters.Add("@SqlCommand", "select ObjUrl,ClickState,ClickCount,ClickFiltrationIP,ClickTime,AdsCategoryID from JF_Ads where AdsID=");
-            cmd.Parameters.Add("@ID", AdsID);
-
-            cmd.Parameters.Add("@SqlType", "ExecuteSql");
-
-            System.Data.SqlClient.SqlDataReader myReader;
-            myReader=cmd.ExecuteReader();
-            if (myReader.Read())
+            try
             {
-                ClickState=myReader.GetBoolean(1);
-                ObjUrl=myReader["ObjUrl"].ToString();
-                try 
-                {
-                    ClickCount=(int)myReader["ClickCount"];
-                }
-                catch
-                {
-                }
+                System.Data.SqlClient.SqlCommand cmd = new SqlCommand("sp_jfnewsdata", conn.dbconn);
+                cmd.CommandType = CommandType.StoredProcedure;
+                cmd.Parameters.Add("@SqlCommand", "select ObjUrl,ClickState,ClickCount,ClickFiltrationIP,ClickTime,AdsCategoryID from JF_Ads where AdsID=");
+                cmd.Parameters.Add("@ID", AdsID);
 
-                ClickFiltrationIP=myReader.GetBoolean(3);
+                cmd.Parameters.Add("@SqlType", "ExecuteSql");
 
-                try 
+                System.Data.SqlClient.SqlDataReader myReader;
+                myReader=cmd.ExecuteReader();
+                if (myReader.Read())
                 {
-                    ClickTime2=(int )myReader["ClickTime"];
-                }
-                catch
-                {
-                }
-                AdsCategoryID=myReader["AdsCategoryID"].ToString ();
-                myReader.Close();
-
-                if (ClickState)
-                {
-                    System.Data.SqlClient.SqlCommand cmd2 = new SqlCommand("sp_jfnewsdata", conn.dbconn);
-                    cmd2.CommandType = CommandType.StoredProcedure;
-                    cmd2.Parameters.Add("@SqlCommand", "select count(aid) from JF_AdsLog where optype='click' and AdsID=");
-                    cmd2.Parameters.Add("@ID", AdsID);
-                    cmd2.Parameters.Add("@SqlType", "ExecuteSql");
-                    if ((Int32)cmd2.ExecuteScalar() >= ClickCount)
+                    ClickState=myReader.GetBoolean(1);
+                    ObjUrl=myReader["ObjUrl"].ToString();
+                    try 
                     {
-                        System.Data.SqlClient.SqlCommand cmd3 = new SqlCommand("sp_jfnewsdata", conn.dbconn);
-                        cmd3.CommandType = CommandType.StoredProcedure;
-                        cmd3.Parameters.Add("@SqlCommand", "update JF_Ads set AdsState=0 where AdsID=");
-                        cmd3.Parameters.Add("@ID", AdsID);
-                        cmd3.Parameters.Add("@SqlType", "ExecuteSql");
-                        cmd3.ExecuteNonQuery();
+                        ClickCount=(int)myReader["ClickCount"];
                     }
-                }
-
-                //判断是否启用按IP过滤,添加当前播出表记录
-                if (ClickFiltrationIP)
-                {
-                    try
+                    catch
                     {
-                        System.Data.SqlClient.SqlCommand cmd4 = new SqlCommand("sp_jfnewsdata", conn.dbconn);
-                        cmd4.CommandType = CommandType.StoredProcedure;
-                        cmd4.Parameters.Add("@SqlCommand", "select top 1 CLickTime from JF_AdsLog where AdsID=" + AdsID + " and ClickIP='" + UserHostAddress + "' order by ClickTime desc");
-                        cmd4.Parameters.Add("@SqlType", "ExecuteSql");
+                    }
 
-                        System.TimeSpan diffTime = DateTime.Now - Convert.ToDateTime (cmd4.ExecuteScalar());
-                        if  (diffTime.TotalMinutes >= ClickTime2)
+                    ClickFiltrationIP=myReader.GetBoolean(3);
+
+                    try 
+                    {
+                        ClickTime2=(int )myReader["ClickTime"];
+                    }
+                    catch
+                    {
+                    }
+                    AdsCategoryID=myReader["AdsCategoryID"].ToString ();
+                    myReader.Close();
+
+                    if (ClickState)
+                    {
+                        System.Data.SqlClient.SqlCommand cmd2 = new SqlCommand("sp_jfnewsdata", conn.dbconn);
+                        cmd2.CommandType = CommandType.StoredProcedure;
+                        cmd2.Parameters.Add("@SqlCommand", "select count(aid) from JF_AdsLog where optype='click' and AdsID=");
+                        cmd2.Parameters.Add("@ID", AdsID);
+                        cmd2.Parameters.Add("@SqlType", "ExecuteSql");
+                        if ((Int32)cmd2.ExecuteScalar() >= ClickCount)
+                        {
+                            System.Data.SqlClient.SqlCommand cmd3 = new SqlCommand("sp_jfnewsdata", conn.dbconn);
+                            cmd3.CommandType = CommandType.StoredProcedure;
+                            cmd3.Parameters.Add("@SqlCommand", "update JF_Ads set AdsState=0 where AdsID=");
+                            cmd3.Parameters.Add("@ID", AdsID);
+                            cmd3.Parameters.Add("@SqlType", "ExecuteSql");
+                            cmd3.ExecuteNonQuery();
+                        }
+                    }
+
+                    //判断是否启用按IP过滤,添加当前播出表记录
+                    if (ClickFiltrationIP)
+                    {
+                        try
+                        {
+                            System.Data.SqlClient.SqlCommand cmd4 = new SqlCommand("sp_jfnewsdata", conn.dbconn);
+                            cmd4.CommandType = CommandType.StoredProcedure;
+                            cmd4.Parameters.Add("@SqlCommand", "select top 1 CLickTime from JF_AdsLog where AdsID=" + AdsID + " and ClickIP='" + UserHostAddress + "' order by ClickTime desc");
+                            cmd4.Parameters.Add("@SqlType", "ExecuteSql");
+
+                            System.TimeSpan diffTime = DateTime.Now - Convert.ToDateTime (cmd4.ExecuteScalar());
+                            if  (diffTime.TotalMinutes >= ClickTime2)
+                                AddLog(AdsID,AdsCategoryID,ClickTime,UserHostAddress); 
+                        }
+                        catch 
+                        {
                             AddLog(AdsID,AdsCategoryID,ClickTime,UserHostAddress); 
+                        }
                     }
-                    catch 
-                    {
+                    else
                         AddLog(AdsID,AdsCategoryID,ClickTime,UserHostAddress); 
-                    }
+
+
+                    conn.close();
+                    Response.Write("<script>window.location.href='" +HttpUtility.JavaScriptStringEncode(ObjUrl)+ "'</script>");
                 }
                 else
-                    AddLog(AdsID,AdsCategoryID,ClickTime,UserHostAddress); 
-
-
-                conn.close();
-                Response.Write("<script>window.location.href='" +HttpUtility.JavaScriptStringEncode(ObjUrl)+ "'</script>");
+                {
+                    myReader.Close();
+                    conn.close();
+                }
             }
-            else
+            finally
             {
-                myReader.Close();
                 conn.close();
             }
         }

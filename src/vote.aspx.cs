@@ -32,42 +32,45 @@ namespace SelnoVex {
 		private void Page_Load(object sender, System.EventArgs e) {
 			VoteClassID = inc.FilterSql(Request["VoteClassID"], true, false);
 			conn.open();
-			string SqlCommand = "select top 1 title,type,VoteClassID from JF_VoteClass order by VoteClassID desc";
-			if (VoteClassID != "0") {
-				int voteClassNumber;
-				int.TryParse(VoteClassID, out voteClassNumber);
-				SqlCommand = "select title,type,VoteClassID from JF_VoteClass where VoteClassID=" + voteClassNumber + "";
-			}
-			SqlCommand command = new SqlCommand("sp_jfnewsdata", conn.dbconn);
-			command.CommandType = CommandType.StoredProcedure;
-			command.Parameters.Add("@SqlCommand", SqlCommand);
-			command.Parameters.Add("@SqlType", "ExecuteSql");
-			SqlDataReader dr = command.ExecuteReader();
-			if (dr.Read()) {
-				VoteClassID = dr["VoteClassID"].ToString();
-				Title = dr["title"].ToString();
-				Type = dr["type"].ToString();
-			} else {
+			try {
+				string SqlCommand = "select top 1 title,type,VoteClassID from JF_VoteClass order by VoteClassID desc";
+				if (VoteClassID != "0") {
+					int voteClassNumber;
+					int.TryParse(VoteClassID, out voteClassNumber);
+					SqlCommand = "select title,type,VoteClassID from JF_VoteClass where VoteClassID=" + voteClassNumber + "";
+				}
+				SqlCommand command = new SqlCommand("sp_jfnewsdata", conn.dbconn);
+				command.CommandType = CommandType.StoredProcedure;
+				command.Parameters.Add("@SqlCommand", SqlCommand);
+				command.Parameters.Add("@SqlType", "ExecuteSql");
+				SqlDataReader dr = command.ExecuteReader();
+				if (dr.Read()) {
+					VoteClassID = dr["VoteClassID"].ToString();
+					Title = dr["title"].ToString();
+					Type = dr["type"].ToString();
+				} else {
+					dr.Close();
+					conn.close();
+					Response.Write("投票不存在或已删除");
+					Response.End();
+				}
 				dr.Close();
+				Script += "javastr+=\"<form method='post' action='http://" + Request.Url.Host + Request.ApplicationPath + "/showvote.aspx?VoteClassID=" + VoteClassID + "' onsubmit='windowOpener()' target='JF_Vote'>\"\n";
+				Script += "javastr+=\"" + HttpUtility.JavaScriptStringEncode(Title) + "<br>\";\n";
+				SqlCommand = "select VoteOper,StatCount,ID from JF_Vote where VoteClassID=";
+				command = new SqlCommand("sp_jfnewsdata", conn.dbconn);
+				command.CommandType = CommandType.StoredProcedure;
+				command.Parameters.Add("@SqlCommand", SqlCommand);
+				command.Parameters.Add("@ID", VoteClassID);
+				command.Parameters.Add("@SqlType", "ExecuteSql");
+				dr = command.ExecuteReader();
+				while (dr.Read()) {
+					Script += "javastr+=\"<input type='" + Type + "' name='id' value='" + dr["ID"].ToString() + "'>" + HttpUtility.JavaScriptStringEncode(dr["VoteOper"].ToString()) + "<BR>\"\n";
+				}
+				dr.Close();
+			} finally {
 				conn.close();
-				Response.Write("投票不存在或已删除");
-				Response.End();
 			}
-			dr.Close();
-			Script += "javastr+=\"<form method='post' action='http://" + Request.Url.Host + Request.ApplicationPath + "/showvote.aspx?VoteClassID=" + VoteClassID + "' onsubmit='windowOpener()' target='JF_Vote'>\"\n";
-			Script += "javastr+=\"" + HttpUtility.JavaScriptStringEncode(Title) + "<br>\";\n";
-			SqlCommand = "select VoteOper,StatCount,ID from JF_Vote where VoteClassID=";
-			command = new SqlCommand("sp_jfnewsdata", conn.dbconn);
-			command.CommandType = CommandType.StoredProcedure;
-			command.Parameters.Add("@SqlCommand", SqlCommand);
-			command.Parameters.Add("@ID", VoteClassID);
-			command.Parameters.Add("@SqlType", "ExecuteSql");
-			dr = command.ExecuteReader();
-			while (dr.Read()) {
-				Script += "javastr+=\"<input type='" + Type + "' name='id' value='" + dr["ID"].ToString() + "'>" + HttpUtility.JavaScriptStringEncode(dr["VoteOper"].ToString()) + "<BR>\"\n";
-			}
-			dr.Close();
-			conn.close();
 		}
 	}
 }
