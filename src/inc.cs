@@ -482,13 +482,14 @@ namespace SelnoVex
 								string im = System.IO.Path.GetDirectoryName(HttpContext.Current.Request.PhysicalPath);
 								im = System.IO.Path.GetDirectoryName(im) + "/images/watermark/watermark.gif";
 								System.Drawing.Image image1 = null;
+								System.Drawing.Image copyImage = null;
 								try
 								{
 									image1 =   System.Drawing.Image.FromFile(savepath+i);
 									//水印只作用于宽度大于50像素的图片
 									if(image1.Width > 50)
 									{
-										System.Drawing.Image copyImage = System.Drawing.Image.FromFile(im);
+										copyImage = System.Drawing.Image.FromFile(im);
 										System.Drawing.Graphics g1 = System.Drawing.Graphics.FromImage(image1);
 										g1.DrawImage(copyImage, 
 											new Rectangle(image1.Width - copyImage.Width - 5,   image1.Height - copyImage.Height - 5, copyImage.Width, copyImage.Height),
@@ -509,6 +510,7 @@ namespace SelnoVex
 								catch
 								{
 									//不能加水印的图片按原图保存
+									if(copyImage!=null) copyImage.Dispose();
 									if(image1!=null) image1.Dispose();
 									System.IO.File.Copy(savepath+i,savepath+imgname2,true);
 									System.IO.File.Delete(savepath+i);

@@ -133,12 +133,14 @@ namespace SelnoVex.manageNews.Setup
                                 }//创建缩略图结束
                                 else
                                 {
+                                    System.Drawing.Image imgSource = null;
+                                    System.Drawing.Image imgWaterMark = null;
                                     switch (iswatermark)
                                     {
                                         case "1": //创建文字水印
                                             try
                                             {
-                                                System.Drawing.Image imgSource = System.Drawing.Image.FromStream(myfile.InputStream);
+                                                imgSource = System.Drawing.Image.FromStream(myfile.InputStream);
                                                 System.Drawing.Graphics gimgSource = System.Drawing.Graphics.FromImage(imgSource);
                                                 gimgSource.DrawImage(imgSource, 0, 0, imgSource.Width, imgSource.Height);
                                                 Font wmfont = new Font("Verdana", 12);
@@ -146,10 +148,14 @@ namespace SelnoVex.manageNews.Setup
                                                 str6 = strsize;
                                                 gimgSource.DrawString(str6, wmfont, bWhite, 10, 10);
                                                 gimgSource.Dispose();
+                                                wmfont.Dispose();
+                                                bWhite.Dispose();
                                                 imgSource.Save(truefilepath + str5);
+                                                imgSource.Dispose();
                                             }
                                             catch
                                             {
+                                                if (imgSource != null) imgSource.Dispose();
                                                 myfile.SaveAs(truefilepath + str5);
                                             }
                                             break;
@@ -159,10 +165,10 @@ namespace SelnoVex.manageNews.Setup
                                             watermarkfullpath += "/images/watermark/watermark.gif";
                                             try
                                             {
-                                                System.Drawing.Image imgSource = System.Drawing.Image.FromStream(myfile.InputStream);
+                                                imgSource = System.Drawing.Image.FromStream(myfile.InputStream);
                                                 if (imgSource.Width > 50)
                                                 {
-                                                    System.Drawing.Image imgWaterMark = System.Drawing.Image.FromFile(watermarkfullpath);
+                                                    imgWaterMark = System.Drawing.Image.FromFile(watermarkfullpath);
                                                     System.Drawing.Graphics gimgWaterMark = System.Drawing.Graphics.FromImage(imgSource);
                                                     gimgWaterMark.DrawImage(imgWaterMark, new Rectangle(imgSource.Width - imgWaterMark.Width - 5, imgSource.Height - imgWaterMark.Height - 5, imgWaterMark.Width, imgWaterMark.Height), 0, 0, imgWaterMark.Width, imgWaterMark.Height, GraphicsUnit.Pixel);
                                                     gimgWaterMark.Dispose();
@@ -175,6 +181,8 @@ namespace SelnoVex.manageNews.Setup
                                             }
                                             catch
                                             {
+                                                if (imgWaterMark != null) imgWaterMark.Dispose();
+                                                if (imgSource != null) imgSource.Dispose();
                                                 myfile.SaveAs(truefilepath + str5);
                                             }
                                             break;
