@@ -198,11 +198,6 @@ namespace SelnoVex
                     }
                     conn.close();
                 }
-                else
-                {
-                    adsReader.Close();
-                    conn.close();
-                }
             }
             finally
             {

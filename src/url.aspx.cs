@@ -134,11 +134,6 @@ namespace SelnoVex
                     conn.close();
                     Response.Write("<script>window.location.href='" +HttpUtility.JavaScriptStringEncode(ObjUrl)+ "'</script>");
                 }
-                else
-                {
-                    myReader.Close();
-                    conn.close();
-                }
             }
             finally
             {

@@ -49,8 +49,6 @@ namespace SelnoVex {
 					Title = dr["title"].ToString();
 					Type = dr["type"].ToString();
 				} else {
-					dr.Close();
-					conn.close();
 					Response.Write("投票不存在或已删除");
 					Response.End();
 				}
