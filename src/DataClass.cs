@@ -14,8 +14,8 @@ namespace SelnoVex
 		{
 			SqlCommand  mycommand= new SqlCommand ("sp_jfnewsdata",conn) ;
 			mycommand.CommandType = CommandType.StoredProcedure ;
-			mycommand.Parameters.Add ("@SqlCommand",(object)SqlCommand);
-			mycommand.Parameters.Add ("@SqlType",(object)"ExecuteSql");
+			mycommand.Parameters.Add ("@SqlCommand",SqlCommand);
+			mycommand.Parameters.Add ("@SqlType","ExecuteSql");
 			return (mycommand.ExecuteReader ()) ;
 		}
 		
@@ -23,8 +23,8 @@ namespace SelnoVex
 		{
 			SqlDataAdapter sda= new SqlDataAdapter("sp_jfnewsdata",conn) ;
 			sda.SelectCommand.CommandType=CommandType.StoredProcedure ;
-			sda.SelectCommand.Parameters.Add ("@SqlCommand",(object)SqlCommand);
-			sda.SelectCommand.Parameters.Add ("@SqlType",(object)"ExecuteSql");
+			sda.SelectCommand.Parameters.Add ("@SqlCommand",SqlCommand);
+			sda.SelectCommand.Parameters.Add ("@SqlType","ExecuteSql");
 			
 			DataSet myset= new DataSet ();
 			sda.Fill(myset,"strFromWhere");
@@ -36,8 +36,8 @@ namespace SelnoVex
 		{
 			SqlCommand  mycommand= new SqlCommand ("sp_jfnewsdata",conn) ;
 			mycommand.CommandType = CommandType.StoredProcedure ;
-			mycommand.Parameters.Add ("@SqlCommand",(object)SqlCommand);
-			mycommand.Parameters.Add ("@SqlType",(object)"ExecuteSql");
+			mycommand.Parameters.Add ("@SqlCommand",SqlCommand);
+			mycommand.Parameters.Add ("@SqlType","ExecuteSql");
 			return ((int)mycommand.ExecuteScalar ());
 		}
 	}

@@ -183,14 +183,14 @@ namespace SelnoVex
 			else
 			{
 				SqlCommand scmd=new SqlCommand("select ParentID from JF_FileManage where Fid=@Fid",conn.dbconn);
-				scmd.Parameters.Add("@Fid",(object)fid);
+				scmd.Parameters.Add("@Fid",fid);
 				string parentstr=scmd.ExecuteScalar().ToString();
 				if(parentstr!="0")
 				{
 					fid=parentstr+","+fid;
 				}
 				SqlCommand scmds=new SqlCommand("select FolderName,FolderTitle,Fid from JF_FileManage where ParentID=@ParentID",conn.dbconn);
-				scmds.Parameters.Add("@ParentID",(object)fid);
+				scmds.Parameters.Add("@ParentID",fid);
 				sdr=scmds.ExecuteReader();
 			}
 			
@@ -216,7 +216,7 @@ namespace SelnoVex
 			else
 				sqlStr="select FolderPath,WebUrl from JF_FileManage";
 			SqlCommand  scmd= new SqlCommand (sqlStr,conn.dbconn) ;
-			scmd.Parameters.Add ("@Fid",(object)Fid);
+			scmd.Parameters.Add ("@Fid",Fid);
 			SqlDataReader  colreader =scmd.ExecuteReader () ;
 			if(colreader.Read()){
 			    currentFolder=colreader[0].ToString();//文件夹的地址

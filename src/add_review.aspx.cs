@@ -44,21 +44,21 @@ namespace SelnoVex
 			
 			SqlCommand cmd = new SqlCommand ("sp_jfnewsdata",conn.dbconn) ;
 			cmd.CommandType = CommandType.StoredProcedure ;
-			cmd.Parameters.Add ("@NewsID",(object)(NewsID)) ;
-			cmd.Parameters.Add ("@ReviewName",(object)(ReviewName)) ;
-			cmd.Parameters.Add ("@ReviewContent",(object)Server.HtmlEncode(ReviewContent)) ;
-			cmd.Parameters.Add ("@FromIP",(object)(FromIP)) ;
+			cmd.Parameters.Add ("@NewsID",NewsID) ;
+			cmd.Parameters.Add ("@ReviewName",ReviewName) ;
+			cmd.Parameters.Add ("@ReviewContent",Server.HtmlEncode(ReviewContent)) ;
+			cmd.Parameters.Add ("@FromIP",FromIP) ;
 			
-			cmd.Parameters.Add ("@SqlType",(object)"ReviewAdd");
+			cmd.Parameters.Add ("@SqlType","ReviewAdd");
 	
 			cmd.ExecuteNonQuery () ;
 			//读取文章地址
 			SqlCommand cmdr = new SqlCommand ("sp_jfnewsdata",conn.dbconn) ;
 			cmdr.CommandType = CommandType.StoredProcedure ;
-			cmdr.Parameters.Add ("@SqlCommand",(object)"select FileName from JF_News where NewsID=") ;
-			cmdr.Parameters.Add ("@ID",(object)(NewsID)) ;
-			cmdr.Parameters.Add ("@SqlType",(object)"ExecuteSql");
-			string istr=cmdr.ExecuteScalar().ToString();
+			cmdr.Parameters.Add ("@SqlCommand","select FileName from JF_News where NewsID=") ;
+			cmdr.Parameters.Add ("@ID",NewsID) ;
+			cmdr.Parameters.Add ("@SqlType","ExecuteSql");
+			string FileName=cmdr.ExecuteScalar().ToString();
 			
 			
 			conn.close() ;
@@ -74,7 +74,7 @@ namespace SelnoVex
 			string burl=Request.UrlReferrer.ToString();
 			string mpath=burl.Substring(0,burl.LastIndexOf("/"));//返回地址
 			string extendstr=Path.GetExtension(burl);
-			string newpath=mpath+ "/comment_"+istr+"_1" + extendstr;
+			string newpath=mpath+ "/comment_"+FileName+"_1" + extendstr;
 			Response.Write("<script>alert('评论添加成功!');window.location.href='"+HttpUtility.JavaScriptStringEncode(newpath)+"'</script>");
 		}
 

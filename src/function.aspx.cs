@@ -40,9 +40,9 @@ namespace SelnoVex
 			try{
 				SqlCommand mycommand=new SqlCommand("sp_jfnewsdata",conn.dbconn) ;
 				mycommand.CommandType=CommandType.StoredProcedure ;
-				mycommand.Parameters.Add ("@SqlCommand",(object)("select count(newsid) from JF_Review where NewsID=")) ;
-				mycommand.Parameters.Add ("@ID",(object)(NewsID)) ;
-				mycommand.Parameters.Add ("@SqlType",(object)"ExecuteSql");
+				mycommand.Parameters.Add ("@SqlCommand","select count(newsid) from JF_Review where NewsID=") ;
+				mycommand.Parameters.Add ("@ID",NewsID) ;
+				mycommand.Parameters.Add ("@SqlType","ExecuteSql");
 
 				Response.Write ("document.write("+ mycommand.ExecuteScalar ().ToString() +")") ;
 			}catch {}
@@ -53,9 +53,9 @@ namespace SelnoVex
 				SqlCommand myupdatecommand=new SqlCommand ("sp_jfnewsdata",conn.dbconn) ;
 				
 				myupdatecommand.CommandType = CommandType.StoredProcedure ;
-				myupdatecommand.Parameters.Add ("@SqlCommand",(object)"update JF_News set click=click+1 where NewsID=") ;
-				myupdatecommand.Parameters.Add ("@ID",(object)(NewsID)) ;
-				myupdatecommand.Parameters.Add ("@SqlType",(object)"ExecuteSql");
+				myupdatecommand.Parameters.Add ("@SqlCommand","update JF_News set click=click+1 where NewsID=") ;
+				myupdatecommand.Parameters.Add ("@ID",NewsID) ;
+				myupdatecommand.Parameters.Add ("@SqlType","ExecuteSql");
 
 				myupdatecommand.ExecuteNonQuery () ;
 			
@@ -65,9 +65,9 @@ namespace SelnoVex
 			  try{
 				SqlCommand mycommand=new SqlCommand("sp_jfnewsdata",conn.dbconn) ;
 				mycommand.CommandType=CommandType.StoredProcedure ;
-				mycommand.Parameters.Add ("@SqlCommand",(object)"select click from JF_News where NewsID=") ;
-				mycommand.Parameters.Add ("@ID",(object)(NewsID)) ;
-				mycommand.Parameters.Add ("@SqlType",(object)"ExecuteSql");
+				mycommand.Parameters.Add ("@SqlCommand","select click from JF_News where NewsID=") ;
+				mycommand.Parameters.Add ("@ID",NewsID) ;
+				mycommand.Parameters.Add ("@SqlType","ExecuteSql");
 
 				Response.Write ("document.write("+ mycommand.ExecuteScalar ().ToString() +")") ;
 			}catch {}
