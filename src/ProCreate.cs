@@ -483,14 +483,13 @@ namespace SelnoVex
 				string PageTotal="";
 				if(Keyword.Length>1 && PageSize>0)
 				{
-					DataClass mydc=dc;
-					DataSet CorrDataCorr=mydc.GetDataSet(SqlCommandCorr,conn.dbconn);
+					DataSet CorrDataCorr=dc.GetDataSet(SqlCommandCorr,conn.dbconn);
 					for (int i=0;i<CorrDataCorr.Tables[0].Rows.Count;i++)
 					{
 						DateTime InputDate=Convert.ToDateTime(CorrDataCorr.Tables[0].Rows[i]["InputDate"].ToString());
 						String HtmlPagefp=CorrDataCorr.Tables[0].Rows[i]["DatePath"]+"/"+CorrDataCorr.Tables[0].Rows[i]["FileName"];
 						String CategoryDomain="";
-						String CategoryDir="";
+						String CategoryName="";
 						String FileExt="";
 						string[] CategoryIDArray = CorrDataCorr.Tables[0].Rows[i]["CategoryID"].ToString().Split(",".ToCharArray());
 						SqlCommand Commandc=new SqlCommand("sp_jfnewsdata",conn.dbconn);
@@ -501,7 +500,7 @@ namespace SelnoVex
 						if(Rdc.Read())
 						{
 							CategoryDomain=Rdc[0].ToString();
-							CategoryDir=Rdc[1].ToString();
+							CategoryName=Rdc[1].ToString();
 							FileExt=Rdc[2].ToString();
 						}
 						Rdc.Close();
@@ -530,8 +529,8 @@ namespace SelnoVex
 						AllCorrTag = System.Text.RegularExpressions.Regex.Replace(AllCorrTag,@"<JF:Second>",InputDate.Second.ToString(),RegexOptions.IgnoreCase);
 						AllCorrTag = System.Text.RegularExpressions.Regex.Replace(AllCorrTag,@"\[JF:CategoryPath\]",CategoryDomain,RegexOptions.IgnoreCase);
 						AllCorrTag = System.Text.RegularExpressions.Regex.Replace(AllCorrTag,@"<JF:CategoryPath>",CategoryDomain,RegexOptions.IgnoreCase);
-						AllCorrTag = System.Text.RegularExpressions.Regex.Replace(AllCorrTag,@"\[JF:CategoryName\]",CategoryDir,RegexOptions.IgnoreCase);
-						AllCorrTag = System.Text.RegularExpressions.Regex.Replace(AllCorrTag,@"<JF:CategoryName>",CategoryDir,RegexOptions.IgnoreCase);
+						AllCorrTag = System.Text.RegularExpressions.Regex.Replace(AllCorrTag,@"\[JF:CategoryName\]",CategoryName,RegexOptions.IgnoreCase);
+						AllCorrTag = System.Text.RegularExpressions.Regex.Replace(AllCorrTag,@"<JF:CategoryName>",CategoryName,RegexOptions.IgnoreCase);
 						
 						PageTotal=PageTotal+AllCorrTag+"";		
 					}
@@ -676,7 +675,7 @@ namespace SelnoVex
 				string TempletID=null;
 				Boolean NotPage=true;
 				bool TitleNews=false;
-				string THistoryID=null;
+				string CategoryID=null;
 				
 				SqlCommand theCommand=new SqlCommand("sp_jfnewsdata",conn.dbconn);
 				theCommand.CommandType=CommandType.StoredProcedure;	
@@ -702,7 +701,7 @@ namespace SelnoVex
 					NotPage=System.Convert.ToBoolean(RdNews["NotPage"].ToString());
 					TempletID=RdNews["TempletID"].ToString();
 					
-					THistoryID=RdNews["CategoryID"].ToString();
+					CategoryID=RdNews["CategoryID"].ToString();
 				}
 				
 				RdNews.Close();
@@ -735,7 +734,7 @@ namespace SelnoVex
 					Content=Content.Replace(ReplaceUrlName,"<a href='"+RdFormNews[0].ToString()+"' target=_blank>"+RdFormNews[1].ToString()+"</a>");
 				}
 				RdFormNews.Close();
-				string[] CategoryIDArray = System.Text.RegularExpressions.Regex.Split(THistoryID,",");
+				string[] CategoryIDArray = System.Text.RegularExpressions.Regex.Split(CategoryID,",");
 
 				try
 				{
@@ -780,8 +779,8 @@ namespace SelnoVex
 			
 
 
-				string PrevNewsPath="http://"+HttpContext.Current.Request.Url.Host+HttpContext.Current.Request.ApplicationPath+"/readnews.aspx?CategoryID="+THistoryID+"&NewsID="+NewsID+"&OType=prev";
-				string NextNewsPath="http://"+HttpContext.Current.Request.Url.Host+HttpContext.Current.Request.ApplicationPath+"/readnews.aspx?CategoryID="+THistoryID+"&NewsID="+NewsID+"&OType=next";
+				string PrevNewsPath="http://"+HttpContext.Current.Request.Url.Host+HttpContext.Current.Request.ApplicationPath+"/readnews.aspx?CategoryID="+CategoryID+"&NewsID="+NewsID+"&OType=prev";
+				string NextNewsPath="http://"+HttpContext.Current.Request.Url.Host+HttpContext.Current.Request.ApplicationPath+"/readnews.aspx?CategoryID="+CategoryID+"&NewsID="+NewsID+"&OType=next";
 
 				
 
@@ -1334,8 +1333,7 @@ namespace SelnoVex
 					
 
 						
-						DataClass mydc=dc;
-						DataSet CorrData=mydc.GetDataSet(thecommand,conn.dbconn);
+						DataSet CorrData=dc.GetDataSet(thecommand,conn.dbconn);
 						for (int j=0;j<CorrData.Tables[0].Rows.Count;j++) 
 						{
 							if(CorrData.Tables[0].Rows[j][1].ToString()!="0")//不为顶级及根目录
@@ -1563,7 +1561,7 @@ namespace SelnoVex
 				for (Match regPageNext=PageReg.Match(Templet); regPageNext.Success;regPageNext=regPageNext.NextMatch()) 
 				{
 					string sql="where auditing=1 and isdel=0";
-					string CategoryDir="";
+					string CategoryName="";
 					ProTxt=regPageNext.Groups["tag"].ToString();
 					PageTag=regPageNext.Groups[0].Value.ToString();
 					string strHTML =regPageNext.Groups["text"].ToString();
@@ -1801,7 +1799,7 @@ namespace SelnoVex
 							{
 								CategoryDomain=Rdc[0].ToString();
 								FileExt=Rdc[1].ToString();
-								CategoryDir=Rdc[2].ToString();
+								CategoryName=Rdc[2].ToString();
 							}
 							Rdc.Close();
 							string Filepath=CategoryDomain+HtmlPagefp+"."+FileExt;
@@ -1850,8 +1848,8 @@ namespace SelnoVex
 							tPage=System.Text.RegularExpressions.Regex.Replace(tPage,@"<JF:KeyWord>",CorrData.Tables[0].Rows[i]["KeyWord"].ToString(),RegexOptions.IgnoreCase);
 							tPage=System.Text.RegularExpressions.Regex.Replace(tPage,@"\[JF:Editer\]",CorrData.Tables[0].Rows[i]["Editer"].ToString(),RegexOptions.IgnoreCase);
 							tPage=System.Text.RegularExpressions.Regex.Replace(tPage,@"<JF:Editer>",CorrData.Tables[0].Rows[i]["Editer"].ToString(),RegexOptions.IgnoreCase);
-							tPage=System.Text.RegularExpressions.Regex.Replace(tPage,@"\[JF:CategoryName\]",CategoryDir,RegexOptions.IgnoreCase);
-							tPage=System.Text.RegularExpressions.Regex.Replace(tPage,@"<JF:CategoryName>",CategoryDir,RegexOptions.IgnoreCase);
+							tPage=System.Text.RegularExpressions.Regex.Replace(tPage,@"\[JF:CategoryName\]",CategoryName,RegexOptions.IgnoreCase);
+							tPage=System.Text.RegularExpressions.Regex.Replace(tPage,@"<JF:CategoryName>",CategoryName,RegexOptions.IgnoreCase);
 							tPage=System.Text.RegularExpressions.Regex.Replace(tPage,@"\[JF:CategoryPath\]",CategoryDomain,RegexOptions.IgnoreCase);
 							tPage=System.Text.RegularExpressions.Regex.Replace(tPage,@"<JF:CategoryPath>",CategoryDomain,RegexOptions.IgnoreCase);
 							tPage=System.Text.RegularExpressions.Regex.Replace(tPage,@"\[JF:Depict\]",PicDepict,RegexOptions.IgnoreCase);
@@ -1903,7 +1901,7 @@ namespace SelnoVex
 							{
 								CategoryDomain=Rdc[0].ToString();
 								FileExt=Rdc[1].ToString();
-								CategoryDir=Rdc[2].ToString();
+								CategoryName=Rdc[2].ToString();
 							}
 							Rdc.Close();
 							string Filepath=CategoryDomain+HtmlPagefp+"."+FileExt;
@@ -1952,8 +1950,8 @@ namespace SelnoVex
 							tPage=System.Text.RegularExpressions.Regex.Replace(tPage,@"<JF:KeyWord>",CorrData.Tables[0].Rows[i]["KeyWord"].ToString(),RegexOptions.IgnoreCase);
 							tPage=System.Text.RegularExpressions.Regex.Replace(tPage,@"\[JF:Editer\]",CorrData.Tables[0].Rows[i]["Editer"].ToString(),RegexOptions.IgnoreCase);
 							tPage=System.Text.RegularExpressions.Regex.Replace(tPage,@"<JF:Editer>",CorrData.Tables[0].Rows[i]["Editer"].ToString(),RegexOptions.IgnoreCase);
-							tPage=System.Text.RegularExpressions.Regex.Replace(tPage,@"\[JF:CategoryName\]",CategoryDir,RegexOptions.IgnoreCase);
-							tPage=System.Text.RegularExpressions.Regex.Replace(tPage,@"<JF:CategoryName>",CategoryDir,RegexOptions.IgnoreCase);
+							tPage=System.Text.RegularExpressions.Regex.Replace(tPage,@"\[JF:CategoryName\]",CategoryName,RegexOptions.IgnoreCase);
+							tPage=System.Text.RegularExpressions.Regex.Replace(tPage,@"<JF:CategoryName>",CategoryName,RegexOptions.IgnoreCase);
 							tPage=System.Text.RegularExpressions.Regex.Replace(tPage,@"\[JF:CategoryPath\]",CategoryDomain,RegexOptions.IgnoreCase);
 							tPage=System.Text.RegularExpressions.Regex.Replace(tPage,@"<JF:CategoryPath>",CategoryDomain,RegexOptions.IgnoreCase);
 							tPage=System.Text.RegularExpressions.Regex.Replace(tPage,@"\[JF:Depict\]",PicDepict,RegexOptions.IgnoreCase);
