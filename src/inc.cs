@@ -36,8 +36,8 @@ namespace SelnoVex
 			string db_name = System.Configuration.ConfigurationSettings.AppSettings["db_name"].ToString();
 			string db_server = System.Configuration.ConfigurationSettings.AppSettings["db_server"].ToString();
 			string db_password = System.Configuration.ConfigurationSettings.AppSettings["db_password"].ToString();
-			string inser_sql= "Data Source=" + db_server + ";Initial Catalog=" + db_name + ";User ID="+db_user+";Password="+db_password+";";
-			dbconn = new SqlConnection(inser_sql);
+			string conn_str= "Data Source=" + db_server + ";Initial Catalog=" + db_name + ";User ID="+db_user+";Password="+db_password+";";
+			dbconn = new SqlConnection(conn_str);
 			dbconn.Open();
 		}
 		#endregion
@@ -401,7 +401,7 @@ namespace SelnoVex
 			for (int i = 1; i < VcodeNum + 1; i++)
 			{
 				rand.GetBytes(buf);
-				int t = (int)(BitConverter.ToUInt32(buf, 0) % 35);
+				int t = (int)(BitConverter.ToUInt32(buf, 0) % allCharArray.Length);
 				if (temp != -1 && temp == t)
 				{
 					return RndNum(VcodeNum);

@@ -101,7 +101,7 @@ namespace SelnoVex
                 int ShowTime=0;
                 int ShowCount=0;
                 Boolean ShowState=false;
-                Boolean AdsState=false;
+                Boolean ShowFiltrationIP=false;
 
                 //得到广告状态为开放状态的广告,按当前播放次数排序
                 System.Data.SqlClient.SqlCommand adsCmd = new SqlCommand("sp_jfnewsdata", conn.dbconn);
@@ -126,7 +126,7 @@ namespace SelnoVex
                     catch
                     {
                     }
-                    AdsState =adsReader.GetBoolean(9);
+                    ShowFiltrationIP =adsReader.GetBoolean(9);
 
                     try
                     {
@@ -135,7 +135,6 @@ namespace SelnoVex
                     catch
                     {
                     }
-                    adsReader.Close();
                     adsReader.Close();
 
                     //每得到一次访问时自动将当前播放次数减一
@@ -165,7 +164,7 @@ namespace SelnoVex
                         }
                     }
                     //判断是否启用按IP过滤,添加当前播出表记录
-                    if (AdsState)
+                    if (ShowFiltrationIP)
                     {
                         try
                         {

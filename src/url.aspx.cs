@@ -50,7 +50,7 @@ namespace SelnoVex
             Boolean ClickState=false;
             int ClickCount=0;
             Boolean ClickFiltrationIP=false;
-            int ClickTime2=0;
+            int ClickInterval=0;
             string AdsCategoryID;
 
             AdsID= inc.FilterSql(Request["AdsID"],true,true);
@@ -82,7 +82,7 @@ namespace SelnoVex
 
                     try 
                     {
-                        ClickTime2=(int )myReader["ClickTime"];
+                        ClickInterval=(int )myReader["ClickTime"];
                     }
                     catch
                     {
@@ -119,7 +119,7 @@ namespace SelnoVex
                             cmd4.Parameters.Add("@SqlType", "ExecuteSql");
 
                             System.TimeSpan diffTime = DateTime.Now - Convert.ToDateTime (cmd4.ExecuteScalar());
-                            if  (diffTime.TotalMinutes >= ClickTime2)
+                            if  (diffTime.TotalMinutes >= ClickInterval)
                                 AddLog(AdsID,AdsCategoryID,ClickTime,UserHostAddress); 
                         }
                         catch 
