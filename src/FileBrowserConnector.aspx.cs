@@ -43,13 +43,10 @@ namespace SelnoVex
 				errn = "102"; 
 			else
 			{
-				string sFullPath ;
-						sFullPath=currentFolder;
-
 				try 
 				{
-					string sNewFolderPath = Path.Combine(sFullPath,sNewFolderName);
-					if (!IsInsideFolder(sFullPath, sNewFolderPath))
+					string sNewFolderPath = Path.Combine(currentFolder,sNewFolderName);
+					if (!IsInsideFolder(currentFolder, sNewFolderPath))
 						throw new ArgumentException("NewFolderName");
 					Util.CreateDirectory(sNewFolderPath);
 				}
@@ -95,7 +92,6 @@ namespace SelnoVex
 			else
 			{
 				string sFileName = oFile.FileName;
-				string sFullPath = currentFolder;
 								
 
 				string sExtension = Path.GetExtension(sFileName);
@@ -120,7 +116,7 @@ namespace SelnoVex
 						
 
 				}
-				string savePath=Path.Combine(sFullPath,newFilename);
+				string savePath=Path.Combine(currentFolder,newFilename);
 				if(!dowith)
 					errn="203";
 				else if(oFile.ContentLength > filesize * 1024)
@@ -157,10 +153,9 @@ namespace SelnoVex
 		}
 		private void GetFiles(XmlNode connectorNode, string currentFolder)
 		{
-			string sFullPath = currentFolder;
 			XmlNode filesNode = XmlUtil.AppendElement(connectorNode, "Files");
 
-			FileInfo[] files=new DirectoryInfo(sFullPath).GetFiles();
+			FileInfo[] files=new DirectoryInfo(currentFolder).GetFiles();
 			for(int i=files.Length-1;i>=0;i--){
 				FileInfo F=files[i];
 				decimal filesize=Math.Round((decimal)F.Length/1024);

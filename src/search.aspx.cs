@@ -99,10 +99,7 @@ namespace SelnoVex
         {
             string prefixurl="";
             string defaultext="";
-            string tempcateid;
-
-            tempcateid=CategoryID;
-            string[] tempstr = Regex.Split(tempcateid, ",");			
+            string[] tempstr = Regex.Split(CategoryID, ",");			
 			
             System.Data.SqlClient.SqlCommand cmd = new SqlCommand("sp_jfnewsdata", conn.dbconn);
             cmd.CommandType = CommandType.StoredProcedure;

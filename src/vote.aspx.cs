@@ -37,7 +37,7 @@ namespace SelnoVex {
 				if (VoteClassID != "0") {
 					int voteClassNumber;
 					int.TryParse(VoteClassID, out voteClassNumber);
-					SqlCommand = "select title,type,VoteClassID from JF_VoteClass where VoteClassID=" + voteClassNumber + "";
+					SqlCommand = "select title,type,VoteClassID from JF_VoteClass where VoteClassID=" + voteClassNumber;
 				}
 				SqlCommand command = new SqlCommand("sp_jfnewsdata", conn.dbconn);
 				command.CommandType = CommandType.StoredProcedure;
