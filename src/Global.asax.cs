@@ -28,11 +28,11 @@ namespace SelnoVex
 		System.Timers.Timer aTimer = new System.Timers.Timer(30*60*1000);
 		aTimer.AutoReset = true;
 		aTimer.Enabled = true;
-		aTimer.Elapsed += new System.Timers.ElapsedEventHandler(Fun);
+		aTimer.Elapsed += new System.Timers.ElapsedEventHandler(aTimer_Elapsed);
 		}
 
 		//定时请求任务页，执行到时的任务
-		private void Fun(object sender, System.Timers.ElapsedEventArgs e)
+		private void aTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
 		{
 			System.Net.WebClient client = new System.Net.WebClient();
 			client.DownloadString(System.Configuration.ConfigurationSettings.AppSettings["site_url"] + "manageNews/Setup/JF_Task.aspx");
