@@ -6,7 +6,7 @@ using Xunit;
 
 namespace SelnoVex.Tests
 {
-	// Admin frames and menus, news categories and templates (issue 4).
+	// Admin frames and menus, news categories and templates.
 	[Collection("site")]
 	public class CategoryTests
 	{

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace SelnoVex.Tests
 {
-	// News admin (issue 5): add, edit, remote pictures, the news lists and their bulk actions, the
+	// News admin: add, edit, remote pictures, the news lists and their bulk actions, the
 	// recycle bin, and the static pages ProCreate writes from the category's news template.
 	[Collection("site")]
 	public class NewsTests
@@ -29,7 +29,7 @@ namespace SelnoVex.Tests
 			return User("", "", out name, 1);
 		}
 
-		// A working category as SCHEMA.md §3 describes it; its pages go to site.Site/<path>/.
+		// A working category; its pages go to site.Site/<path>/.
 		string Category(string path)
 		{
 			site.Query("insert into JF_Category (CategoryName, CategoryRoot, CategoryParent, Orders, CompriseCategoryCount, SubCategoryCount, CategoryPath, FileExt, CategorySet, CategoryIndexTemplet, CategorySubPageTemplet, NewsTemplet, CategoryDir, CategoryDomain, PageSize, CategoryNavigation, NewsNavigation, AutoUpdate) values (@n, 1, '0', 0, 0, 0, @p, 'htm', '120|90|0|0|d|nf|1|1|', @l, @l, @t, @dir, @dom, 20, '', '', 0)",

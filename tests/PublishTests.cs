@@ -18,7 +18,7 @@ namespace SelnoVex.Tests
 			this.site = site;
 		}
 
-		// A working top-level category (SCHEMA.md §3) whose pages go to site.Site/<path>/; returns its id.
+		// A working top-level category whose pages go to site.Site/<path>/; returns its id.
 		string Category(string path, int pageSize)
 		{
 			site.Query("insert into JF_Category (CategoryName, CategoryRoot, CategoryParent, Orders, CompriseCategoryCount, SubCategoryCount, CategoryPath, FileExt, CategorySet, CategoryIndexTemplet, CategorySubPageTemplet, NewsTemplet, CategoryDir, CategoryDomain, PageSize, CategoryNavigation, NewsNavigation, AutoUpdate) values (@name, 1000, '0', 0, 0, 0, @path, 'htm', '120|90|0|0|||1|1|', @index, @sub, @news, @dir, @domain, @size, @nav, '', 0)",
