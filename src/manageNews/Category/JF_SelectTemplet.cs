@@ -80,16 +80,16 @@ namespace SelnoVex.manageNews.Category
 				String s;
 				SqlCommand cmd=new SqlCommand("select Templet from JF_Templet where Tid=@Tid",conn.dbconn);
 				cmd.Parameters.Add("@Tid",Templet.SelectedValue);
-				String i=cmd.ExecuteScalar().ToString();
-				String[] n=Regex.Split(i,"\n");
+				String templetText=cmd.ExecuteScalar().ToString();
+				String[] lines=Regex.Split(templetText,"\n");
 				switch (TempletType)
 				{
 				case "CatIndex":
 					Response.Write("<script>");
 					Response.Write("opener.document.Form1.CategoryIndexTemplet.value='';");
-					for(int j=0;j<n.Length;j++)
+					for(int j=0;j<lines.Length;j++)
 					{
-						s= n[j].Replace("\n","").Replace("\r","").Replace("\\","\\\\").Replace("/","\\/").Replace("'","\\'").Replace("\"","\\\"")+"";
+						s= lines[j].Replace("\n","").Replace("\r","").Replace("\\","\\\\").Replace("/","\\/").Replace("'","\\'").Replace("\"","\\\"")+"";
 						Response.Write("opener.document.Form1.CategoryIndexTemplet.value+='"+s+"';");
 						Response.Write("opener.document.Form1.CategoryIndexTemplet.value+='\\n';");
 					}
@@ -99,9 +99,9 @@ namespace SelnoVex.manageNews.Category
 				case "CatSub":
 					Response.Write("<script>");
 					Response.Write("opener.document.Form1.CategorySubPageTemplet.value='';");
-					for(int j=0;j<n.Length;j++)
+					for(int j=0;j<lines.Length;j++)
 					{
-						s= n[j].Replace("\n","").Replace("\r","").Replace("\\","\\\\").Replace("/","\\/").Replace("'","\\'").Replace("\"","\\\"")+"";
+						s= lines[j].Replace("\n","").Replace("\r","").Replace("\\","\\\\").Replace("/","\\/").Replace("'","\\'").Replace("\"","\\\"")+"";
 						Response.Write("opener.document.Form1.CategorySubPageTemplet.value+='"+s+"';");
 						Response.Write("opener.document.Form1.CategorySubPageTemplet.value+='\\n';");
 					}
@@ -111,9 +111,9 @@ namespace SelnoVex.manageNews.Category
 				case "News":
 					Response.Write("<script>");
 					Response.Write("opener.document.Form1.NewsTemplet.value='';");
-					for(int j=0;j<n.Length;j++)
+					for(int j=0;j<lines.Length;j++)
 					{
-						s= n[j].Replace("\n","").Replace("\r","").Replace("\\","\\\\").Replace("/","\\/").Replace("'","\\'").Replace("\"","\\\"")+"";
+						s= lines[j].Replace("\n","").Replace("\r","").Replace("\\","\\\\").Replace("/","\\/").Replace("'","\\'").Replace("\"","\\\"")+"";
 						Response.Write("opener.document.Form1.NewsTemplet.value+='"+s+"';");
 						Response.Write("opener.document.Form1.NewsTemplet.value+='\\n';");
 					}
