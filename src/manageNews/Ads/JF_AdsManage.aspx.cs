@@ -31,7 +31,7 @@ namespace SelnoVex.manageNews.Ads
 		protected System.Web.UI.WebControls.Button Condition_OK;
 		protected System.Web.UI.WebControls.Button Count_OK;
 		protected System.Web.UI.WebControls.Button Operation_OK;
-		protected System.Web.UI.WebControls.Button @add;
+		protected System.Web.UI.WebControls.Button add;
 		protected System.Web.UI.WebControls.Button setok;
 		protected System.Web.UI.HtmlControls.HtmlForm Form1;
 		
