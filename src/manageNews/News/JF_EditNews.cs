@@ -199,7 +199,6 @@ namespace SelnoVex.manageNews.News
 		{
 			if (txt.IndexOf("http://")==0 || txt.IndexOf("https://")==0)
 			{ 
-				txt=txt;
 				return txt;
 			}
 			if (txt.IndexOf("/")==0)
@@ -273,15 +272,9 @@ namespace SelnoVex.manageNews.News
 				News_IndexFile=g_templeturl[2];
 				News_File=g_templeturl[5];
 				News_datapath=g_templeturl[4];
-				Rs[1].ToString();
 				string News_pagesize=g_templeturl[5];
 				string Columns_urlpath=g_templeturl[6];
 				G_TempletUrl=g_templeturl[7];
-				Rs["CategoryDir"].ToString();
-				Rs["NewsNavigation"].ToString();
-				Rs["NewsTemplet"].ToString();
-				Rs["FileExt"].ToString();
-				Rs["CategoryNavigation"].ToString(); //栏目导航
 				g_categoryauto = (bool)Rs["AutoUpdate"];
 			}
 			else
@@ -400,18 +393,10 @@ namespace SelnoVex.manageNews.News
 					News_IndexFile=g_templeturl[1];
 					News_File=g_templeturl[2];
 					News_datapath=g_templeturl[3];
-					Rs[1].ToString();
 					string News_pagesize=g_templeturl[4];
 					string Columns_urlpath=g_templeturl[5];
 					G_TempletUrl=g_templeturl[6];
 					G_TempletUrl=g_templeturl[7];
-					Rs["CategoryDir"].ToString();
-					Rs["NewsTemplet"].ToString();
-					Rs["FileExt"].ToString();
-					Rs["NewsNavigation"].ToString();
-					Rs["CategoryNavigation"].ToString(); //栏目导航
-					Rs["CategoryIndexTemplet"].ToString();//首页模版
-					Rs["CategorySubPageTemplet"].ToString();//内容页模版
 					g_categoryauto = (bool)Rs["AutoUpdate"];
 				}
 				else
@@ -833,7 +818,7 @@ namespace SelnoVex.manageNews.News
 						keyword.Text=n_rs[6].ToString() ;
 						audit.Checked=System.Convert.ToBoolean(n_rs[7]);
 						inputdate.Text=n_rs[8].ToString();
-						recommend.Checked=System.Convert.ToBoolean( n_rs.GetBoolean(9));
+						recommend.Checked=n_rs.GetBoolean(9);
 						source.Text=n_rs[10].ToString();
 						r_datepath=n_rs[11].ToString();
 						r_filename=n_rs[12].ToString();
