@@ -182,35 +182,35 @@ namespace SelnoVex.manageNews.News
                 // The prompt item has an empty value, so saving without choosing a category stores
                 // an empty CategoryID.
                 CategoryID.Items.Add(new ListItem("请选择栏目", ""));
-                DataSet ds6 = dc.GetDataSet("select CategoryID,CompriseCategoryCount,CategoryName,CategoryParent from JF_Category order by CategoryRoot desc,orders", conn.dbconn);
-                int ds5c = ds6.Tables[0].Rows.Count;
-                for (int i = 0; i < ds5c; i++)
+                DataSet ds_category = dc.GetDataSet("select CategoryID,CompriseCategoryCount,CategoryName,CategoryParent from JF_Category order by CategoryRoot desc,orders", conn.dbconn);
+                int categoryCount = ds_category.Tables[0].Rows.Count;
+                for (int i = 0; i < categoryCount; i++)
                 {
                     string strShow = "";
                     string strPath = "";
-                    for (int j = 0; j < Convert.ToInt16(ds6.Tables[0].Rows[i]["CompriseCategoryCount"]); j++)
+                    for (int j = 0; j < Convert.ToInt16(ds_category.Tables[0].Rows[i]["CompriseCategoryCount"]); j++)
                         strShow += "--";
                     // Unlike the audit list, every value here is a complete path. For example, a
                     // child gives "5,12" and a top-level category gives "12". Stored rules are
-                    // matched against this exact string at line 411.
-                    if (ds6.Tables[0].Rows[i]["CategoryParent"].ToString() != "0")
-                        strPath = ds6.Tables[0].Rows[i]["CategoryParent"].ToString() + "," + ds6.Tables[0].Rows[i]["CategoryID"].ToString();
+                    // matched against this exact string when a rule is loaded for editing.
+                    if (ds_category.Tables[0].Rows[i]["CategoryParent"].ToString() != "0")
+                        strPath = ds_category.Tables[0].Rows[i]["CategoryParent"].ToString() + "," + ds_category.Tables[0].Rows[i]["CategoryID"].ToString();
                     else
-                        strPath = ds6.Tables[0].Rows[i]["CategoryID"].ToString();
-                    CategoryID.Items.Add(new ListItem(strShow + ds6.Tables[0].Rows[i]["CategoryName"].ToString(), strPath));
+                        strPath = ds_category.Tables[0].Rows[i]["CategoryID"].ToString();
+                    CategoryID.Items.Add(new ListItem(strShow + ds_category.Tables[0].Rows[i]["CategoryName"].ToString(), strPath));
                 }
                 #endregion
                 #region 文件夹存档
-                DataSet ds7 = dc.GetDataSet("select Fid,CompriseCount,FolderTitle,FolderPath from JF_FileManage order by Root desc,orders", conn.dbconn);
+                DataSet ds_folder = dc.GetDataSet("select Fid,CompriseCount,FolderTitle,FolderPath from JF_FileManage order by Root desc,orders", conn.dbconn);
                 // FolderID "0" means remote images are not saved. Real folders use their Fid.
                 FolderID.Items.Add(new ListItem("不保存远程图片", "0"));
-                int ds6c = ds7.Tables[0].Rows.Count;
-                for (int i = 0; i < ds6c; i++)
+                int folderCount = ds_folder.Tables[0].Rows.Count;
+                for (int i = 0; i < folderCount; i++)
                 {
                     string strShow = "";
-                    for (int j = 0; j < Convert.ToInt16(ds7.Tables[0].Rows[i]["CompriseCount"]); j++)
+                    for (int j = 0; j < Convert.ToInt16(ds_folder.Tables[0].Rows[i]["CompriseCount"]); j++)
                         strShow += "--";
-                    FolderID.Items.Add(new ListItem(strShow + ds7.Tables[0].Rows[i]["FolderTitle"].ToString(), ds7.Tables[0].Rows[i]["Fid"].ToString()));
+                    FolderID.Items.Add(new ListItem(strShow + ds_folder.Tables[0].Rows[i]["FolderTitle"].ToString(), ds_folder.Tables[0].Rows[i]["Fid"].ToString()));
                 }
                 #endregion
 
@@ -221,9 +221,9 @@ namespace SelnoVex.manageNews.News
                     inc.ChkPermission("gather|modify");
                     g_modify.Attributes["onclick"] = "return chkGetNews('modify');";
                     g_add.Visible = false;
-                    SqlCommand dr = new SqlCommand("select * from JF_GetNews where gid=@gid", conn.dbconn);
-                    dr.Parameters.Add("@gid", gid);
-                    SqlDataReader drc = dr.ExecuteReader();
+                    SqlCommand cmd = new SqlCommand("select * from JF_GetNews where gid=@gid", conn.dbconn);
+                    cmd.Parameters.Add("@gid", gid);
+                    SqlDataReader drc = cmd.ExecuteReader();
                     // If no rule has this gid, the form stays empty but remains in modify mode.
                     if (drc.Read())
                     {
