@@ -49,12 +49,12 @@ namespace SelnoVex.manageNews.News
                 // variant of ssql finds its parameter. A missing key is bound as an empty string
                 // rather than null.
                 cmd.Parameters.Add("@Key", skey == null ? "" : skey);
-                SqlDataAdapter dr = new SqlDataAdapter(cmd);
-                pager.RecordCount = dr.Fill(new DataSet());
+                SqlDataAdapter da = new SqlDataAdapter(cmd);
+                pager.RecordCount = da.Fill(new DataSet());
                 DataSet ds = new DataSet();
                 // The adapter skips rows on the client before keeping one page. For example, with
                 // PageSize 20 on page 3 it skips 40 rows and keeps the next 20, as table "news".
-                dr.Fill(ds, pager.PageSize * (pager.CurrentPageIndex - 1), pager.PageSize, "news");
+                da.Fill(ds, pager.PageSize * (pager.CurrentPageIndex - 1), pager.PageSize, "news");
                 list_news.DataSource = ds.Tables[0];
                 list_news.DataBind();
                 // The info line shows the RecordCount counted above and the PageCount it gives.
@@ -84,9 +84,9 @@ namespace SelnoVex.manageNews.News
             // CategoryID may be a comma list such as "3,17", and only the last entry is used. Here
             // that is 17.
             string[] substr0 = Regex.Split(CategoryID, ",");
-            SqlCommand dr = new SqlCommand("select CategoryDomain,FileExt from JF_Category where CategoryID=@CategoryID", conn.dbconn);
-            dr.Parameters.Add("@CategoryID", substr0[substr0.Length - 1]);
-            SqlDataReader drc = dr.ExecuteReader();
+            SqlCommand cmd = new SqlCommand("select CategoryDomain,FileExt from JF_Category where CategoryID=@CategoryID", conn.dbconn);
+            cmd.Parameters.Add("@CategoryID", substr0[substr0.Length - 1]);
+            SqlDataReader drc = cmd.ExecuteReader();
             if (drc.Read())
             {
                 iDomain = drc[0].ToString();
@@ -107,9 +107,9 @@ namespace SelnoVex.manageNews.News
         public string getCategoryName(string CategoryID)
         {
             string[] substr0 = Regex.Split(CategoryID, ",");
-            SqlCommand dr = new SqlCommand("select CategoryName from JF_Category where CategoryID=@CategoryID", conn.dbconn);
-            dr.Parameters.Add("@CategoryID", substr0[substr0.Length - 1]);
-            return dr.ExecuteScalar().ToString();
+            SqlCommand cmd = new SqlCommand("select CategoryName from JF_Category where CategoryID=@CategoryID", conn.dbconn);
+            cmd.Parameters.Add("@CategoryID", substr0[substr0.Length - 1]);
+            return cmd.ExecuteScalar().ToString();
         }
         #endregion
         private void InitializeComponent()
@@ -194,23 +194,23 @@ namespace SelnoVex.manageNews.News
             Field.SelectedIndex = Field.Items.IndexOf(Field.Items.FindByValue(gField));
             #region 栏目列表
             conn.open();
-            DataSet xdr = dc.GetDataSet("select CategoryID,CompriseCategoryCount,CategoryName,CategoryParent from JF_Category order by CategoryRoot desc,orders", conn.dbconn);
-            int dr = xdr.Tables[0].Rows.Count;
-            for (int i = 0; i < dr; i++)
+            DataSet ds = dc.GetDataSet("select CategoryID,CompriseCategoryCount,CategoryName,CategoryParent from JF_Category order by CategoryRoot desc,orders", conn.dbconn);
+            int rowCount = ds.Tables[0].Rows.Count;
+            for (int i = 0; i < rowCount; i++)
             {
                 string strShow = "";
                 string strPath = "";
                 // Each nesting level adds "--". For example, CompriseCategoryCount 2 gives the
                 // prefix "----".
-                for (int j = 0; j < Convert.ToInt16(xdr.Tables[0].Rows[i]["CompriseCategoryCount"]); j++)
+                for (int j = 0; j < Convert.ToInt16(ds.Tables[0].Rows[i]["CompriseCategoryCount"]); j++)
                     strShow += "--";
 
                 // Top-level categories have CategoryParent "0" and get the bare ID as their value.
                 // Child categories get "parent,id", which matches the comma format getCategory
                 // expects.
-                if (xdr.Tables[0].Rows[i]["CategoryParent"].ToString() != "0")
-                    strPath = xdr.Tables[0].Rows[i]["CategoryParent"].ToString() + ",";
-                category.Items.Add(new ListItem(strShow + xdr.Tables[0].Rows[i]["CategoryName"].ToString(), strPath + xdr.Tables[0].Rows[i]["CategoryID"]));
+                if (ds.Tables[0].Rows[i]["CategoryParent"].ToString() != "0")
+                    strPath = ds.Tables[0].Rows[i]["CategoryParent"].ToString() + ",";
+                category.Items.Add(new ListItem(strShow + ds.Tables[0].Rows[i]["CategoryName"].ToString(), strPath + ds.Tables[0].Rows[i]["CategoryID"]));
             }
             conn.close();
             #endregion 栏目列表
