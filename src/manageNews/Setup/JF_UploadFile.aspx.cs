@@ -96,8 +96,8 @@ namespace SelnoVex.manageNews.Setup
                         {
                             bool isupfile = false;
                             string fileExtension = Path.GetExtension(myfile.FileName).ToLower();
-                            string str5 = DateTime.Now.ToString("yyyyMMddHHmmssfff") + i + fileExtension;
-                            if (NotReName.Checked) str5 = Path.GetFileName(myfile.FileName);
+                            string fileName = DateTime.Now.ToString("yyyyMMddHHmmssfff") + i + fileExtension;
+                            if (NotReName.Checked) fileName = Path.GetFileName(myfile.FileName);
                             if (otype == "watermark")
                             {
                                 Response.Write(Server.HtmlEncode(fileExtension));
@@ -107,7 +107,7 @@ namespace SelnoVex.manageNews.Setup
                                     conn.close();
                                     return;
                                 }
-                                str5 = "watermark" + fileExtension;
+                                fileName = "watermark" + fileExtension;
                             }
                             for (int i2 = 0; i2 < allowfiletype.Length; i2++)
                             {
@@ -123,12 +123,12 @@ namespace SelnoVex.manageNews.Setup
                                 {
                                     try
                                     {
-                                        str5 = "Thumb_" + str5;
-                                        GetThumbNail(truefilepath + str5, myfile.FileName, intWidth, intHeight, myfile.ContentType.ToString(), myfile.InputStream);
+                                        fileName = "Thumb_" + fileName;
+                                        GetThumbNail(truefilepath + fileName, myfile.FileName, intWidth, intHeight, myfile.ContentType.ToString(), myfile.InputStream);
                                     }
                                     catch
                                     {
-                                        myfile.SaveAs(truefilepath + str5);
+                                        myfile.SaveAs(truefilepath + fileName);
                                     }
                                 }//创建缩略图结束
                                 else
@@ -150,13 +150,13 @@ namespace SelnoVex.manageNews.Setup
                                                 gimgSource.Dispose();
                                                 wmfont.Dispose();
                                                 bWhite.Dispose();
-                                                imgSource.Save(truefilepath + str5);
+                                                imgSource.Save(truefilepath + fileName);
                                                 imgSource.Dispose();
                                             }
                                             catch
                                             {
                                                 if (imgSource != null) imgSource.Dispose();
-                                                myfile.SaveAs(truefilepath + str5);
+                                                myfile.SaveAs(truefilepath + fileName);
                                             }
                                             break;
                                         case "2": //创建水印
@@ -173,28 +173,28 @@ namespace SelnoVex.manageNews.Setup
                                                     gimgWaterMark.DrawImage(imgWaterMark, new Rectangle(imgSource.Width - imgWaterMark.Width - 5, imgSource.Height - imgWaterMark.Height - 5, imgWaterMark.Width, imgWaterMark.Height), 0, 0, imgWaterMark.Width, imgWaterMark.Height, GraphicsUnit.Pixel);
                                                     gimgWaterMark.Dispose();
                                                     imgWaterMark.Dispose();
-                                                    imgSource.Save(truefilepath + str5);
+                                                    imgSource.Save(truefilepath + fileName);
                                                 }
                                                 else
-                                                    myfile.SaveAs(truefilepath + str5);
+                                                    myfile.SaveAs(truefilepath + fileName);
                                                 imgSource.Dispose();
                                             }
                                             catch
                                             {
                                                 if (imgWaterMark != null) imgWaterMark.Dispose();
                                                 if (imgSource != null) imgSource.Dispose();
-                                                myfile.SaveAs(truefilepath + str5);
+                                                myfile.SaveAs(truefilepath + fileName);
                                             }
                                             break;
                                         default: //默认直接保存图片
-                                            myfile.SaveAs(truefilepath + str5);
+                                            myfile.SaveAs(truefilepath + fileName);
                                             break;
                                     }//创建水印结束
                                 }
                             }
                             else  Response.Write("<script>alert(\"当前文件格式拒绝上传，点击确定上传下一个文件\")</script>");
                         //文件格式验证结束
-                            muluurl += str5;
+                            muluurl += fileName;
                         }
                         else Response.Write("<script>alert(\"抱歉！当前上传文件大于系统设定值拒绝上传，点击确定上传下一个文件\")</script>");
                     }                   
