@@ -33,10 +33,9 @@ namespace SelnoVex.manageNews.Setup
 
         private void f_upfile_Click(object sender, System.EventArgs e)
         {
-            string str6;
             string truefilepath = "";
             string muluurl = "";
-            string strsize = "";
+            string wmkword = "";
             string allfiletype = "";
             string msgtxt = "";
             string iswatermark = "0";
@@ -57,8 +56,8 @@ namespace SelnoVex.manageNews.Setup
                 if (otype == "watermark") //水印文件
                 {
                     truefilepath = Path.GetDirectoryName(Request.PhysicalPath);
-                    str6 = truefilepath.Substring(0, truefilepath.LastIndexOf(Path.DirectorySeparatorChar));
-                    truefilepath = str6 + "\\images\\watermark\\";
+                    string parentpath = truefilepath.Substring(0, truefilepath.LastIndexOf(Path.DirectorySeparatorChar));
+                    truefilepath = parentpath + "\\images\\watermark\\";
                 }
                 else
                 {
@@ -81,7 +80,7 @@ namespace SelnoVex.manageNews.Setup
                 {
                     maxsize = Convert.ToInt32(rs2["FileSize"]);
                     allfiletype = rs2["FileType"].ToString();
-                    strsize = rs2["WordWatermark"].ToString();
+                    wmkword = rs2["WordWatermark"].ToString();
                     iswatermark = rs2["WatermarkType"].ToString();
                 }
                 string[] allowfiletype = allfiletype.Split(char.Parse(","));
@@ -145,8 +144,7 @@ namespace SelnoVex.manageNews.Setup
                                                 gimgSource.DrawImage(imgSource, 0, 0, imgSource.Width, imgSource.Height);
                                                 Font wmfont = new Font("Verdana", 12);
                                                 Brush bWhite = new SolidBrush(System.Drawing.Color.White);
-                                                str6 = strsize;
-                                                gimgSource.DrawString(str6, wmfont, bWhite, 10, 10);
+                                                gimgSource.DrawString(wmkword, wmfont, bWhite, 10, 10);
                                                 gimgSource.Dispose();
                                                 wmfont.Dispose();
                                                 bWhite.Dispose();
