@@ -33,10 +33,9 @@ namespace SelnoVex.manageNews.Setup
 
         private void f_upfile_Click(object sender, System.EventArgs e)
         {
-            string str6;
             string truefilepath = "";
             string muluurl = "";
-            string strsize = "";
+            string wmkword = "";
             string allfiletype = "";
             string msgtxt = "";
             string iswatermark = "0";
@@ -57,8 +56,8 @@ namespace SelnoVex.manageNews.Setup
                 if (otype == "watermark") //水印文件
                 {
                     truefilepath = Path.GetDirectoryName(Request.PhysicalPath);
-                    str6 = truefilepath.Substring(0, truefilepath.LastIndexOf(Path.DirectorySeparatorChar));
-                    truefilepath = str6 + "\\images\\watermark\\";
+                    string parentpath = truefilepath.Substring(0, truefilepath.LastIndexOf(Path.DirectorySeparatorChar));
+                    truefilepath = parentpath + "\\images\\watermark\\";
                 }
                 else
                 {
@@ -81,7 +80,7 @@ namespace SelnoVex.manageNews.Setup
                 {
                     maxsize = Convert.ToInt32(rs2["FileSize"]);
                     allfiletype = rs2["FileType"].ToString();
-                    strsize = rs2["WordWatermark"].ToString();
+                    wmkword = rs2["WordWatermark"].ToString();
                     iswatermark = rs2["WatermarkType"].ToString();
                 }
                 string[] allowfiletype = allfiletype.Split(char.Parse(","));
@@ -96,8 +95,8 @@ namespace SelnoVex.manageNews.Setup
                         {
                             bool isupfile = false;
                             string fileExtension = Path.GetExtension(myfile.FileName).ToLower();
-                            string str5 = DateTime.Now.ToString("yyyyMMddHHmmssfff") + i + fileExtension;
-                            if (NotReName.Checked) str5 = Path.GetFileName(myfile.FileName);
+                            string fileName = DateTime.Now.ToString("yyyyMMddHHmmssfff") + i + fileExtension;
+                            if (NotReName.Checked) fileName = Path.GetFileName(myfile.FileName);
                             if (otype == "watermark")
                             {
                                 Response.Write(Server.HtmlEncode(fileExtension));
@@ -107,7 +106,7 @@ namespace SelnoVex.manageNews.Setup
                                     conn.close();
                                     return;
                                 }
-                                str5 = "watermark" + fileExtension;
+                                fileName = "watermark" + fileExtension;
                             }
                             for (int i2 = 0; i2 < allowfiletype.Length; i2++)
                             {
@@ -123,12 +122,12 @@ namespace SelnoVex.manageNews.Setup
                                 {
                                     try
                                     {
-                                        str5 = "Thumb_" + str5;
-                                        GetThumbNail(truefilepath + str5, myfile.FileName, intWidth, intHeight, myfile.ContentType.ToString(), myfile.InputStream);
+                                        fileName = "Thumb_" + fileName;
+                                        GetThumbNail(truefilepath + fileName, myfile.FileName, intWidth, intHeight, myfile.ContentType.ToString(), myfile.InputStream);
                                     }
                                     catch
                                     {
-                                        myfile.SaveAs(truefilepath + str5);
+                                        myfile.SaveAs(truefilepath + fileName);
                                     }
                                 }//创建缩略图结束
                                 else
@@ -145,18 +144,17 @@ namespace SelnoVex.manageNews.Setup
                                                 gimgSource.DrawImage(imgSource, 0, 0, imgSource.Width, imgSource.Height);
                                                 Font wmfont = new Font("Verdana", 12);
                                                 Brush bWhite = new SolidBrush(System.Drawing.Color.White);
-                                                str6 = strsize;
-                                                gimgSource.DrawString(str6, wmfont, bWhite, 10, 10);
+                                                gimgSource.DrawString(wmkword, wmfont, bWhite, 10, 10);
                                                 gimgSource.Dispose();
                                                 wmfont.Dispose();
                                                 bWhite.Dispose();
-                                                imgSource.Save(truefilepath + str5);
+                                                imgSource.Save(truefilepath + fileName);
                                                 imgSource.Dispose();
                                             }
                                             catch
                                             {
                                                 if (imgSource != null) imgSource.Dispose();
-                                                myfile.SaveAs(truefilepath + str5);
+                                                myfile.SaveAs(truefilepath + fileName);
                                             }
                                             break;
                                         case "2": //创建水印
@@ -173,28 +171,28 @@ namespace SelnoVex.manageNews.Setup
                                                     gimgWaterMark.DrawImage(imgWaterMark, new Rectangle(imgSource.Width - imgWaterMark.Width - 5, imgSource.Height - imgWaterMark.Height - 5, imgWaterMark.Width, imgWaterMark.Height), 0, 0, imgWaterMark.Width, imgWaterMark.Height, GraphicsUnit.Pixel);
                                                     gimgWaterMark.Dispose();
                                                     imgWaterMark.Dispose();
-                                                    imgSource.Save(truefilepath + str5);
+                                                    imgSource.Save(truefilepath + fileName);
                                                 }
                                                 else
-                                                    myfile.SaveAs(truefilepath + str5);
+                                                    myfile.SaveAs(truefilepath + fileName);
                                                 imgSource.Dispose();
                                             }
                                             catch
                                             {
                                                 if (imgWaterMark != null) imgWaterMark.Dispose();
                                                 if (imgSource != null) imgSource.Dispose();
-                                                myfile.SaveAs(truefilepath + str5);
+                                                myfile.SaveAs(truefilepath + fileName);
                                             }
                                             break;
                                         default: //默认直接保存图片
-                                            myfile.SaveAs(truefilepath + str5);
+                                            myfile.SaveAs(truefilepath + fileName);
                                             break;
                                     }//创建水印结束
                                 }
                             }
                             else  Response.Write("<script>alert(\"当前文件格式拒绝上传，点击确定上传下一个文件\")</script>");
                         //文件格式验证结束
-                            muluurl += str5;
+                            muluurl += fileName;
                         }
                         else Response.Write("<script>alert(\"抱歉！当前上传文件大于系统设定值拒绝上传，点击确定上传下一个文件\")</script>");
                     }                   
